@@ -1,0 +1,11 @@
+namespace Due.ApplicationInstaller {
+    public class OutOfSpaceDB {
+
+        public string DatabaseName { get; set; }
+        public string DbFileLogicalName { get; set; }
+        public string DbFilePhysicalPath { get; set; }
+        public double ActualSizeMB { get; set; }
+        public double MaxRestrictedSizeMB { get; set; }
+        public double SpaceLeftMB { get; set; }
+    }
+}

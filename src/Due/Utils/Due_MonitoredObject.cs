@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using FenreTix.Classes.Utils;
+using Due.Sys;
+using System.Net.NetworkInformation;
+using Due.Events;
+using System.Threading;
+using System.Runtime.InteropServices;
+
+namespace Due.Utils
+{
+    [ComVisible(true)]
+    public abstract class Due_MonitoredObject : Due_XmlSerializable
+    {
+        /// <summary>
+        /// Subscribers are excluded from serialization.
+        /// </summary>
+        [NonSerialized]
+        private Due_PropertyChangedEvent _changed;
+
+        public event Due_PropertyChangedEvent Changed
+        {
+            // Lock-free subscribe: the combined delegate is swapped in only if _changed still
+            // holds the value read, otherwise the loop retries with the newer value.
+            add
+            {
+                Due_PropertyChangedEvent _left;
+                Due_PropertyChangedEvent _middle = _changed;
+                do
+                {
+                    _left = _middle;
+                    Due_PropertyChangedEvent _right = (Due_PropertyChangedEvent)Delegate.Combine(_left, value);
+                    _middle = Interlocked.CompareExchange(ref _changed, _right, _left);
+                }
+                while (_middle != _left);
+            }
+            // Same compare-and-swap retry as add, so concurrent removals are not lost.
+            remove
+            {
+                Due_PropertyChangedEvent _left;
+                Due_PropertyChangedEvent _middle = _changed;
+                do
+                {
+                    _left = _middle;
+                    Due_PropertyChangedEvent _right = (Due_PropertyChangedEvent)Delegate.Remove(_left, value);
+                    _middle = Interlocked.CompareExchange(ref _changed, _right, _left);
+                }
+                while (_middle != _left);
+            }
+        }
+
+        protected virtual void OnChanged<K>(string propertyName, K propertyOldValue, K propertyNewValue)
+        {
+            if ((_changed != null) )
+            {
+                _changed(this, new Due_PropertyChangedEventArgs(propertyName, propertyOldValue, propertyNewValue));
+            }
+        }
+    }
+}

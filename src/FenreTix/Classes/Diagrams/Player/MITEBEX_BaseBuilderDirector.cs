@@ -1,0 +1,80 @@
+using System;
+
+using System.Runtime.InteropServices;
+
+using FenreTix.Classes.DesignPatterns.Builder;
+using FenreTix.Classes.DesignPatterns.Command;
+using FenreTix.Classes.Security;
+
+
+
+
+
+
+namespace FenreTix.Classes.Diagrams.Player
+{
+  /// <summary>
+  /// Execute validates its inputs, starts Builder, lets the subclass drive it, then returns
+  /// whatever End produces.
+  /// </summary>
+  [ComVisible(true)]
+	public abstract class MITEBEX_BaseBuilderDirector<ParamType,OutputType> : MITEBEX_IHasBuilder<OutputType>,  MITEBEX_ICommand<ParamType, OutputType, MITEBEX_IIdentityProfile> where OutputType:class 
+	{
+
+		#region abstract
+		/// <summary>
+		/// Runs between Start and End; subclasses feed the item's parts into Builder here.
+		/// </summary>
+		protected abstract void DriveBuilder(ParamType item, MITEBEX_IIdentityProfile identity);
+
+		#endregion
+
+
+
+		#region MITEBEX_ICommand implementation
+		public MITEBEX_IBuilder<OutputType> Builder
+		{
+			get;set;
+		}
+
+		public OutputType Execute(ParamType item, MITEBEX_IIdentityProfile identity)
+		{
+			if (item == null)
+			{
+				throw new ArgumentNullException("item",
+              "Cannot generate a new '" + typeof(OutputType).FullName + "' without a valid instance of '" + typeof(ParamType).FullName + "'");
+
+			}
+
+			// Builder is a settable property, so it is checked on every call rather than once at
+			// construction.
+			if (Builder == null)
+			{
+				throw new InvalidOperationException
+             ("Cannot create a new '" + typeof(OutputType).FullName + "' without a valid instance of '" + typeof(MITEBEX_IBuilder<OutputType>).FullName + "'");
+
+			}
+
+			
+			try
+			{
+				Builder.Start(null);
+				DriveBuilder(item, identity);
+				OutputType image = Builder.End();
+				return image;
+			}
+			catch (Exception ex)
+			{
+				// End is still called on failure so the builder does not stay started; its result
+				// is discarded and the caught exception rethrown.
+				Builder.End();
+				throw ex;
+			}	
+		}
+		
+
+ 
+		#endregion
+
+	}
+}

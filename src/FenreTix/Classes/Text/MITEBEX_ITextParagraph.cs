@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using FenreTix.Classes.GenericInterfaces;
+using FenreTix.Classes.Xml;
+
+namespace FenreTix.Classes.Text {
+	/// <summary>
+	/// A paragraph with a title and a body, each of a reference type. It is XML serializable and
+	/// resettable.
+	/// </summary>
+	[ComVisible(true)]
+	public interface MITEBEX_ITextParagraph<TTitle, TBody> : MITEBEX_IXmlSerializableDeserializable, MITEBEX_IHasTextContentInfo, MITEBEX_IResettable, MITEBEX_IFromInstance<MITEBEX_ITextParagraph<TTitle,TBody>>, MITEBEX_IHasToString<string> where TTitle : class where TBody : class {
+		TBody Body { get; set; }
+		TTitle Title { get; set; }
+		int RemovePlaceHolder(string placeHolderKey);
+		int RemoveString(string txt);
+	}
+}

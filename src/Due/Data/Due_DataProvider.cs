@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using Due.Sys;
-using Due.Utils.Collections;
-using Due.Exceptions;
 using Due.Events;
-using Due.Collections.Serialization;
-using Due.Data.QueryBuilding;
 using Due.Data;
 using System.Data;
 using FenreTix.Classes.Utils; 
-using Due.Laws;
 using System.Collections;
 using log4net;
 using System.Runtime.InteropServices;

@@ -1,6 +1,5 @@
 using Due.Utils;
 using log4net;
-using Due.Utils.Collections;
 using Due.Events;
 using FenreTix.Classes.Utils;
 using System.Runtime.InteropServices;

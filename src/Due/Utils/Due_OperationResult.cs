@@ -66,7 +66,7 @@ namespace Due.Utils
         {
             var res = new Due_DiagnosysDescriptorsList();
 
-            res.Add(new Due_DiagnosysDescriptor(this, "Global result", string.Empty, Success ? Due_DiagnosysResult.Success : Due_DiagnosysResult.Failed));
+            res.Add(new Due_DiagnosysDescriptor(this, "Global result", string.Empty, Success ? Due_DiagnosysResult.Successed : Due_DiagnosysResult.Failed));
             if (Error != null)
                 res.Add(new Due_DiagnosysDescriptor(this, "Error details", string.Empty, Due_DiagnosysResult.Failed, Error.ToString()));
 

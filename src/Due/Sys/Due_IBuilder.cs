@@ -1,0 +1,11 @@
+using System.Runtime.InteropServices;
+
+namespace Due.Sys
+{
+    [ComVisible(true)]
+    public interface Due_IBuilder<T>
+    {
+        void Start();
+        T End();
+    }
+}

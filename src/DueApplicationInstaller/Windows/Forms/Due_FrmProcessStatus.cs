@@ -14,7 +14,8 @@ namespace Due.ApplicationInstaller.Windows.Forms
 {
     /// <summary>
     /// Finestra di stato: un passo per riga, con l'immagine del passo in corso, completato o in errore,
-    /// e sotto i messaggi dell'esecuzione. Chiusa dall'utente si riduce a icona.
+    /// e sotto i messaggi dell'esecuzione; si ridisegna a ogni cambio, perché l'esecuzione occupa il
+    /// thread dell'interfaccia. Chiusa dall'utente si riduce a icona.
     /// </summary>
     public class Due_FrmProcessStatus : Due_Form
     {
@@ -66,6 +67,7 @@ namespace Due.ApplicationInstaller.Windows.Forms
             step.CompletedAt = null;
             item.ImageKey = IMAGE_LOADING;
             item.EnsureVisible();
+            _lvwSteps.Refresh();
         }
 
         public void StepCompleted(string name, bool outcome)
@@ -73,11 +75,13 @@ namespace Due.ApplicationInstaller.Windows.Forms
             ListViewItem item = GetStepItem(name);
             ((Due_AI_StepInfo)item.Tag).CompletedAt = DateTime.Now;
             item.ImageKey = outcome ? IMAGE_DONE : IMAGE_ERROR;
+            _lvwSteps.Refresh();
         }
 
         public void ShowMessage(string title, string description)
         {
             _txtMessages.AppendText(string.Format("{0}: {1}{2}", title, description, System.Environment.NewLine));
+            _txtMessages.Refresh();
         }
 
         private ListViewItem GetStepItem(string name)

@@ -24,7 +24,7 @@ namespace Due.Communication
                     throw new ArgumentException("Impossibile impostare un numero di telefono nullo", "value");
 
                 //Clean the input phone number using regular expressions
-                Due_CommunicationUtils.CleanPhoneNumber(value);
+                value = Due_CommunicationUtils.CleanPhoneNumber(value);
 
                 //Check the input phone number basing upon international cellular standards
                 if (!Due_CommunicationUtils.IsValidPhoneNumber(value))

@@ -64,14 +64,14 @@ namespace Due.Crypto
 
 
             byte[] arrTxtOUT = p.CreateDecryptor().TransformFinalBlock(arrTxtIN, 0, arrTxtIN.Length);
-            string res = new ASCIIEncoding().GetString(arrTxtOUT, 0, arrTxtOUT.Length);
+            string res = System.Text.Encoding.Default.GetString(arrTxtOUT, 0, arrTxtOUT.Length);
 
 
             //Rimuove la stringa di padding nel caso questa esista e lunghezza testo il minimo
             if ((res.Length - CRYPTO_CONST.Length) < 4)
             {
                 int pos = res.Length - CRYPTO_CONST.Length;
-                if (pos >= 0)
+                if (pos >= 0 && res.EndsWith(CRYPTO_CONST))
                     res = res.Substring(0, res.Length - CRYPTO_CONST.Length);
             }
 

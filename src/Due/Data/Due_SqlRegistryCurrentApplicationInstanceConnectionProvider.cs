@@ -34,9 +34,9 @@ namespace Due.Data
                 Due_CryptographyManager _cryptographyManager =
                     Due_ManagersPool.GetManager<Due_CryptographyManager>();
 
-                string serverName = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "server");
-                string username = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "username");
-                string pwd = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "password");
+                string serverName = Due_SettingsUtils.GetConfigurationValueFromRegistry(ApplicationName, "server");
+                string username = Due_SettingsUtils.GetConfigurationValueFromRegistry(ApplicationName, "username");
+                string pwd = Due_SettingsUtils.GetConfigurationValueFromRegistry(ApplicationName, "password");
 
                 if (pwd != "<DEFAULT_PASSWORD>" && Due_StringUtils.HasContent(pwd))
                 {

@@ -70,9 +70,7 @@ namespace Due.Sys
 
             public string BuildConnectionString()
             {
-                string result = "Server={0};Database={1};User Id={2};Password={3};";
-                result = string.Format(result, _serverName, _databaseName, _userName, _password);
-                return result;
+                return Due_DbUtils.GetNewSqlConnectionString(_serverName, _databaseName, _userName, _password);
             }
 
             public bool IsRunning()

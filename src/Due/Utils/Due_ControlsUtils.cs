@@ -35,7 +35,7 @@ namespace Due.Utils
             string[] styleList = cssStyle.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string s in styleList)
             {
-                string[] prop = s.Split(new char[] { ':' });
+                string[] prop = s.Split(new char[] { ':' }, 2);
                 string value = prop[0].Trim();
                 string key = prop[1].Trim();
                 cssStyleCollection[value] = key;

@@ -44,7 +44,7 @@ namespace Due.Web
                     else fromHost = " from host " + Request.UserHostAddress;
                 }
                 string session = null;
-                if (Session != null) session = " (session ID = " + Session.SessionID + ")";
+                if (Context.Session != null) session = " (session ID = " + Context.Session.SessionID + ")";
                 string user = "An anonymous user";
                 if (User != null && User.Identity != null) user = "User '" + User.Identity.Name + "'";
                 string message = user + " requested web page '" + GetType().Name + "'" + fromHost + session;

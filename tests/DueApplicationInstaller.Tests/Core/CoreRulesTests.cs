@@ -1,0 +1,53 @@
+using System;
+using Due.Compression;
+using Due.Crypto;
+using Due.Sys;
+using Due.Utils;
+using Due_Utils.Due.Environment;
+using Xunit;
+
+namespace DueApplicationInstaller.Tests.Core
+{
+    public class CoreRulesTests
+    {
+        private class Registered : Due_BaseManager
+        {
+            public Registered(int id) { Id = id; }
+            public int Id { get; private set; }
+        }
+
+        [Due_ManagerPoolability(false)]
+        private class NotPoolable : Due_BaseManager { }
+
+        [Fact]
+        public void ManagersPool_RegisteredCachedNewOrNull()
+        {
+            Assert.Null(Due_ManagersPool.GetManager<Registered>());
+            var registered = new Registered(3);
+            Due_ManagersPool.AddManager(registered);
+            Assert.Same(registered, Due_ManagersPool.GetManager<Registered>());
+
+            Assert.Same(Due_ManagersPool.GetManager<Due_CryptographyManager>(), Due_ManagersPool.GetManager<Due_CryptographyManager>());
+            Assert.NotSame(Due_ManagersPool.GetManager<NotPoolable>(), Due_ManagersPool.GetManager<NotPoolable>());
+            Assert.IsType<Due_CompressionManager>(Due_ManagersPool.GetManagerByInterface<Due_ICompressionManager>());
+        }
+
+        [Fact]
+        public void Registry_ValuesAndNsisValues()
+        {
+            Due_SettingsUtils.SetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled", true);
+            Assert.True(bool.Parse(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled")));
+            Assert.Null(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "NonEsiste"));
+            Assert.Null(Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST-NESSUNO", "Install_Directory"));
+        }
+
+        [Fact]
+        public void DiskMonitor_WithoutWmi_ReportsNoAlertAndSaysSo()
+        {
+            DiskMonitorResult result = DiskMonitor.MonitoraDischi();
+            Assert.False(result.Alert);
+            Assert.Contains("non disponibile", result.ReadableText);
+            Assert.StartsWith("{\"disponibile\":false", result.JsonData);
+        }
+    }
+}

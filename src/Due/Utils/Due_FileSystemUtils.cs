@@ -64,7 +64,7 @@ namespace Due.Utils
                 w.Write((byte)0);
 
                 // StringData
-                WriteString(w, Path.GetDirectoryName(targetPath));
+                WriteString(w, Path.GetDirectoryName(targetPath) ?? string.Empty);
                 if ((flags & HasArguments) != 0) WriteString(w, arguments);
                 w.Write(0);                          // TerminalBlock
             }

@@ -548,14 +548,14 @@ namespace Due.BootStrapper
                 _log.Info("Upgrade server found. Getting upgrade info for currente instance");
                 AvailableUpgrade = Proxy.GetUpgradeInfoForCurrentInstance();
                 response.due_SoftwareDownloadableVersionInfo = AvailableUpgrade;
-                if (AvailableUpgrade.IsLicenseBlocked)
+                if (AvailableUpgrade != null && AvailableUpgrade.IsLicenseBlocked)
                 {
                     Proxy.RemoveLicenseDB();
                     _log.Info("Found error license. please contact administrator");
                     response.IsAvailableUpgrade = false;
                     return response;
                 }
-                if (!AvailableUpgrade.IsNFR)
+                if (AvailableUpgrade != null && !AvailableUpgrade.IsNFR)
                 {
                     Proxy.AlignDatiEModuliLicenza(AvailableUpgrade);                    
                 }
@@ -830,7 +830,7 @@ namespace Due.BootStrapper
 
                 _log.Info("Declared checksum from the server = " + AvailableUpgrade.PackageChecksum);
 
-                if (localInstallerChecksum == AvailableUpgrade.PackageChecksum)
+                if (string.Equals(localInstallerChecksum, AvailableUpgrade.PackageChecksum, StringComparison.OrdinalIgnoreCase))
                 {
                     _log.Info("Installer checksum successfully verified");
                 }
@@ -888,11 +888,35 @@ namespace Due.BootStrapper
                 throw new System.IO.FileNotFoundException();
             }
 
+            Directory.CreateDirectory(PrerequisiteDownloadFolderPath);
+            DownloadedPrerequisitesFileName = Path.GetFileName(path);
             if (File.Exists(DownloadedPrerequisitesFilePath))
             {
                 File.Delete(DownloadedPrerequisitesFilePath);
             }
             File.Copy(path, DownloadedPrerequisitesFilePath);
+        }
+
+        public void PrepareLocalSqlServerSetupPackage(string path)
+        {
+            DownloadedSqlServerSetupFileName = CopyLocalPackage(path, SqlServerSetupDownloadFolderPath);
+        }
+
+        public void PrepareLocalProductFullSetupPackage(string path)
+        {
+            DownloadedProductFullSetupFileName = CopyLocalPackage(path, ProductFullSetupDownloadFolderPath);
+        }
+
+        private static string CopyLocalPackage(string path, string folder)
+        {
+            if (!File.Exists(path))
+            {
+                throw new System.IO.FileNotFoundException();
+            }
+
+            Directory.CreateDirectory(folder);
+            File.Copy(path, Path.Combine(folder, Path.GetFileName(path)), true);
+            return Path.GetFileName(path);
         }
 
         public void DownloadPrerequisites(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler)
@@ -953,7 +977,7 @@ namespace Due.BootStrapper
 
             }
             // Create a new 'WebRequest' object with the specified url. 
-            string url = "http://updates.example/updates/Repository/FE/" + VersioneSoftware + "/";
+            string url = Proxy.RepositoryUrl + "FE/" + VersioneSoftware + "/";
 
             WebRequest myWebRequest = WebRequest.Create(url);
 
@@ -982,9 +1006,9 @@ namespace Due.BootStrapper
 
             var result = new Due_SoftwarePrerequisites();
             result.FileName = resultURl;
-            result.DownloadUri = @"http://updates.example/updates/Repository/FE/" + VersioneSoftware + "/" + resultURl;
+            result.DownloadUri = url + resultURl;
 
-            if (result == null)
+            if (!Due_StringUtils.HasContent(resultURl))
             {
                 _log.Info("There was no file to download.");
                 return null;
@@ -1003,9 +1027,9 @@ namespace Due.BootStrapper
             if (downloadProgressChangedEventHandler != null) 
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
-                var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
-                cm.Deflate(new FileInfo(percFE+"\\"+resultURl), new DirectoryInfo(percFE));
             }
+            var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
+            cm.Deflate(new FileInfo(percFE+"\\"+resultURl), new DirectoryInfo(percFE));
 
             return result.FileName;
         }
@@ -1019,7 +1043,7 @@ namespace Due.BootStrapper
                 Directory.CreateDirectory(percFE);
             }
             // Create a new 'WebRequest' object with the specified url. 
-            string url = @"http://updates.example/updates/Repository/selvarioNews/";
+            string url = Proxy.RepositoryUrl + "selvarioNews/";
 
             WebRequest myWebRequest = WebRequest.Create(url);
 
@@ -1048,9 +1072,9 @@ namespace Due.BootStrapper
 
             var result = new Due_SoftwarePrerequisites();
             result.FileName = resultURl;
-            result.DownloadUri = @"http://updates.example/updates/Repository/selvarioNews/" + resultURl;
+            result.DownloadUri = url + resultURl;
 
-            if (result == null)
+            if (!Due_StringUtils.HasContent(resultURl))
             {
                 _log.Info("There was no file to download.");
                 return null;
@@ -1069,9 +1093,9 @@ namespace Due.BootStrapper
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
-                var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
-                cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
             }
+            var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
+            cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
 
             return result.FileName;
         }
@@ -1084,7 +1108,7 @@ namespace Due.BootStrapper
                 Directory.CreateDirectory(percFE);
             }
             // Create a new 'WebRequest' object with the specified url. 
-            string url = @"http://updates.example/updates/Repository/RustDesk/";
+            string url = Proxy.RepositoryUrl + "RustDesk/";
 
             WebRequest myWebRequest = WebRequest.Create(url);
 
@@ -1113,9 +1137,9 @@ namespace Due.BootStrapper
 
             var result = new Due_SoftwarePrerequisites();
             result.FileName = resultURl;
-            result.DownloadUri = @"http://updates.example/updates/Repository/RustDesk/" + resultURl;
+            result.DownloadUri = url + resultURl;
 
-            if (result == null)
+            if (!Due_StringUtils.HasContent(resultURl))
             {
                 _log.Info("There was no file to download.");
                 return null;
@@ -1134,9 +1158,9 @@ namespace Due.BootStrapper
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
-                var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
-                cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
             }
+            var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
+            cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
             Process.Start("C:\\Windows\\System32\\cmd.exe", "/c \"C:\\selvario\\rustdesk\\rustdesk_portable.exe\" --silent-install --install-service");
             return result.FileName;
         }
@@ -1150,7 +1174,7 @@ namespace Due.BootStrapper
                 Directory.CreateDirectory(percFE);
             }
 
-            WebRequest myWebRequest = WebRequest.Create(@"http://updates.example/updates/Repository/Support/");
+            WebRequest myWebRequest = WebRequest.Create(Proxy.RepositoryUrl + "Support/");
 
             // The response object of 'WebRequest' is created. 
             WebResponse myWebResponse = myWebRequest.GetResponse();
@@ -1175,9 +1199,9 @@ namespace Due.BootStrapper
             }
             var result = new Due_SoftwarePrerequisites();
             result.FileName = resultURl;
-            result.DownloadUri = @"http://updates.example/updates/Repository/Support/" + resultURl;
+            result.DownloadUri = Proxy.RepositoryUrl + "Support/" + resultURl;
 
-            if (result == null)
+            if (!Due_StringUtils.HasContent(resultURl))
             {
                 _log.Info("There was no file to download.");
                 return null;
@@ -1209,7 +1233,7 @@ namespace Due.BootStrapper
                 Directory.CreateDirectory(percFE);
             }
 
-            WebRequest myWebRequest = WebRequest.Create(@"https://updates.example/updates/Repository/requisites/framework/");
+            WebRequest myWebRequest = WebRequest.Create(Proxy.RepositoryUrl + "requisites/framework/");
 
             // The response object of 'WebRequest' is created. 
             WebResponse myWebResponse = myWebRequest.GetResponse();
@@ -1234,9 +1258,9 @@ namespace Due.BootStrapper
             }
             var result = new Due_SoftwarePrerequisites();
             result.FileName = resultURl;
-            result.DownloadUri = @"https://updates.example/updates/Repository/requisites/framework/" + resultURl;
+            result.DownloadUri = Proxy.RepositoryUrl + "requisites/framework/" + resultURl;
 
-            if (result == null)
+            if (!Due_StringUtils.HasContent(resultURl))
             {
                 _log.Info("There was no file to download.");
                 return null;
@@ -1648,14 +1672,18 @@ namespace Due.BootStrapper
         public string GetLastDownloadedUpdateVersion()
         {
             string result = string.Empty;
+            if (!Directory.Exists(DueInfoManager.ProductUpgradesRootFolderPath))
+            {
+                return result;
+            }
+
             string[] availableFolders = Directory.GetDirectories(DueInfoManager.ProductUpgradesRootFolderPath);
 
             Version lastVersion = null;
 
             if (availableFolders.Length > 0)
             {
-                lastVersion = new Version(new DirectoryInfo(availableFolders[0]).Name);
-                for (int i = 1; i < availableFolders.Length; i++)
+                for (int i = 0; i < availableFolders.Length; i++)
                 {
                     string availableFolderVersion = new DirectoryInfo(availableFolders[i]).Name;
 
@@ -1663,15 +1691,16 @@ namespace Due.BootStrapper
                     {
                         Version version = new Version(availableFolderVersion);
 
-                        if (lastVersion < version)
+                        if (lastVersion == null || lastVersion < version)
                         {
                             lastVersion = version;
                         }
                     }
                     catch (FormatException) { }
+                    catch (ArgumentException) { }
                 }
 
-                result = lastVersion.ToString();
+                result = lastVersion == null ? string.Empty : lastVersion.ToString();
             }
 
             return result;

@@ -1,0 +1,24 @@
+using Due.ApplicationInfo;
+
+namespace Due.Errors
+{
+    /// <summary>
+    /// An error sent to support through the upgrade server's error service.
+    /// </summary>
+    public class Due_ErrorReport
+    {
+        public int Id { get; set; }
+
+        public string Description { get; set; }
+
+        public string ErrorMessage { get; set; }
+
+        public string ErrorStackTrace { get; set; }
+
+        public string Log { get; set; }
+
+        public Due_SoftwareInstanceInfo Instance { get; set; }
+
+        public Due_ErrorDocument[] Documents { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Due.Net
+{
+    public delegate void DownloadProgressChangedEventHandler(object sender, DownloadProgressChangedEventArgs e);
+}

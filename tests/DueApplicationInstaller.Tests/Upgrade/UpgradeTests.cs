@@ -1,0 +1,220 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Due.ApplicationInfo;
+using Due.BootStrapper;
+using Due.Data;
+using Due.Errors;
+using Due.Sys;
+using Due.UpgradeServer.Proxy;
+using Due.Utils;
+using Ionic.Zip;
+using Stubs.UpgradeServer;
+using Xunit;
+
+namespace DueApplicationInstaller.Tests.Upgrade
+{
+    /// <summary>
+    /// The upgrade handler and its services against the upgrade server stand-in on 127.0.0.1, with the product
+    /// "installed" (NSIS Install_Directory) in a temp folder.
+    /// </summary>
+    [Collection("Upgrade")]
+    public class UpgradeTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "due-upgrade-" + Guid.NewGuid().ToString("N"));
+        private readonly string _installDir;
+        private readonly string _previousInstallDir = Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory");
+        private readonly string _previousLicense = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "LicenseKey");
+        private readonly UpgradeServerStub _stub;
+        private readonly AutoDiscoveringSoftwareInfoManager _info;
+
+        public UpgradeTests()
+        {
+            _installDir = Directory.CreateDirectory(Path.Combine(_root, "selvario", "DUE")).FullName;
+            SetInstallDirectory(_installDir);
+            Due_SettingsUtils.SetConfigurationValueFromRegistry("DUE", "LicenseKey", "");
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _stub = new UpgradeServerStub(Directory.CreateDirectory(Path.Combine(_root, "server")).FullName, "http://127.0.0.1:" + port + "/");
+
+            Due_ManagersPool.AddManager(new Due_UpgradeServerProxyManager { UpgradeServerUrl = _stub.BaseUrl + "UpgradeServer/", RepositoryUrl = _stub.BaseUrl + "Repository/" });
+            _info = new AutoDiscoveringSoftwareInfoManager { WorkFolderPath = Path.Combine(_root, "work") };
+            Due_ManagersPool.AddManager(_info);
+        }
+
+        public void Dispose()
+        {
+            _stub.Dispose();
+            SetInstallDirectory(_previousInstallDir ?? "");
+            Due_SettingsUtils.SetConfigurationValueFromRegistry("DUE", "LicenseKey", _previousLicense ?? "");
+            Directory.Delete(_root, true);
+        }
+
+        private static void SetInstallDirectory(string folder)
+        {
+            Due_SettingsUtils.SetConfigurationValueFromRegistry(@"DUE\NSIS", "Install_Directory", folder);
+        }
+
+        private string ServerFile(string relativePath, string content = "x")
+        {
+            string path = Path.Combine(_root, "server", relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        private static string Zip(string path, params string[] entries)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var zip = new ZipFile())
+            {
+                foreach (string entry in entries)
+                    zip.AddEntry(entry, entry.StartsWith("ReadMe") ? "Aggiornamento selvaRio\r\nVersione 18.2.5" : "x");
+                zip.Save(path);
+            }
+            return path;
+        }
+
+        [Fact]
+        public void SideTools_DownloadedFromRepositoryIntoInstallFolder_AndUnzipped()
+        {
+            ServerFile("Repository/Support/assistenza.exe");
+            ServerFile("Repository/requisites/framework/ndp48-web.exe");
+            Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
+            Zip(Path.Combine(_root, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
+            Zip(Path.Combine(_root, "server/Repository/RustDesk/rustdesk_v1.2.zip"), "rustdesk.txt");
+            var handler = new Due_UpgradeHandler();
+            int progressEvents = 0;
+
+            Assert.Equal("assistenza.exe", handler.DownloadSoftwareAssistenza(null, null));
+            Assert.True(File.Exists(Path.Combine(_installDir, "assistenza.exe")));
+            Assert.Equal("ndp48-web.exe", handler.DownloadSoftwareFramework48(null, null));
+            Assert.True(File.Exists(Path.Combine(_installDir, "ndp48-web.exe")));
+            Assert.Equal("FatturaElettronica18_v1.2.zip", handler.DownloadFEFiles(null, "18", null));
+            Assert.True(File.Exists(Path.Combine(_installDir, "Lib", "Net", "DueFatturaElettronica", "fe.dll")));
+            Assert.Equal("selvarioNews_v1.0.zip", handler.Download2bitNewsFiles((s, e) => progressEvents++, null));
+            Assert.True(File.Exists(Path.Combine(_root, "selvario", "selvarioNews", "news.txt")));
+            Assert.True(progressEvents > 0);
+            try { handler.DownloadRustDeskFiles(null, null); }
+            catch (Win32Exception) { } // the remote-support service is installed through cmd.exe, missing here
+            Assert.True(File.Exists(Path.Combine(_root, "selvario", "RustDesk", "rustdesk.txt")));
+        }
+
+        [Fact]
+        public void SideTools_AlreadyDownloadedOrNotListed()
+        {
+            Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
+            Directory.CreateDirectory(Path.Combine(_root, "server/Repository/FE/19"));
+            var handler = new Due_UpgradeHandler();
+
+            handler.DownloadFEFiles(null, "18", null);
+            Assert.Throws<PackageAlreadyDownloadedException>(() => handler.DownloadFEFiles(null, "18", null));
+            Assert.Null(handler.DownloadFEFiles(null, "19", null));
+        }
+
+        [Fact]
+        public void Discover_RefusedForTheLicence()
+        {
+            Assert.False(_info.IsLicensed());
+            var ex = Assert.Throws<InvalidOperationException>(() => new Due_UpgradeHandler().Discover());
+            Assert.StartsWith("Licensed customer not found using -License Key = ", ex.Message);
+            Assert.False(new Due_UpgradeServerProxyManager { UpgradeServerUrl = "http://127.0.0.1:1/" }.IsUpgradeServerOnline());
+        }
+
+        [Fact]
+        public void ManualUpdatePackage_CheckedVersionReadAndUnpacked_ThenItsScriptsAndInstaller()
+        {
+            string package = Zip(Path.Combine(_root, "manual.zip"), "ReadMe.txt", "setup.update", "scripts/A_CMP_1.sql", "scripts/B_POS_1.sql");
+            var handler = new Due_UpgradeHandler { UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage };
+
+            handler.CopyManualUpdatePackageToTempFile(package);
+            handler.AnalyzeManualProductUpdatePackageValidity();
+            handler.ReadManualProductUpdatePackageDestinationVersion();
+            handler.DecompressManualUpdatePackageContentToDefaultUpdatesLocation();
+
+            Assert.Equal("18.2.0.5", handler.GetActualUpdateVersion());
+            Assert.Equal(Path.Combine(_installDir + "_Upgrades", "18.2.0.5", "update", "setup.update"), handler.GetActualUpdateInstallerPath());
+            Assert.Equal(new[] { "A_CMP_1.sql" }, handler.GetCurrentUpdateDbScripts(Due_UpgradeHandler.DbType.Company).Select(f => f.Name));
+        }
+
+        [Fact]
+        public void ManualUpdatePackage_WithoutReadMe_IsRefused()
+        {
+            var handler = new Due_UpgradeHandler { UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage };
+            handler.CopyManualUpdatePackageToTempFile(Zip(Path.Combine(_root, "manual.zip"), "setup.update"));
+            Assert.Throws<InvalidOperationException>(() => handler.AnalyzeManualProductUpdatePackageValidity());
+        }
+
+        [Fact]
+        public void DownloadedUpdates_LastVersionFolderAndItsScripts_SkippingOtherFolders()
+        {
+            string upgrades = _installDir + "_Upgrades";
+            Directory.CreateDirectory(Path.Combine(upgrades, "vecchi"));
+            Directory.CreateDirectory(Path.Combine(upgrades, "18.0.0.1"));
+            Directory.CreateDirectory(Path.Combine(upgrades, "18.10.0.1", "update", "scripts"));
+            File.WriteAllText(Path.Combine(upgrades, "18.10.0.1", "update", "scripts", "B_POS_1.sql"), "x");
+            File.WriteAllText(Path.Combine(upgrades, "18.10.0.1", "update", "setup.exe"), "x");
+            var handler = new Due_UpgradeHandler();
+
+            Assert.Equal("18.10.0.1", handler.GetActualUpdateVersion());
+            Assert.EndsWith("setup.exe", handler.GetActualUpdateInstallerPath());
+            Assert.True(handler.ExistsSpecificVersionUpdateFolder("18.0.0.1"));
+            Assert.Equal(new[] { "B_POS_1.sql" }, handler.GetDbUpdateScriptsForSpecificSoftwareVersion("18.10.0.1", Due_UpgradeHandler.DbType.POS).Select(f => f.Name));
+
+            Directory.Delete(upgrades, true);
+            Assert.Equal("", handler.GetActualUpdateVersion());
+        }
+
+        [Fact]
+        public void Lookups_PrerequisitesAndSetupsDownloadedAndUnpacked_ServiceVersion_ErrorReport()
+        {
+            Zip(Path.Combine(_root, "server/Lookup/Prerequisites/prerequisiti.zip"), "vcredist.exe");
+            Zip(Path.Combine(_root, "server/Lookup/SqlServerSetup/sqlserver.zip"), "setup.exe");
+            Zip(Path.Combine(_root, "server/Lookup/ProductFullSetup/3/selvario.zip"), "install.exe");
+            ServerFile("Lookup/ServiceVersion.txt", "7");
+            var handler = new Due_UpgradeHandler();
+
+            handler.DownloadPrerequisites(null);
+            handler.DecompressPrerequisites();
+            Assert.True(File.Exists(Path.Combine(handler.PrerequisitesDecompressedFolder, "vcredist.exe")));
+            Assert.Throws<PackageAlreadyDownloadedException>(() => handler.DownloadPrerequisites(null));
+            handler.DownloadSqlServerSetup(null);
+            Assert.True(handler.IsDownloadedSqlServerSetupValidZip());
+            handler.DownloadProductFullSetup(3, "rivenditore", null);
+            handler.DecompressDueSetup();
+            Assert.True(File.Exists(Path.Combine(handler.ProductFullSetupDecompressedFolder, "install.exe")));
+            Assert.Equal(7, handler.GetWebServiceVersion());
+
+            Due_ErrorSolution solution = null;
+            var answered = new ManualResetEvent(false);
+            new Due_ErrorsManager().ReportErrorAsync(new Due_ErrorReport { Id = 40000, Instance = _info.GetSoftwareInfo() }, (s, e) => { solution = e; answered.Set(); });
+            Assert.True(answered.WaitOne(10000));
+            Assert.NotNull(solution);
+            Assert.Contains("<Id>40000</Id>", File.ReadAllText(Directory.GetFiles(Path.Combine(_root, "server", "ErrorReports")).Single()));
+        }
+
+        [Fact]
+        public void LocalPrerequisitesPackage_TakenAndUnpacked()
+        {
+            var handler = new Due_UpgradeHandler();
+            handler.PrepareLocalPrerequisitesSetupPackage(Zip(Path.Combine(_root, "local", "prerequisiti.zip"), "vcredist.exe"));
+            handler.DecompressPrerequisites();
+            Assert.True(File.Exists(Path.Combine(handler.PrerequisitesDecompressedFolder, "vcredist.exe")));
+        }
+
+        [Fact]
+        public void SqlScript_SplitIntoBatchesOnGoLines()
+        {
+            string script = "CREATE TABLE t (x int)\r\nGO\r\n\r\nINSERT INTO t VALUES (1) -- GO\n  go  \nGOTO fine\nSELECT 'GO'\nGO\n";
+            Assert.Equal(new[] { "CREATE TABLE t (x int)", "INSERT INTO t VALUES (1) -- GO", "GOTO fine\nSELECT 'GO'" },
+                new Due_SqlScriptsManager().SplitBatches(script).Select(b => b.Trim()));
+        }
+    }
+}

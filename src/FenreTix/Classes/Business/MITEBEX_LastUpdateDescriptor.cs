@@ -30,7 +30,7 @@ namespace FenreTix.Classes.Business
     internal class MITEBEX_LastUpdateDescriptorConverter : ExpandableObjectConverter {
         public override object ConvertTo( System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destType ) {
             if( ( destType == typeof( string ) ) && ( value is MITEBEX_ActionDescriptor ) ) {
-                MITEBEX_LastUpdateDescriptor lud = ( MITEBEX_LastUpdateDescriptor )value;
+                MITEBEX_ActionDescriptor lud = ( MITEBEX_ActionDescriptor )value;
 
                 if( lud is object ) {
                     return lud.ToString();

@@ -27,7 +27,7 @@ namespace FenreTix.Classes.DataSource
         /// and the results collected so far are returned.
         /// </summary>
         public ReadOnlyCollection<MITEBEX_DALBulkDataCopierResult> BulkCopy(MITEBEX_IDAL sourceDAL,
-            MITEBEX_IDAL destinationDAL, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IdentityProfile identity,
+            MITEBEX_IDAL destinationDAL, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity,
             bool continuesOnError, bool throwsOnError)
         {
             var ret = new List<MITEBEX_DALBulkDataCopierResult>();
@@ -72,7 +72,7 @@ namespace FenreTix.Classes.DataSource
         /// <param name="identity"></param>
         /// </summary>
         protected virtual void CopyItem(MITEBEX_IDAL sourceDAL, MITEBEX_ICode sc, MITEBEX_IDAL destinationDAL,
-            MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IdentityProfile identity)
+            MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
         {
             // Override this method to change how a single record is moved; BulkCopy handles the
             // error policy around it.

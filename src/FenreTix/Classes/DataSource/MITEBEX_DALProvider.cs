@@ -1,9 +1,7 @@
 using System.Runtime.InteropServices;
 using FenreTix.Classes.Codes;
-using FenreTix.Classes.Exceptions;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
-using FenreTix.Classes.Strings;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.DesignPatterns.Factory;
@@ -111,7 +109,7 @@ namespace FenreTix.Classes.DataSource
         public override void SerializeIntoXmlNode(XmlNode parentNode)
         {
             base.SerializeIntoXmlNode(parentNode);
-            this.SerializationProcessor.SerializeIntoXmlNode_IXmlSerializable(parentNode, this._dals, _dalsTagName);
+            this.SerializationProcessor.SerializeIntoXmlNode_IXmlSerializable(parentNode, this._dals, _dalsTagName, MITEBEX_TypeSerializationMode.DontSerialize);
         }
 
         #endregion

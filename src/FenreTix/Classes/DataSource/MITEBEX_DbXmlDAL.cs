@@ -420,9 +420,9 @@ namespace FenreTix.Classes.DataSource
             IDbConnection cnn = GetNewConnection();
             try
             {
-                // No item parameter is attached to this command, so it must select the codes
-                // without @PK.
                 IDbCommand cmd = MITEBEX_UtilsDB.CreateCommand(cnn, GetAllResourcesCodesCommand);
+
+                MITEBEX_UtilsDB.AddParameter(cmd, "@PK", DbType.String, ParameterDirection.Input, itemCode.Value);
 
                 cnn.Open();
 
@@ -655,9 +655,9 @@ namespace FenreTix.Classes.DataSource
                     switch (scriptMode)
                     {
                         case "ExecuteNonQuery": result = (object)(cmd.ExecuteNonQuery()); break;
-                        // The reader is returned to the caller, while the finally block below
-                        // closes the connection as soon as this method returns.
-                        case "ExecuteReader": result = (object)(cmd.ExecuteReader()); break;
+                        // The reader is returned to the caller and closes the connection when
+                        // it is closed.
+                        case "ExecuteReader": result = (object)(cmd.ExecuteReader(CommandBehavior.CloseConnection)); break;
                         case "ExecuteScalar": result = (object)(cmd.ExecuteScalar()); break;
                         default: throw new MITEBEX_ArgumentException(5902345562, "Unsupported script mode: " + scriptMode, "scriptMode");
                     }
@@ -665,7 +665,7 @@ namespace FenreTix.Classes.DataSource
             }
             finally
             {
-                if (cnn.State != ConnectionState.Closed) cnn.Close();
+                if (!(result is IDataReader) && cnn.State != ConnectionState.Closed) cnn.Close();
             }
 
 

@@ -74,18 +74,19 @@ namespace FenreTix.Classes.DataSource
         protected override MITEBEX_ICode[] ExecuteGetAllKeys()
         {
             string[] filesPath = Directory.GetFiles(RepositoryBaseFolderPath);
-            MITEBEX_ICode[] result = new MITEBEX_ICode[filesPath.Length];
-            int i = 0;
+            System.Collections.Generic.List<MITEBEX_ICode> result = new System.Collections.Generic.List<MITEBEX_ICode>();
             foreach (string filePath in filesPath)
             {
                 FileInfo fi = new FileInfo(filePath);
-                // Replace removes every occurrence, not only the suffix, and files with other
-                // extensions, including backups, are still returned as keys.
-                string itemName = fi.Name.Replace(ItemFileExtension, "");
-                result[i] = GetNewCode(itemName);
-                i++;
+                // Only item files are keys: backups and resources end with another extension.
+                if (!fi.Name.EndsWith(ItemFileExtension, StringComparison.Ordinal))
+                {
+                    continue;
+                }
+                string itemName = fi.Name.Substring(0, fi.Name.Length - ItemFileExtension.Length);
+                result.Add(GetNewCode(itemName));
             }
-            return result;
+            return result.ToArray();
         }
 
         protected override MITEBEX_IAuthorizationManager GetAuthorizationManager()
@@ -149,6 +150,10 @@ namespace FenreTix.Classes.DataSource
             if (File.Exists(path))
             {
                 //si existe devolvemos un código de recursos a partir de el, que especializa al código genérico de recurso
+                return new MITEBEX_FSResource(new FileInfo(path), resourceCode.Value);
+            }
+            if (generateNewResourceCodeIfNotFound)
+            {
                 return new MITEBEX_FSResource(new FileInfo(path), resourceCode.Value);
             }
             return null;

@@ -113,10 +113,12 @@ namespace FenreTix.Classes.DataSource
 			FileInfo[] files = folder.GetFiles();
 			foreach (FileInfo file in files)
 			{
+				// The item file and its backups share the folder but are not resources.
+				if (file.Name == _dal.ItemFileName || (file.Name.StartsWith(_dal.ItemFileShortName + ".") && file.Name.EndsWith(_dal.BackupFileExtension)))
+				{
+					continue;
+				}
 
-				string virtualPath = MITEBEX_UtilsWeb.ResolveVirtualFileNameAgainstPhysicalFileName(file, ApplicationLocationDescriptor.ApplicationFolder, ApplicationLocationDescriptor.ApplicationUrlString);
-
-				Uri uri = new Uri(virtualPath);
 				MITEBEX_ICode code = new MITEBEX_FSResource(file,file.Name);
 
 				
@@ -177,11 +179,6 @@ namespace FenreTix.Classes.DataSource
 
 			// Throws ArgumentException if the name would land outside the item folder.
 			FileInfo fsFile = new FileInfo(GetResourceFullPath(folderPath, resourceName));
-
-
-			string virtualPath = MITEBEX_UtilsWeb.ResolveVirtualFileNameAgainstPhysicalFileName(fsFile, ApplicationLocationDescriptor.ApplicationFolder, ApplicationLocationDescriptor.ApplicationUrlString);
-
-			Uri uri = new Uri(virtualPath);
 
 			MITEBEX_FSResource code = new MITEBEX_FSResource(fsFile, resourceName);
 			

@@ -211,7 +211,7 @@ namespace FenreTix.Classes.DesignPatterns.Adapter
             DataTable table = new DataTable(tableName);
             // Enums, strings and the listed primitives get one column holding the item itself. Any
             // other type is mapped property by property.
-            if (t.IsEnum || t == typeof(string) || t == typeof(int) || t == typeof(long) || t == typeof(float) || t == typeof(long) || t == typeof(bool))
+            if (t.IsEnum || t == typeof(string) || t == typeof(int) || t == typeof(long) || t == typeof(float) || t == typeof(double) || t == typeof(bool))
             {
                 FillDataTable_SimpleType<T>(items, t, table);
             }

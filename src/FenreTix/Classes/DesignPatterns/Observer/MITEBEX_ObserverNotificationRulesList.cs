@@ -48,15 +48,14 @@ namespace FenreTix.Classes.DesignPatterns.Observer
 		}
 
 		/// <summary>
-		/// Compares codes with ==, which is reference equality unless the code type overloads the
-		/// operator; an equal but distinct key may not match.
+		/// Compares the code values, so an equal but distinct key matches.
 		/// </summary>
 		public MITEBEX_ObserverNotificationRule [] GetBySourceTarget ( MITEBEX_ICode key )
 		{
 			List<MITEBEX_ObserverNotificationRule> items = new List<MITEBEX_ObserverNotificationRule> ();
 			foreach ( MITEBEX_ObserverNotificationRule it in this )
 			{
-				if ( it.SourceTarget.Code == key )
+				if ( it.SourceTarget.Code.Value == key.Value )
 					items.Add ( it );
 			}
 			return items.ToArray ();
@@ -67,7 +66,7 @@ namespace FenreTix.Classes.DesignPatterns.Observer
 			List<MITEBEX_ObserverNotificationRule> items = new List<MITEBEX_ObserverNotificationRule> ();
 			foreach ( MITEBEX_ObserverNotificationRule it in this )
 			{
-				if ( it.DestinationTarget.Code == key )
+				if ( it.DestinationTarget.Code.Value == key.Value )
 					items.Add ( it );
 			}
 			return items.ToArray ();

@@ -943,12 +943,15 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             else
             {
                 Type t = null;
-                // Every factory is asked, and t keeps the answer of the last factory in the list,
-                // even when that answer is null. Reordering Factories can change which type is
-                // built here.
+                // The first factory able to generate the key gives the type, as in
+                // GetNewItemInstanceFromKey.
                 foreach (MITEBEX_IAbstractFactory factory in Factories)
                 {
-                    t = factory.GetRequestedObjectTypeFromKey(key);
+                    if (factory.CanGenerateInstancesOfKey(key))
+                    {
+                        t = factory.GetRequestedObjectTypeFromKey(key);
+                        break;
+                    }
                 }
 
                 if (t == null)

@@ -5,12 +5,10 @@ using System.Web.Security;
 using Microsoft.VisualBasic;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Codes;
-using FenreTix.Classes.Datasets;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Membership;
 using FenreTix.Classes.Membership.Configuration;
 using FenreTix.Classes.Security;
-using FenreTix.Classes.Database;
 using System.Runtime.InteropServices;
 using FenreTix.Classes.GenericInterfaces;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using FenreTix.Classes.Xml;
 using System.Security.Cryptography;
-using FenreTix.Classes.Security.Cryptography;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Collections;
 
 namespace FenreTix.Classes.Membership
 {
@@ -12,6 +10,7 @@ namespace FenreTix.Classes.Membership
     public class MITEBEX_XmlUserStore : MITEBEX_XmlPersistable<List<MITEBEX_XmlUser>>
     {
         private static Dictionary<string, MITEBEX_XmlUserStore> _RegisteredStores;
+        private static readonly object _storesLock = new object();
 
         /// <summary>
         /// Returns one shared store per file name. Keys are compared exactly as passed, so a
@@ -19,7 +18,7 @@ namespace FenreTix.Classes.Membership
         /// </summary>
         public static MITEBEX_XmlUserStore GetStore(string fileName)
         {
-            lock (new object())
+            lock (_storesLock)
             {
                 if (_RegisteredStores == null)
                     _RegisteredStores = new Dictionary<string, MITEBEX_XmlUserStore>();

@@ -113,7 +113,7 @@ namespace FenreTix.Classes.Security
         /// <param name="xmlDom">The Xml document containing authorization rules</param>
         public void SetAuthorizationRulesXmlDocument(XmlDocument xmlDom)
         {
-            FromXmlNode(xmlDom);
+            FromXmlDom(xmlDom);
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace FenreTix.Classes.Security
 
                 StringBuilder sb = new StringBuilder();
                 foreach (byte b in md5Bytes)
-                    sb.Append(b.ToString());
+                    sb.Append(b.ToString("x2"));
                 return sb.ToString();
             }
         }
@@ -129,7 +129,7 @@ namespace FenreTix.Classes.Security
 
             StringBuilder sb = new StringBuilder();
             foreach (byte b in md5Bytes)
-                sb.Append(b.ToString());
+                sb.Append(b.ToString("x2"));
             return sb.ToString();
         }
     }

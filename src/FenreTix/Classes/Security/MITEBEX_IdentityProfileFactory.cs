@@ -78,7 +78,7 @@ namespace FenreTix.Classes.Security
         /// Checks the user name, then takes its roles from the role provider. The rss argument
         /// itself is never null-checked.
         /// </summary>
-        public static MITEBEX_IIdentityProfile GetNewInstance(string username, MITEBEX_RoleSubSystem rss, bool throwOnError)
+        public static MITEBEX_IIdentityProfile GetNewInstance(string username, MITEBEX_IRoleSubSystem rss, bool throwOnError)
         {
             if (!MITEBEX_Utils.HasReadableContent(username))
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using System.Security.Cryptography.Xml;
 
 namespace FenreTix.Classes.Security
 {
@@ -10,6 +11,18 @@ namespace FenreTix.Classes.Security
     [ComVisible(true)]
     public class MITEBEX_RijndaelEncryptionProvider : MITEBEX_EncryptionProvider
     {
+        /// <summary>
+        /// EncryptedXml creates the data algorithm from its xmlenc AES name through CryptoConfig; where the
+        /// runtime doesn't map those names (Mono), they're mapped to Rijndael so that DecryptDocument works.
+        /// </summary>
+        static MITEBEX_RijndaelEncryptionProvider()
+        {
+            if (CryptoConfig.CreateFromName(EncryptedXml.XmlEncAES256Url) == null)
+            {
+                CryptoConfig.AddAlgorithm(typeof(RijndaelManaged), EncryptedXml.XmlEncAES128Url, EncryptedXml.XmlEncAES192Url, EncryptedXml.XmlEncAES256Url);
+            }
+        }
+
         public MITEBEX_RijndaelEncryptionProvider()
         {
         }

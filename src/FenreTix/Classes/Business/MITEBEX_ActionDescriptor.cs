@@ -5,7 +5,6 @@ using System.Text;
 
 using FenreTix_Platform.Properties;
 
-using FenreTix.Classes.Chronos;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 

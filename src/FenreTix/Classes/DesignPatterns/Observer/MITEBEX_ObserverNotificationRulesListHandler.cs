@@ -1,6 +1,5 @@
 using System.Data;
 using System.Runtime.InteropServices;
-using FenreTix.Classes.Messaging;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.GenericInterfaces;
 using FenreTix.Classes.Membership;

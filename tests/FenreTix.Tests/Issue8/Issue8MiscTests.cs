@@ -1,0 +1,158 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Xml;
+using FenreTix.Classes.Application;
+using FenreTix.Classes.Business;
+using FenreTix.Classes.Codes;
+using FenreTix.Classes.DataSource;
+using FenreTix.Classes.DesignPatterns.Adapter;
+using FenreTix.Classes.DesignPatterns.Builder;
+using FenreTix.Classes.DesignPatterns.Observer;
+using FenreTix.Classes.MetaData;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace FenreTix.Tests.Issue8
+{
+    public class Issue8MiscTests
+    {
+        [Fact]
+        public void ArgumentsProcessor_ParsesNameValuePairs_AndRefusesDuplicates()
+        {
+            var p = new MITEBEX_ApplicationArgumentsProcessor(new[] { "port=81", "debug=true", "bare", "name=x" });
+            Assert.Equal(81, p.GetArgumentValue_Int32("port", 0));
+            Assert.True(p.GetArgumentValue_Boolean("debug", false));
+            Assert.Equal("x", p.GetArgumentValue_String("name", "d"));
+            Assert.Equal("d", p.GetArgumentValue_String("bare", "d"));
+            Assert.Equal(7, p.GetArgumentValue_Int32("missing", 7));
+            Assert.ThrowsAny<ArgumentException>(() => new MITEBEX_ApplicationArgumentsProcessor(new[] { "a=1", "a=2" }));
+        }
+
+        [Fact]
+        public void ActionDescriptors_RoundTripThroughXml_AndConvertToText()
+        {
+            var date = new DateTime(2020, 5, 6, 7, 8, 9);
+            var src = new MITEBEX_LastUpdateDescriptor { ActionDate = date, AuthorCodeString = "mario" };
+            XmlNode node = src.ToXmlNode();
+            Assert.Equal("lastUpdateDescriptor", node.Name);
+            var back = new MITEBEX_LastUpdateDescriptor();
+            back.FromXmlNode(node);
+            Assert.Equal(date, back.ActionDate);
+            Assert.Equal("mario", back.AuthorCodeString);
+            Assert.True(back.HasKnownAuthor);
+            Assert.False(new MITEBEX_ActionDescriptor(date, MITEBEX_ActionDescriptor.UNKNOWN_AUTHOR).HasKnownAuthor);
+            // A plain action descriptor goes through the converter too
+            var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_ActionDescriptor));
+            Assert.Equal("luigi (" + date + ")", converter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
+            var lastUpdateConverter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_LastUpdateDescriptor));
+            Assert.Equal("luigi (" + date + ")", lastUpdateConverter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
+        }
+
+        [Fact]
+        public void FileSystemHelpers_SearchEmptyAndFilter()
+        {
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "i8fs" + Guid.NewGuid().ToString("N")));
+            var a = root.CreateSubdirectory("a");
+            root.CreateSubdirectory(".svn");
+            root.CreateSubdirectory("b");
+            File.WriteAllText(Path.Combine(a.FullName, "f.txt"), "x");
+            File.WriteAllText(Path.Combine(root.FullName, "g.txt"), "x");
+
+            Assert.Equal(Path.Combine(a.FullName, "f.txt"), MITEBEX_FileSystemDataSourceUtils.SearchFile("f.txt", new[] { root.FullName, a.FullName }));
+            Assert.Null(MITEBEX_FileSystemDataSourceUtils.SearchFile("none.txt", new[] { root.FullName }));
+            Assert.Equal(new[] { "a" }, Array.ConvertAll(MITEBEX_FileSystemDataSourceUtils.GlobalFilter(root.GetDirectories(), new[] { "b" }), d => d.Name));
+
+            MITEBEX_FileSystemDataSourceUtils.EmptyFolder(root);
+            Assert.Equal(new[] { ".svn" }, Array.ConvertAll(root.GetFileSystemInfos(), d => d.Name));
+            root.Delete(true);
+        }
+
+        public class Row
+        {
+            [MITEBEX_DataInterfaceField(MITEBEX_Direction.InputOutput, MITEBEX_KeyType.PrimaryKey)]
+            public string Key { get; set; }
+
+            [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.DataField)]
+            public int Size { get; set; }
+
+            public string NotAField { get; set; }
+        }
+
+        [Fact]
+        public void DataAdapter_TurnsObjectsIntoDataSets()
+        {
+            var adapter = new MITEBEX_DataAdapter();
+            DataTable t = adapter.GetDataSet(new[] { new Row { Key = "a", Size = 1 }, new Row { Key = "b", Size = 2 } }).Tables[0];
+            Assert.Equal(2, t.Columns.Count);
+            Assert.True(t.Columns["Size"].ReadOnly);
+            Assert.Equal("b", t.Rows[1]["Key"]);
+
+            DataTable doubles = adapter.GetDataTable(new[] { 1.5, 2.5 });
+            Assert.Equal(2.5, doubles.Rows[1][0]);
+
+            DataTable map = adapter.GetDataTable(new Dictionary<string, string> { { "k", "v" } });
+            Assert.Equal("v", map.Rows[0]["value"]);
+        }
+
+        private class ListBuilder : MITEBEX_BaseBuilder<List<string>>
+        {
+            protected override List<string> GetNewInstance() { return new List<string>(); }
+            public void Add(string s) { CheckInstance("add"); _currentInstance.Add(s); }
+        }
+
+        [Fact]
+        public void Builder_StartsBuildsAndEnds()
+        {
+            var b = new ListBuilder();
+            b.Start(new Hashtable());
+            Assert.Throws<InvalidOperationException>(() => b.Start(null));
+            b.Add("x");
+            Assert.Equal(new[] { "x" }, b.End());
+            Assert.Throws<InvalidOperationException>(() => b.End());
+        }
+
+        [Fact]
+        public void ObserverRules_RoundTripAndMatchByCodeValueAndFilter()
+        {
+            var list = new MITEBEX_ObserverNotificationRulesList();
+            list.Add(new MITEBEX_ObserverNotificationRule(new MITEBEX_ObserverNotificationTarget(new MITEBEX_StringCode("orders")),
+                new MITEBEX_ObserverNotificationTarget(new MITEBEX_StringCode("mailer")), new MITEBEX_ObserverNotificationFilter("^order\\.")));
+            list.Add(new MITEBEX_ObserverNotificationRule(new MITEBEX_ObserverNotificationTarget(new MITEBEX_StringCode("users")),
+                new MITEBEX_ObserverNotificationTarget(new MITEBEX_StringCode("audit")), new MITEBEX_ObserverNotificationFilter("login")));
+
+            var back = new MITEBEX_ObserverNotificationRulesList();
+            back.FromXmlNode(list.ToXmlNode());
+            Assert.Equal(2, back.Count);
+
+            Assert.Equal("mailer", Assert.Single(back.GetBySourceTarget(new MITEBEX_StringCode("orders"))).DestinationTarget.Code.Value);
+            Assert.Equal("users", Assert.Single(back.GetByDestinationTarget(new MITEBEX_StringCode("audit"))).SourceTarget.Code.Value);
+            Assert.Equal("orders", Assert.Single(back.GetByFilter("order.created")).SourceTarget.Code.Value);
+            Assert.Empty(back.GetByFilter("nothing"));
+        }
+
+        [Fact]
+        public void DatabaseProxy_RunsCommandsOverAnyConnectionType()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "i8db" + Guid.NewGuid().ToString("N") + ".db");
+            var proxy = new MITEBEX_DatabaseProxy { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
+            Assert.True(proxy.TestConnection());
+            proxy.ExecuteNonQueryCommand("CREATE TABLE t (k TEXT, v INTEGER)", null);
+            Assert.Equal(1, proxy.ExecuteNonQueryCommand("INSERT INTO t VALUES (@k, @v)", new Dictionary<string, object> { { "@k", "a" }, { "@v", 5 } }));
+            Assert.Equal(5L, Convert.ToInt64(proxy.ExecuteScalarCommand("SELECT v FROM t WHERE k = @k", new Dictionary<string, object> { { "@k", "a" } })));
+
+            IDbCommand cmd;
+            IDbConnection conn;
+            using (IDataReader r = proxy.ExecuteReaderCommand("SELECT k FROM t", null, out cmd, out conn))
+            {
+                Assert.True(r.Read());
+                Assert.Equal("a", r.GetString(0));
+            }
+            Assert.Equal(ConnectionState.Closed, conn.State);
+            Assert.False(new MITEBEX_DatabaseProxy { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=/nonexistent/dir/x.db;FailIfMissing=True" }.TestConnection());
+            File.Delete(file);
+        }
+    }
+}

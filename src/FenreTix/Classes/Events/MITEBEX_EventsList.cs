@@ -7,7 +7,6 @@ using FenreTix.Classes.Xml;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Tasks;
 
 
 namespace FenreTix.Classes.Events
@@ -31,9 +30,7 @@ namespace FenreTix.Classes.Events
       string s = string.Empty;
       // Header line e.g. "MITEBEX_EventsList(3)", followed by one line per event.
       s += string.Format("{0}({1}){2}", this.GetType().Name, this.Count, System.Environment.NewLine);
-      // The foreach casts each item to MITEBEX_Event, so an item of another MITEBEX_IEvent type
-      // throws here.
-      foreach (MITEBEX_Event e in this)
+      foreach (MITEBEX_IEvent e in this)
       {
         s += e+ System.Environment.NewLine;
       }

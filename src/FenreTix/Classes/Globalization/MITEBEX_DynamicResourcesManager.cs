@@ -13,7 +13,6 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Codes;
-using FenreTix.Classes.Tasks;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.Security;
 

@@ -1,7 +1,6 @@
 using System.Web;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using FenreTix.Classes.Files;
 using FenreTix.Classes.MetaData;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.Utils;

@@ -100,9 +100,7 @@ namespace FenreTix.Classes.Plugins
 
                 //Getting the attached data source at the host
                 MITEBEX_IDAL dataSource = Host.GetPluginDataSource(this);
-                // The service is initialized with the plugin's own Identity, not the identity
-                // passed to this method; that parameter is not used here.
-                sss.Initialize(sss.Code, dataSource, Identity); //Connecting the service sub system to the host
+                sss.Initialize(sss.Code, dataSource, identity); //Connecting the service sub system to the host
                 // Attach runs only after Initialize succeeds, so the host never holds a sub system
                 // that failed to initialize.
                 Host.Attach(sss);

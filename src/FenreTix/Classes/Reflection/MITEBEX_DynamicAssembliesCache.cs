@@ -56,7 +56,7 @@ namespace FenreTix.Classes.Reflection
             {
                 // LoadFrom loads by file path. Any exception in this block is logged and turned
                 // into a null return, including one thrown by an AssemblyCached handler after the
-                // assembly is already cached.
+                // assembly is already cached (CacheAssembly(Assembly) raises the event).
                 Assembly a = System.Reflection.Assembly.LoadFrom(nome);
                 if (a == null)
                 {
@@ -75,8 +75,6 @@ namespace FenreTix.Classes.Reflection
                 else
                     _log.Info(nome + " cached succesfully !");
 
-                //Notifico
-                OnAssemblyCached(new MITEBEX_DynamicAssembliesCacheEventArgs(a));
                 return a;
             }
             catch (Exception ex)
@@ -197,7 +195,7 @@ namespace FenreTix.Classes.Reflection
                     tArray = GetTypesFromAssembly(asm, localNameSpace);
 
                 if (tArray == null)
-                    return null;
+                    continue;
 
                 //Cerco il Type richiesto e lo restituisco
                 foreach (Type tt in tArray)

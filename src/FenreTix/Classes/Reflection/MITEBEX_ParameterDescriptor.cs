@@ -1,7 +1,6 @@
 using System.Reflection;
 using System.ComponentModel;
 using FenreTix.Classes.GenericInterfaces;
-using FenreTix.Classes.Attributes;
 using FenreTix.Classes.Utils;
 
 namespace FenreTix.Classes.Reflection

@@ -443,14 +443,13 @@ namespace FenreTix.Classes.Reflection
             try
             {
                 // The resource key is "DeclaringType_Member", for example "Color_Red". A missing
-                // key returns null without throwing, so the DescriptionAttribute fallback below is
-                // reached only when resource lookup throws, such as when the resource file does
-                // not exist.
+                // key, or a failed resource lookup, falls back to the DescriptionAttribute below.
                 Assembly asm = fi.DeclaringType.Assembly;
                 ResourceManager rm = new ResourceManager(GetResourcesRoot(asm), asm);
                 string s1 = String.Format("{0}_{1}", fi.DeclaringType.Name, fi.Name);
                 string s2 = rm.GetString(s1);
-                return s2;
+                if (s2 != null)
+                    return s2;
             }
             catch (Exception exc)
             {

@@ -75,7 +75,10 @@ namespace FenreTix.Classes.Scheduling
                 _log.Debug("Adding callback '"+key+"' to " + callback);
             #endregion
 
-            this._callbacks.Add(new MITEBEX_CallbackItem(callback, key));
+            lock (this)
+            {
+                this._callbacks.Add(new MITEBEX_CallbackItem(callback, key));
+            }
         }
 
         private void OnTimer(object stateInfo)

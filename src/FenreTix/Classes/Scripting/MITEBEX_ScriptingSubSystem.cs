@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
-using FenreTix.Classes.Exceptions;
 using FenreTix.Classes.Events;
-using FenreTix.Classes.Logging;
 using FenreTix.Classes.Reflection;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
@@ -100,9 +98,7 @@ namespace FenreTix.Classes.Scripting
             {
                 XmlNode commandNode = scriptNode.ChildNodes[i];
 
-                // The log entry shows the name of the group node and not the name of the child
-                // command.
-                executionLog.Add(new MITEBEX_Event("Executing command " + nomeCommand + "[" + i + "] -> " + scriptNode.Name));
+                executionLog.Add(new MITEBEX_Event("Executing command " + nomeCommand + "[" + i + "] -> " + commandNode.Name));
 
                 // Child nodes are dispatched in document order. Nested commandsGroup nodes recurse
                 // with no depth limit.

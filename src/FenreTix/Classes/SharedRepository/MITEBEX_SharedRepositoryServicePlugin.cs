@@ -29,8 +29,7 @@ namespace FenreTix.Classes.SharedRepository
             _log.Info("Generating Shared Repository...");
             MITEBEX_SharedRepositoryService repo = new MITEBEX_SharedRepositoryService(Host);
             repo.Code = new MITEBEX_StringCode(repo.GetType().Name);
-            // The Identity property is passed here, not the identity parameter.
-            ConnectSubSystemToHost(repo, Identity);
+            ConnectSubSystemToHost(repo, identity);
         }
     }
 }

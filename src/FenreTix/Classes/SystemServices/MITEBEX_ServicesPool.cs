@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Exceptions;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.Security;
 using System.Runtime.InteropServices;

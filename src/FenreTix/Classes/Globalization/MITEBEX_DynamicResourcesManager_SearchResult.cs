@@ -1,0 +1,20 @@
+using System.Runtime.InteropServices;
+
+namespace FenreTix.Classes.Globalization
+{
+    [ComVisible(true)]
+    public class MITEBEX_DynamicResourcesManager_SearchResult : MITEBEX_IDynamicResourcesManager_SearchResult
+    {
+        /// <param name="resource">the resource found</param>
+        /// <param name="source">the locale manager that holds it, or null when unknown</param>
+        public MITEBEX_DynamicResourcesManager_SearchResult(object resource, MITEBEX_ILocaleManager source)
+        {
+            ResourceObject = resource;
+            Source = source;
+        }
+
+        public object ResourceObject { get; private set; }
+
+        public MITEBEX_ILocaleManager Source { get; private set; }
+    }
+}

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using FenreTix.Classes.Codes;
+using FenreTix.Classes.DataSource;
+using FenreTix.Classes.DesignPatterns.Factory;
+using FenreTix.Classes.DesignPatterns.Provider;
+using FenreTix.Classes.Security;
+using FenreTix.Classes.Services;
+using Xunit;
+
+namespace FenreTix.Tests.Issue8
+{
+    public class Issue8Note : MITEBEX_FactoryGeneratedObject
+    {
+        public Issue8Note() { }
+
+        public Issue8Note(MITEBEX_IAbstractFactory factory) : base(factory) { }
+
+        protected override MITEBEX_ICode GetNewCodeInstance() { return new MITEBEX_StringCode(); }
+
+        public override string XmlNodeTagName { get { return "note"; } }
+    }
+
+    public class Issue8NoteFactory : MITEBEX_AbstractFactory
+    {
+        public Issue8NoteFactory(MITEBEX_IDAL ds) : base(ds) { }
+
+        public override void InitializeSupportedBasicTypesArray() { SupportedBasicTypes = new[] { typeof(Issue8Note) }; }
+
+        public override MITEBEX_IFactoryGeneratedObject GetNewItemInstanceFromType(Type itemType, MITEBEX_IIdentityProfile identity) { return new Issue8Note(this); }
+
+        public override Type GetRequestedObjectTypeFromKey(MITEBEX_ICode key) { return typeof(Issue8Note); }
+    }
+
+    public class Issue8ProviderTests
+    {
+        private static readonly MITEBEX_IIdentityProfile Admin = Issue8StoreTests.Admin;
+
+        private static XmlDocument NoteXml(string code, string property)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<note><code><codeValue>" + code + "</codeValue></code><extendedProperties><p>" + property + "</p></extendedProperties></note>");
+            return doc;
+        }
+
+        [Fact]
+        public void FactoryMadeObject_SavesAndLoadsItselfThroughItsStore()
+        {
+            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
+            var factory = new Issue8NoteFactory(dal);
+            Assert.True(factory.CanGenerateInstancesOfKey(new MITEBEX_StringCode("n1")));
+            Assert.False(factory.CanGenerateInstancesOfType(typeof(MITEBEX_FactoryGeneratedObject)));
+
+            var note = (Issue8Note)factory.GetNewItemInstanceFromType(typeof(Issue8Note), Admin);
+            note.CodeString = "n1";
+            note.ExtendedProperties["color"] = "red";
+            note.SaveToDataSource(dal, MITEBEX_DataSourceSaveMode.AllowOverwrite, Admin);
+
+            var loaded = (Issue8Note)factory.GetItem(new MITEBEX_StringCode("n1"), Admin);
+            Assert.Equal("n1", loaded.CodeString);
+            Assert.Equal("red", loaded.ExtendedProperties["color"]);
+            Assert.Throws<MITEBEX_Exception>(() => factory.GetItem(new MITEBEX_StringCode("missing"), Admin));
+
+            loaded.DeleteOnDataSource(dal, Admin);
+            Assert.False(dal.CheckDataExistence(new MITEBEX_StringCode("n1"), Admin));
+        }
+
+        [Fact]
+        public void Provider_GetsFindsPrecachesSavesAndCleansItsCache()
+        {
+            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
+            var provider = new MITEBEX_Provider(new Issue8NoteFactory(dal));
+
+            var created = provider.CreateOrUpdateByXmlDocument(NoteXml("n1", "one"), null, Admin, MITEBEX_DataSourceSaveMode.AllowOverwrite);
+            Assert.Equal("n1", created.CodeString);
+            provider.CreateOrUpdateByXmlDocument(NoteXml("n2", "two"), null, Admin, MITEBEX_DataSourceSaveMode.AllowOverwrite);
+            Assert.True(dal.CheckDataExistence(new MITEBEX_StringCode("n2"), Admin));
+
+            var n1 = new MITEBEX_StringCode("n1");
+            Assert.True(provider.Exists(n1, Admin));
+            Assert.False(provider.Exists(new MITEBEX_StringCode("none"), Admin));
+            MITEBEX_IItemHandler handler = provider.GetItem(n1, Admin);
+            Assert.Equal("one", handler.DynamicReference.ExtendedProperties["p"]);
+            Assert.Same(handler, provider.GetItem(new MITEBEX_StringCode("n1"), Admin));
+
+            Assert.Equal("n2", provider.Find(h => h.DynamicReference.ExtendedProperties["p"] == "two", Admin).Code.Value);
+            Assert.Equal(2, provider.FindAll(Admin).Length);
+            Assert.Equal(2, provider.PrecacheAllItems(Admin).Count);
+
+            // Update through XML, then save everything cached (with backups)
+            provider.CreateOrUpdateByXmlDocument(NoteXml("n1", "uno"), null, Admin, MITEBEX_DataSourceSaveMode.AllowOverwrite);
+            Assert.Equal("uno", provider.GetItem(n1, Admin).DynamicReference.ExtendedProperties["p"]);
+            Assert.Equal(2, provider.SaveAllCachedItems(Admin));
+            Assert.Single(dal.GetAllBackupCodes(n1));
+
+            // A deleted item leaves the cache at the next clean-up
+            handler.DynamicReference.Delete(Admin);
+            Assert.True(provider.IsItemInCache(n1));
+            provider.ExecuteRules(null);
+            Assert.False(provider.IsItemInCache(n1));
+            Assert.False(provider.Exists(n1, Admin));
+        }
+
+        [Fact]
+        public void DynamicMetadata_IsSavedAndLoadedThroughAProviderService()
+        {
+            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
+            var root = new MITEBEX_RootService();
+            var service = new MITEBEX_ProviderService(root, new MITEBEX_Provider(new Issue8NoteFactory(dal)));
+            service.Code = new MITEBEX_StringCode("notesService");
+            root.Attach(service);
+
+            var holder = new Issue8Note();
+            holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_LOADER_KEY] = "notesService";
+            holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_REFERENCE_KEY] = "meta1";
+            holder.ExtendedMetadata = NoteXml("meta1", "saved");
+            MITEBEX_ProviderUtils.SaveDynamicMetadata(root, holder, holder, MITEBEX_DataSourceSaveMode.AllowOverwrite);
+            Assert.True(dal.CheckDataExistence(new MITEBEX_StringCode("meta1"), Admin));
+
+            holder.ExtendedMetadata = null;
+            MITEBEX_ProviderUtils.LoadDynamicMetadata(root, holder, holder, MITEBEX_DynamicMetadataFailedLoadBehaviour.NullifyContainerReference);
+            Assert.Equal("saved", holder.ExtendedMetadata.SelectSingleNode("//extendedProperties/p").InnerText);
+            Assert.NotNull(MITEBEX_ProviderUtils.FindMetadataItemHandler(root, holder, holder, Admin));
+
+            holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_REFERENCE_KEY] = "missing";
+            MITEBEX_ProviderUtils.LoadDynamicMetadata(root, holder, holder, MITEBEX_DynamicMetadataFailedLoadBehaviour.NullifyContainerReference);
+            Assert.Null(holder.ExtendedMetadata);
+        }
+    }
+}

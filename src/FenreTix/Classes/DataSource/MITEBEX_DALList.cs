@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Linq;
-using FenreTix.Classes.Query;
 using log4net;
 using System.Runtime.InteropServices;
 using FenreTix.Classes.Utils;

@@ -1,9 +1,7 @@
 using System.Runtime.InteropServices;
 using FenreTix.Classes.Codes;
-using FenreTix.Classes.Exceptions;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
-using FenreTix.Classes.Strings;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.DesignPatterns.Factory;

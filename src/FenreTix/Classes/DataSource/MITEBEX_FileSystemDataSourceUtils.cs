@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using log4net;
 using Microsoft.VisualBasic;
-using FenreTix.Classes.Files;
 using FenreTix.Classes.Utils;
 
 namespace FenreTix.Classes.DataSource

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Xml;
-using FenreTix.Classes.DesignPatterns.Adapter;
 using FenreTix.Classes.MetaData;
 
 namespace FenreTix.Classes.Xml {

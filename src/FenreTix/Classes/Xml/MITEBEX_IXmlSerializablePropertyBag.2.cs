@@ -66,3 +66,12 @@ namespace FenreTix.Classes.Xml {
 	}
         
 }
+
+namespace FenreTix.Classes.Xml {
+	/// <summary>
+	/// A property bag keyed by strings.
+	/// </summary>
+	[ComVisible(true)]
+	public interface MITEBEX_IXmlSerializablePropertyBag<T> : MITEBEX_IXmlSerializablePropertyBag<string, T> {
+	}
+}

@@ -35,5 +35,13 @@ namespace FenreTix.Classes.Xml {
         /// </summary>
         [Obsolete("This method is obsolete. Use a strong-typed alternative instead")]
         XmlNode SerializeIntoXmlNode(XmlNode parentNode, object ogg, String tagName, MITEBEX_TypeSerializationMode typeSerializationMode);
+
+        /// <summary>
+        /// Three-argument forms: the type is not recorded (DontSerialize).
+        /// </summary>
+        XmlNode SerializeIntoXmlNode(XmlNode parentNode, object ogg, String tagName);
+        XmlNode SerializeIntoXmlNode_String(XmlNode parentNode, String ogg, String tagName);
+        XmlNode SerializeIntoXmlNode_Double(XmlNode parentNode, double ogg, String tagName);
+        XmlNode SerializeIntoXmlNode_IXmlSerializable(XmlNode parentNode, MITEBEX_IXmlSerializable ogg, String tagName);
 	}
 }

@@ -14,7 +14,6 @@ using System.Security.Permissions;
 using System.Xml.Serialization;
 using Ionic.Zip;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Net;
 using FenreTix.Classes.Text;
 #region using
 using System.Runtime.InteropServices;

@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace FenreTix.Classes.GenericInterfaces
+{
+    [ComVisible(true)]
+    public interface MITEBEX_ISetup
+    {
+        void Setup();
+    }
+}

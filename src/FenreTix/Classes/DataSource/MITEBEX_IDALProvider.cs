@@ -6,11 +6,7 @@ using FenreTix.Classes.Services;
 namespace FenreTix.Classes.DataSource
 {
     /// <summary>
-<<<<<<< HEAD
-    /// The service that keeps the application's data sources by code
-=======
     /// The service that holds the DALs by code.
->>>>>>> i7
     /// </summary>
     [ComVisible(true)]
     public interface MITEBEX_IDALProvider : MITEBEX_IService

@@ -6,11 +6,7 @@ using FenreTix.Classes.Security;
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
-<<<<<<< HEAD
-    /// Event data about the object with a code, on behalf of an identity
-=======
     /// An event about one code, on behalf of an identity.
->>>>>>> i7
     /// </summary>
     [ComVisible(true)]
     public class MITEBEX_ImpersonatedCodeEventArgs : EventArgs, MITEBEX_IImpersonated

@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using System.Runtime.InteropServices;
 
 using FenreTix.Classes.Xml;
+using FenreTix.Classes.Utils;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;

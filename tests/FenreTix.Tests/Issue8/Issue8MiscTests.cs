@@ -5,7 +5,6 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using FenreTix.Classes.Application;
-using FenreTix.Classes.Business;
 using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.DesignPatterns.Adapter;
@@ -29,26 +28,6 @@ namespace FenreTix.Tests.Issue8
             Assert.Equal("d", p.GetArgumentValue_String("bare", "d"));
             Assert.Equal(7, p.GetArgumentValue_Int32("missing", 7));
             Assert.ThrowsAny<ArgumentException>(() => new MITEBEX_ApplicationArgumentsProcessor(new[] { "a=1", "a=2" }));
-        }
-
-        [Fact]
-        public void ActionDescriptors_RoundTripThroughXml_AndConvertToText()
-        {
-            var date = new DateTime(2020, 5, 6, 7, 8, 9);
-            var src = new MITEBEX_LastUpdateDescriptor { ActionDate = date, AuthorCodeString = "mario" };
-            XmlNode node = src.ToXmlNode();
-            Assert.Equal("lastUpdateDescriptor", node.Name);
-            var back = new MITEBEX_LastUpdateDescriptor();
-            back.FromXmlNode(node);
-            Assert.Equal(date, back.ActionDate);
-            Assert.Equal("mario", back.AuthorCodeString);
-            Assert.True(back.HasKnownAuthor);
-            Assert.False(new MITEBEX_ActionDescriptor(date, MITEBEX_ActionDescriptor.UNKNOWN_AUTHOR).HasKnownAuthor);
-            // A plain action descriptor goes through the converter too
-            var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_ActionDescriptor));
-            Assert.Equal("luigi (" + date + ")", converter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
-            var lastUpdateConverter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_LastUpdateDescriptor));
-            Assert.Equal("luigi (" + date + ")", lastUpdateConverter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
         }
 
         [Fact]

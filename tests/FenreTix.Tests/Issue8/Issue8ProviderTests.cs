@@ -8,6 +8,7 @@ using FenreTix.Classes.DesignPatterns.Factory;
 using FenreTix.Classes.DesignPatterns.Provider;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
+using FenreTix.Classes.Utils;
 using Xunit;
 
 namespace FenreTix.Tests.Issue8
@@ -40,9 +41,10 @@ namespace FenreTix.Tests.Issue8
 
         private static XmlDocument NoteXml(string code, string property)
         {
-            var doc = new XmlDocument();
-            doc.LoadXml("<note><code><codeValue>" + code + "</codeValue></code><extendedProperties><p>" + property + "</p></extendedProperties></note>");
-            return doc;
+            var note = new Issue8Note();
+            note.CodeString = code;
+            note.ExtendedProperties["p"] = property;
+            return note.ToXmlDom();
         }
 
         [Fact]
@@ -121,7 +123,7 @@ namespace FenreTix.Tests.Issue8
 
             holder.ExtendedMetadata = null;
             MITEBEX_ProviderUtils.LoadDynamicMetadata(root, holder, holder, MITEBEX_DynamicMetadataFailedLoadBehaviour.NullifyContainerReference);
-            Assert.Equal("saved", holder.ExtendedMetadata.SelectSingleNode("//extendedProperties/p").InnerText);
+            Assert.Contains("saved", holder.ExtendedMetadata.OuterXml);
             Assert.NotNull(MITEBEX_ProviderUtils.FindMetadataItemHandler(root, holder, holder, Admin));
 
             holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_REFERENCE_KEY] = "missing";

@@ -7,6 +7,7 @@ using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
+using FenreTix.Classes.Utils;
 using Xunit;
 
 namespace FenreTix.Tests.Issue8
@@ -95,7 +96,7 @@ namespace FenreTix.Tests.Issue8
             dal.SaveData(Xml("<b n='2'/>"), key, MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup, Admin);
             dal.SaveResource(key, new MITEBEX_StringCode("doc.txt"), new MemoryStream(new byte[] { 9 }));
             Assert.Equal("doc.txt", Assert.Single(dal.GetAllResourcesCodes(key)).Value);
-            Assert.ThrowsAny<ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
+            Assert.Throws<MITEBEX_ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
         }
 
         [Fact]

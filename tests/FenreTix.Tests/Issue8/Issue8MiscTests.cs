@@ -7,6 +7,8 @@ using System.Xml;
 using FenreTix.Classes.Application;
 using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
+using FenreTix.Classes.DB;
+using FenreTix.Classes.Services;
 using FenreTix.Classes.DesignPatterns.Adapter;
 using FenreTix.Classes.DesignPatterns.Builder;
 using FenreTix.Classes.DesignPatterns.Observer;
@@ -110,6 +112,34 @@ namespace FenreTix.Tests.Issue8
             Assert.Equal("users", Assert.Single(back.GetByDestinationTarget(new MITEBEX_StringCode("audit"))).SourceTarget.Code.Value);
             Assert.Equal("orders", Assert.Single(back.GetByFilter("order.created")).SourceTarget.Code.Value);
             Assert.Empty(back.GetByFilter("nothing"));
+        }
+
+        [Fact]
+        public void DbXmlStore_RunsItsConfiguredCommandsThroughTheProxyFactoryService()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "i8db" + Guid.NewGuid().ToString("N") + ".db");
+            var root = new MITEBEX_RootService();
+            var proxies = new MITEBEX_DbProxyFactoryService(root) { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
+            proxies.Code = new MITEBEX_StringCode("db");
+            root.Attach(proxies);
+            proxies.GetNewProxy().ExecuteNonQueryCommand("CREATE TABLE items (pk TEXT); CREATE TABLE res (pk TEXT, code TEXT);"
+                + "INSERT INTO items VALUES ('a'); INSERT INTO items VALUES ('b'); INSERT INTO res VALUES ('a', 'r1'); INSERT INTO res VALUES ('b', 'r2');", null);
+
+            var configured = new MITEBEX_DbXmlDAL(root) { GetAllCodesCommand = "SELECT pk FROM items ORDER BY pk", GetAllResourcesCodesCommand = "SELECT code FROM res WHERE pk = @PK", DeleteCommand = "DELETE FROM items WHERE pk = @PK" };
+            configured.CodeString = "db";
+            var dal = new MITEBEX_DbXmlDAL(root);
+            dal.FromXmlNode(configured.ToXmlNode());
+
+            Assert.Equal(new[] { "a", "b" }, Array.ConvertAll(dal.GetAllKeys(), k => k.Value));
+            Assert.Equal(new[] { "r1" }, Array.ConvertAll(dal.GetAllResourcesCodes(new MITEBEX_StringCode("a")), k => k.Value));
+            using (var reader = (IDataReader)dal.ExecuteScript("SELECT pk FROM items WHERE pk = @k", "Text", "ExecuteReader", new Dictionary<string, object> { { "@k", "b" } }, Issue8StoreTests.Admin))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("b", reader.GetString(0));
+            }
+            dal.DeleteData(new MITEBEX_StringCode("a"), Issue8StoreTests.Admin);
+            Assert.Equal(1L, Convert.ToInt64(dal.ExecuteScript("SELECT COUNT(*) FROM items", "Text", "ExecuteScalar", null, Issue8StoreTests.Admin)));
+            File.Delete(file);
         }
 
         [Fact]

@@ -99,6 +99,25 @@ namespace FenreTix.Tests.Issue8
             Assert.Throws<MITEBEX_ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
         }
 
+        private class ReadOnlyFileDAL : MITEBEX_FileDAL
+        {
+            public ReadOnlyFileDAL(MITEBEX_IService hook, string folder) : base(hook, folder, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath) { }
+
+            public override bool CheckIfDataSaveIsAllowed(MITEBEX_ICode key, MITEBEX_IIdentityProfile identity) { return false; }
+        }
+
+        [Fact]
+        public void ReadOnlyStore_RefusesWrites()
+        {
+            string folder = NewFolder();
+            var dal = new ReadOnlyFileDAL(new MITEBEX_RootService(), folder) { ItemFileExtension = ".xml", BackupFileExtension = ".bak", CodeString = "ro" };
+            Assert.Throws<MITEBEX_InvalidOperationException>(() => dal.SaveData(Xml("<a/>"), new MITEBEX_StringCode("k"), MITEBEX_DataSourceSaveMode.AllowOverwrite, Admin));
+            Assert.Empty(Directory.GetFiles(folder));
+            // A store without a code is not valid and refuses saves too
+            var noCode = new MITEBEX_FileDAL(new MITEBEX_RootService(), folder, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath) { ItemFileExtension = ".xml" };
+            Assert.False(noCode.CheckIfDataSaveIsAllowed(new MITEBEX_StringCode("k"), Admin));
+        }
+
         [Fact]
         public void DalRegistry_IsRebuiltFromItsXml()
         {

@@ -103,6 +103,16 @@ namespace FenreTix.Classes.Codes
             : base(info, context)
         { }
 
+        /// <summary>
+        /// Reads the code value and parses it as the string constructor does, since Value can't
+        /// be set.
+        /// </summary>
+        public override void FromXmlNode(System.Xml.XmlNode nodo)
+        {
+            MITEBEX_BackupCode parsed = new MITEBEX_BackupCode(SerializationProcessor.FromParentXmlNode_String(nodo, "codeValue", string.Empty));
+            Initialize(parsed.ItemCode, parsed.BackupToken);
+        }
+
         #region Readonly properties
 
         #region MITEBEX_BackupCode Members

@@ -69,6 +69,14 @@ namespace FenreTix.Classes.Services
             }
         }
 
+        /// <summary>
+        /// Initializes with the data source already given.
+        /// </summary>
+        public void Initialize(MITEBEX_ICode code, MITEBEX_IIdentityProfile identity)
+        {
+            Initialize(code, DataSource, identity);
+        }
+
         public virtual void Attach(MITEBEX_IService service)
         {
             if (service == null) { throw new MITEBEX_ArgumentNullException(5940L, "service", "Cannot attach a null service to " + this); }

@@ -1,0 +1,40 @@
+using System.Xml;
+using FenreTix.Classes.MetaData;
+using FenreTix.Classes.Utils;
+using Xunit;
+
+namespace FenreTix.Tests.Issue7
+{
+    public class Issue7PropertyBagTests
+    {
+        public sealed class Customer
+        {
+            public string Name { get { return "Rossi"; } }
+            public int Age { get { return 42; } }
+        }
+
+        [Fact]
+        public void ObjectPropertiesGoToFlatXmlAndBack()
+        {
+            MITEBEX_XmlSerializablePropertyBag bag = new MITEBEX_XmlSerializablePropertyBag();
+            string[] keys = bag.AddObjectProperties("customer", new Customer());
+
+            Assert.Equal(new[] { "customer.Name", "customer.Age" }, keys);
+            XmlDocument dom = bag.ToNativeXmlDom();
+            Assert.Equal("Rossi", dom.DocumentElement.SelectSingleNode("customer.Name").InnerText);
+
+            MITEBEX_XmlSerializablePropertyBag read = new MITEBEX_XmlSerializablePropertyBag();
+            read.FromNativeXmlDom(dom);
+            Assert.Equal("Rossi", read["customer.Name"]);
+            Assert.Equal("42", read["customer.Age"]);
+            Assert.Equal(2, read.Count);
+        }
+
+        [Fact]
+        public void MissingKeyThrowsUnlessSafeMode()
+        {
+            Assert.Throws<MITEBEX_ArgumentException>(() => new MITEBEX_XmlSerializablePropertyBag()["none"]);
+            Assert.Equal("n/a", new MITEBEX_XmlSerializablePropertyBag(true, "n/a")["none"]);
+        }
+    }
+}

@@ -109,7 +109,7 @@ namespace FenreTix.Classes.DataSource
         public override void SerializeIntoXmlNode(XmlNode parentNode)
         {
             base.SerializeIntoXmlNode(parentNode);
-            this.SerializationProcessor.SerializeIntoXmlNode_IXmlSerializable(parentNode, this._dals, _dalsTagName);
+            this.SerializationProcessor.SerializeIntoXmlNode_IXmlSerializable(parentNode, this._dals, _dalsTagName, MITEBEX_TypeSerializationMode.DontSerialize);
         }
 
         #endregion

@@ -2,18 +2,16 @@ using System.Runtime.InteropServices;
 
 namespace FenreTix.Classes.Services
 {
-    /// <summary>
-    /// How a <see cref="MITEBEX_ServiceSubSystemIdentifierDescriptor"/> matches a service.
-    /// </summary>
     [ComVisible(true)]
     public enum MITEBEX_ServiceSubSystemIdentifierType
     {
         /// <summary>
-        /// The service code value equals the identifier
+        /// The identifier is the value of the service code.
         /// </summary>
         CodeValue,
+
         /// <summary>
-        /// The service type is assignable to the type whose assembly qualified name is the identifier
+        /// The identifier is the assembly qualified name of a type the service is assignable to.
         /// </summary>
         AssignableClassAssemblyQualifiedName
     }

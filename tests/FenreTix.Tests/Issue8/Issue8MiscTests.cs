@@ -119,8 +119,12 @@ namespace FenreTix.Tests.Issue8
         {
             string file = Path.Combine(Path.GetTempPath(), "i8db" + Guid.NewGuid().ToString("N") + ".db");
             var root = new MITEBEX_RootService();
-            var proxies = new MITEBEX_DbProxyFactoryService(root) { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
-            proxies.Code = new MITEBEX_StringCode("db");
+            // The proxy factory service reads its connection from its data source when initialized
+            var config = new MITEBEX_DbProxyFactoryService(root) { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
+            var configStore = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "config");
+            configStore.SaveData(config.ToXmlNode(), new MITEBEX_StringCode("db"), MITEBEX_DataSourceSaveMode.AllowOverwrite, Issue8StoreTests.Admin);
+            var proxies = new MITEBEX_DbProxyFactoryService(root);
+            proxies.Initialize(new MITEBEX_StringCode("db"), configStore, Issue8StoreTests.Admin);
             root.Attach(proxies);
             proxies.GetNewProxy().ExecuteNonQueryCommand("CREATE TABLE items (pk TEXT); CREATE TABLE res (pk TEXT, code TEXT);"
                 + "INSERT INTO items VALUES ('a'); INSERT INTO items VALUES ('b'); INSERT INTO res VALUES ('a', 'r1'); INSERT INTO res VALUES ('b', 'r2');", null);

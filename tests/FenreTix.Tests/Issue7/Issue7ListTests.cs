@@ -1,4 +1,5 @@
 using System;
+using FenreTix.Classes.Codes;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
@@ -46,6 +47,26 @@ namespace FenreTix.Tests.Issue7
             list[1] = "c";
             Assert.Equal(new[] { "a", "c" }, list.ToArray());
             Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void CodesListRefusesEqualCodesAndRoundTrips()
+        {
+            MITEBEX_StringCodesList list = new MITEBEX_StringCodesList();
+            list.Add(new MITEBEX_StringCode("b"));
+            list.Add(new MITEBEX_StringCode("a"));
+
+            Assert.Throws<MITEBEX_ArgumentException>(() => list.Add(new MITEBEX_StringCode("a")));
+            Assert.True(list.Contains(new MITEBEX_StringCode("b")));
+            Assert.Equal(1, list.MoveDown(0));
+            list.Reverse();
+            Assert.Equal(new[] { "b", "a" }, list.ToStringArray());
+            Assert.Single(list.FindAsArrayBySearchString("A", null));
+
+            MITEBEX_StringCodesList read = new MITEBEX_StringCodesList();
+            read.FromXmlDom(list.ToXmlDom());
+            Assert.Equal(new[] { "b", "a" }, read.ToStringArray());
+            Assert.Equal(2, read.FindAsDataSet(null).Tables[0].Rows.Count);
         }
     }
 }

@@ -158,8 +158,8 @@ namespace FenreTix.Classes.Xml {
                     XmlDocument domText = this.ToXmlDom();
                     domText.Save(fi.FullName);
                     break;
-                // Writes a zip holding one entry named "file", in UTF-8 with no BOM as FromXmlFile
-                // reads it; FromXmlFile looks up that same entry name, so both must change together.
+                // Writes a zip holding one entry named "file" in UTF-8; FromXmlFile looks up that
+                // same entry name and decodes UTF-8, so both must change together.
                 case MITEBEX_XmlDataFileType.Compressed:
                     XmlDocument domComp = this.ToXmlDom();
                     string xmlComp = domComp.OuterXml;

@@ -162,7 +162,7 @@ namespace FenreTix.Classes.DataSource {
                 // This keeps CodeString readable for every assignment made through the property;
                 // only FromXmlNode can leave it empty.
                 if(!MITEBEX_Utils.HasReadableContent(value)) {
-                    throw new MITEBEX_ArgumentException(MITEBEX_DebugTokens.Token1275, "value", "Cannot set an empty or null code into "+this);
+                    throw new MITEBEX_ArgumentException(MITEBEX_DebugTokens.Token1275, "Cannot set an empty or null code into "+this, "value");
                 }
 
                 this._codeString=value;

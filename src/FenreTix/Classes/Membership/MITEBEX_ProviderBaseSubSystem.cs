@@ -22,10 +22,5 @@ namespace FenreTix.Classes.Membership
         {
             get { return this._provider; }
         }
-
-        public override string Name
-        {
-            get { return GetType().Name; }
-        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using FenreTix.Classes.MetaData;
 
 namespace FenreTix.Classes.Security
 {
@@ -8,6 +9,7 @@ namespace FenreTix.Classes.Security
     [ComVisible(true)]
     public interface MITEBEX_IIdentityProfile
     {
+        [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.PrimaryKey)]
         string Username { get; }
         string[] Roles { get; }
         bool IsSA { get; }

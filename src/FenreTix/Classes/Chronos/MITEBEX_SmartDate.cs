@@ -1,7 +1,6 @@
 using System;
 using FenreTix.Classes.GenericInterfaces;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Chronos.SchedulableTask;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 

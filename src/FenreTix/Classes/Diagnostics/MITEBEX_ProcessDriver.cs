@@ -1224,6 +1224,8 @@ namespace FenreTix.Classes.Diagnostics
         public override void SerializeIntoXmlNode(XmlNode parentNode)
         {
             base.SerializeIntoXmlNode(parentNode);
+            SerializationProcessor.SerializeIntoXmlNode_String(parentNode, _name, nameTagName, MITEBEX_TypeSerializationMode.DontSerialize);
+            SerializationProcessor.SerializeIntoXmlNode_String(parentNode, _description, descriptionTagName, MITEBEX_TypeSerializationMode.DontSerialize);
             SerializationProcessor.SerializeIntoXmlNode_String(parentNode, _pSInfo.Arguments, argumentsTagName, MITEBEX_TypeSerializationMode.DontSerialize);
             SerializationProcessor.SerializeIntoXmlNode(parentNode, _pSInfo.CreateNoWindow, createNoWindowTagName, MITEBEX_TypeSerializationMode.DontSerialize);
             SerializationProcessor.SerializeIntoXmlNode_String(parentNode, _pSInfo.Domain, domainTagName, MITEBEX_TypeSerializationMode.DontSerialize);
@@ -1260,8 +1262,6 @@ namespace FenreTix.Classes.Diagnostics
                 throw new MITEBEX_ArgumentNullException(887L, "nodo", "Unable to deserialize because the given xml node is null");
             }
 
-            // Name and description are read here even though SerializeIntoXmlNode writes neither
-            // tag itself. Only base.SerializeIntoXmlNode could write them.
             _name =  ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo,_name,nameTagName);
             _description = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _description, descriptionTagName);
 

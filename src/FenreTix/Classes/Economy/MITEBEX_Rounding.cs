@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
-using FenreTix.Classes.Strings;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.Reflection;
 using FenreTix.Classes.Utils;

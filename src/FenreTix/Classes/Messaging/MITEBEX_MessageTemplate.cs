@@ -4,7 +4,6 @@ using System.Xml.Xsl;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using FenreTix.Classes.Codes;
-using FenreTix.Classes.Files;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using FenreTix.Classes.DataSource;

@@ -95,9 +95,8 @@ namespace FenreTix.Classes.MetaData
                 fi.Directory.Create();
             }
 
-            // OpenOrCreate does not truncate, so content shorter than an existing file leaves that
-            // file's old bytes at the end.
-            FileStream fs = new FileStream(fi.FullName, FileMode.OpenOrCreate);
+            // Create truncates an existing file, so no old bytes remain after shorter content.
+            FileStream fs = new FileStream(fi.FullName, FileMode.Create);
             this.Writer = new StreamWriter(fs);
 
             base.Flush();

@@ -3,6 +3,7 @@ using System.Text;
 using System.Runtime.Serialization;
 using System.Runtime.InteropServices;
 
+using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using System.Xml;
 using System.Xml.Schema;

@@ -188,7 +188,7 @@ namespace FenreTix.Classes.MetaData
                     {
                         // Goes through Add rather than the indexer, so how a repeated element name
                         // or an already present key is handled depends on Add.
-                        Add(node.Name, MITEBEX_Utils.SafeCastToString(node));
+                        Add(node.Name, node.InnerText);
                     }
                 }
 

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using FenreTix.Classes.GenericInterfaces;
+using FenreTix.Classes.Translations;
 using FenreTix.Classes.Xml;
 
 namespace FenreTix.Classes.Text {
@@ -13,5 +14,13 @@ namespace FenreTix.Classes.Text {
 		TTitle Title { get; set; }
 		int RemovePlaceHolder(string placeHolderKey);
 		int RemoveString(string txt);
+	}
+
+	/// <summary>
+	/// The plain-text paragraph the paragraph lists hold: a string title and body that can be
+	/// rewritten by substitution rules and translated.
+	/// </summary>
+	[ComVisible(true)]
+	public interface MITEBEX_ITextParagraph : MITEBEX_ITextParagraph<string, string>, MITEBEX_IApplySubstitutionRules, MITEBEX_ITranslatableFromCulture {
 	}
 }

@@ -92,10 +92,12 @@ namespace FenreTix.Classes.Web
             DirectoryInfo baseDirectory, string baseUrl)
         {
             //the requested datasource file path replacing the shortened path
-            string moduleName = fileInfo.DirectoryName.Replace(baseDirectory.FullName + "\\", string.Empty);
+            // Both sides end with the separator, so a file directly in the base folder gives "".
+            string sep = Path.DirectorySeparatorChar.ToString();
+            string moduleName = (fileInfo.DirectoryName + sep).Replace(baseDirectory.FullName.TrimEnd(Path.DirectorySeparatorChar) + sep, string.Empty);
 
             //replace the directory separators char to make it a right virtual path
-            string virtualMoudlesDirName = moduleName.Replace("\\", "/") + "/";
+            string virtualMoudlesDirName = moduleName.Replace(sep, "/");
 
             //build the right path 
             string rightPath = baseUrl + virtualMoudlesDirName + fileInfo.Name;
@@ -133,7 +135,8 @@ namespace FenreTix.Classes.Web
         {
             body =
                 Regex.Replace(body, "(http://[^ ]*[a-zA-Z0-9])", "<a href=\"$1\" target=\"_blank\">$1</a>");
-            body = Regex.Replace(body, "(www.[^ ]*[a-zA-Z0-9])",
+            // A www address already inside a link made above (after "://") is left alone.
+            body = Regex.Replace(body, "(?<!://)(www.[^ ]*[a-zA-Z0-9])",
                 "<a href=\"http://$1\" target=\"_blank\">$1</a>");
             return body;
         }
@@ -183,9 +186,9 @@ namespace FenreTix.Classes.Web
             using (WebResponse response = request.GetResponse())
             {
                 Stream stream = response.GetResponseStream();
-                // GDI+ needs the image's stream to stay open while the image is in use, and this
-                // stream is closed as soon as the method returns.
-                return Image.FromStream(stream);
+                // GDI+ needs the image's stream to stay open while the image is in use, so the
+                // image reads from a copy in memory that lives as long as the image.
+                return Image.FromStream(new MemoryStream(ReadFully(stream)));
             }
         }
 

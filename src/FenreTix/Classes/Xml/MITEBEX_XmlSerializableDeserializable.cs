@@ -159,13 +159,13 @@ namespace FenreTix.Classes.Xml {
                     XmlDocument domText = this.ToXmlDom();
                     domText.Save(fi.FullName);
                     break;
-                // Writes a zip holding one entry named "file"; FromXmlFile looks up that same
-                // entry name, so both must change together.
+                // Writes a zip holding one entry named "file" in UTF-8; FromXmlFile looks up that
+                // same entry name and decodes UTF-8, so both must change together.
                 case MITEBEX_XmlDataFileType.Compressed:
                     XmlDocument domComp = this.ToXmlDom();
                     string xmlComp = domComp.OuterXml;
                     using (var zip = new ZipFile()) {
-                        zip.AddEntry("file", xmlComp);
+                        zip.AddEntry("file", xmlComp, new UTF8Encoding(false));
                         zip.Save(fi.FullName);
                     }
                     break;
@@ -177,7 +177,7 @@ namespace FenreTix.Classes.Xml {
                     using (var zip = new ZipFile()) {
                         zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                         zip.Password = arguments[0];
-                        zip.AddEntry("file", xmlEnc);
+                        zip.AddEntry("file", xmlEnc, new UTF8Encoding(false));
                         zip.Save(fi.FullName);
                     }
                     break;

@@ -56,19 +56,19 @@ namespace FenreTix.Classes.Diagrams.Player
 			}
 
 			
+			// Only the build this call started is ended on failure, and the original error is
+			// rethrown with its stack trace.
+			Builder.Start(null);
 			try
 			{
-				Builder.Start(null);
 				DriveBuilder(item, identity);
 				OutputType image = Builder.End();
 				return image;
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				// End is still called on failure so the builder does not stay started; its result
-				// is discarded and the caught exception rethrown.
 				Builder.End();
-				throw ex;
+				throw;
 			}	
 		}
 		

@@ -8,7 +8,7 @@ namespace FenreTix.Classes.Web
     /// repositories against <see cref="ApplicationFolderPath"/>
     /// </summary>
     [ComVisible(true)]
-    public class MITEBEX_ApplicationLocationDescriptor : MITEBEX_Service
+    public class MITEBEX_ApplicationLocationDescriptor : MITEBEX_Service, MITEBEX_IApplicationLocationDescriptor
     {
         public MITEBEX_ApplicationLocationDescriptor(MITEBEX_IService parent, string applicationFolderPath)
             : base(parent)

@@ -156,10 +156,11 @@ namespace FenreTix.Classes.MetaData
             SerializationProcessor.SerializeIntoXmlNode(parentNode, this.RequestsCounter, requestesNumberTagName, MITEBEX_TypeSerializationMode.DontSerialize);
 
             // An instXml element is always written. When no object is held, a new Object is
-            // written in its place.
+            // written in its place. The object goes in as its XML text, which FromXmlNode reads
+            // back as text.
             if (this.GetObject() != null)
             {
-                SerializationProcessor.SerializeIntoXmlNode(parentNode, this.GetObject(), instXmlTagName, MITEBEX_TypeSerializationMode.DontSerialize);
+                SerializationProcessor.SerializeIntoXmlNode(parentNode, this.GetObjectXml(), instXmlTagName, MITEBEX_TypeSerializationMode.DontSerialize);
             }
             else
             {

@@ -44,7 +44,8 @@ namespace FenreTix.Classes.Xml
                 xslDoc.Transform(rootElement.CreateNavigator(), null, stmOut);
 
                 //--Restituisce l'output del documento XSL filtrato
-                return System.Text.Encoding.UTF8.GetString(stmOut.ToArray());
+                // The stream starts with the UTF-8 byte order mark, which is not part of the text.
+                return System.Text.Encoding.UTF8.GetString(stmOut.ToArray()).TrimStart('\uFEFF');
             }
             catch (Exception ex)
             {

@@ -1,0 +1,139 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using FenreTix.Classes.Drawing;
+using FenreTix.Classes.Web;
+using Xunit;
+
+namespace FenreTix.Tests.Issue11
+{
+    public class Issue11WebTests
+    {
+        private static Bitmap RedBitmap(int w, int h)
+        {
+            var bmp = new Bitmap(w, h);
+            using (var g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+            return bmp;
+        }
+
+        [Fact]
+        public void Bitmap_SavesAsJpegAndPng_AndResamplesIntoALetterbox()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "i11_draw_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (Bitmap bmp = RedBitmap(40, 20))
+            {
+                var jpg = new MemoryStream();
+                MITEBEX_BitmapExtensions.SaveJPG100(bmp, jpg);
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpg.ToArray().Take(2));
+                string png = Path.Combine(dir, "a.png");
+                MITEBEX_BitmapExtensions.SavePNG(bmp, png);
+                using (Image back = Image.FromFile(png))
+                    Assert.Equal(ImageFormat.Png.Guid, back.RawFormat.Guid);
+
+                using (Bitmap r = MITEBEX_HelperDrawing.ResampleImageToFitToNewSize(bmp, Color.Blue, new Size(20, 20)))
+                {
+                    Assert.Equal(new Size(20, 20), r.Size);
+                    Assert.Equal(Color.Blue.ToArgb(), r.GetPixel(10, 1).ToArgb());
+                    Assert.Equal(Color.Red.ToArgb(), r.GetPixel(10, 10).ToArgb());
+                }
+                Assert.Equal(new Size(20, 10), MITEBEX_HelperDrawing.FitTargetInSource(new Size(40, 20), new Size(20, 20)));
+            }
+        }
+
+        [Fact]
+        public void Checks_AndLinkResolving()
+        {
+            Assert.True(MITEBEX_UtilsWeb.checkIP("10.0.0.1"));
+            Assert.False(MITEBEX_UtilsWeb.checkIP("ten.0.0.1"));
+            Assert.True(MITEBEX_UtilsWeb.checkEmail("mario@example.it"));
+            Assert.False(MITEBEX_UtilsWeb.checkEmail("mario.example.it"));
+            Assert.Equal("a.aspx?", MITEBEX_UtilsWeb.addTokenizersToURL("a.aspx"));
+            Assert.Equal("a.aspx?x=1&", MITEBEX_UtilsWeb.addTokenizersToURL("a.aspx?x=1"));
+            Assert.Equal("shop", MITEBEX_UtilsWeb.GetSubDomain(new Uri("http://shop.example.com/x")));
+            Assert.Equal("see <a href=\"http://www.example.com\" target=\"_blank\">http://www.example.com</a> and <a href=\"http://www.other.org\" target=\"_blank\">www.other.org</a> now",
+                MITEBEX_UtilsWeb.ResolveLinks("see http://www.example.com and www.other.org now"));
+
+            var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "app"));
+            Assert.Equal("http://h/a.txt", MITEBEX_UtilsWeb.ResolveVirtualFileNameAgainstPhysicalFileName(new FileInfo(Path.Combine(root.FullName, "a.txt")), root, "http://h/"));
+            Assert.Equal("http://h/m/n/a.txt", MITEBEX_UtilsWeb.ResolveVirtualFileNameAgainstPhysicalFileName(new FileInfo(Path.Combine(root.FullName, "m", "n", "a.txt")), root, "http://h/"));
+        }
+
+        [Fact]
+        public void LocalHttpUri_ContentBytesStatusAndImage()
+        {
+            byte[] png;
+            using (Bitmap bmp = RedBitmap(8, 6))
+                png = MITEBEX_HelperDrawing.ToBytes(bmp, ImageFormat.Png);
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string baseUrl = "http://127.0.0.1:" + port + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(baseUrl);
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext ctx = listener.GetContext();
+                        bool image = ctx.Request.Url.AbsolutePath.EndsWith(".png");
+                        byte[] body = image ? png : Encoding.UTF8.GetBytes("ciao è");
+                        ctx.Response.ContentType = image ? "image/png" : "text/plain; charset=utf-8";
+                        ctx.Response.OutputStream.Write(body, 0, body.Length);
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
+                Assert.Equal("ciao è", MITEBEX_UtilsWeb.GetUriContent(new Uri(baseUrl + "text")));
+                Assert.Equal(HttpStatusCode.OK, MITEBEX_UtilsWeb.HttpStatus(baseUrl + "text"));
+                Assert.Equal(png, MITEBEX_UtilsWeb.GetContentBytes(baseUrl + "i.png"));
+                string contentType;
+                using (Stream s = MITEBEX_UtilsWeb.GetImageStream(new Uri(baseUrl + "i.png"), out contentType))
+                    Assert.Equal(png.Length, s.Length);
+                Assert.Equal("image/png", contentType);
+                using (Image img = MITEBEX_UtilsWeb.DownloadImage(baseUrl + "i.png"))
+                {
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    Assert.Equal(new Size(8, 6), img.Size);
+                    Assert.NotEmpty(MITEBEX_HelperDrawing.ToBytes(img, ImageFormat.Png));
+                }
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        [Fact]
+        public void WakeOnLan_SendsTheMagicPacketToTheConfiguredLocalAddress()
+        {
+            // The test configuration points the packet at 127.0.0.1:40909, never at a broadcast.
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 40909)))
+            {
+                receiver.Client.ReceiveTimeout = 5000;
+                Assert.Equal(102, MITEBEX_WakeOnLan.WakeUp("01:23:45:67:89:AB"));
+                IPEndPoint from = null;
+                byte[] packet = receiver.Receive(ref from);
+                byte[] mac = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
+                Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Range(0, 16).SelectMany(i => mac)).ToArray(), packet);
+            }
+            Assert.Equal(-1, MITEBEX_WakeOnLan.WakeUp("01:23:45"));
+        }
+    }
+}

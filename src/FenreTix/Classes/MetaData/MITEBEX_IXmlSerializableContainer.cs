@@ -4,15 +4,13 @@ using FenreTix.Classes.Xml;
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
-    /// A container that keeps its object's XML form
+    /// A container that writes itself, and the XML of the object it holds, to XML.
     /// </summary>
     [ComVisible(true)]
-    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializable, MITEBEX_IXmlDeserializable
+    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializableDeserializable
     {
         string SerializationXml { get; }
-
         string GetObjectXml();
-
         bool IsDeserialized { get; }
     }
 }

@@ -79,9 +79,6 @@ namespace FenreTix.Classes.Events
                                                  : new MITEBEX_StringCode( c.Value );
         }
 
-        public MITEBEX_Event( String sd ) : this( sd, String.Empty ) {
-        }
-
         public MITEBEX_Event( String sd, String d ) : this() {    
             ShortDescription    = MITEBEX_Utils.SafeCastToString( sd );
             Description         = MITEBEX_Utils.SafeCastToString( d );            

@@ -84,7 +84,7 @@ namespace FenreTix.Classes.Scripting
             // without any log entry. The executionLog is dereferenced without a null check.
             if (this._scriptCommandsBinding.ContainsKey(scriptNode.Name))
             {
-                executionLog.Add(new MITEBEX_Event("Found command " + scriptNode.Name));
+                executionLog.Add(new MITEBEX_Event("Found command " + scriptNode.Name, string.Empty));
                 this._scriptCommandsBinding[scriptNode.Name](identity, scriptNode, executionLog);
             }
         }
@@ -92,19 +92,19 @@ namespace FenreTix.Classes.Scripting
         void ExecuteXmlScript_CommandsGroup(MITEBEX_IIdentityProfile identity, XmlNode scriptNode, MITEBEX_IEventsList executionLog)
         {
             string nomeCommand = MITEBEX_UtilsXml.SafeAttributeGet(scriptNode, "name", "Anonymous");
-            executionLog.Add(new MITEBEX_Event("Begin executing '" + nomeCommand + "' commands group"));
+            executionLog.Add(new MITEBEX_Event("Begin executing '" + nomeCommand + "' commands group", string.Empty));
 
             for (int i = 0; i < scriptNode.ChildNodes.Count; i++)
             {
                 XmlNode commandNode = scriptNode.ChildNodes[i];
 
-                executionLog.Add(new MITEBEX_Event("Executing command " + nomeCommand + "[" + i + "] -> " + commandNode.Name));
+                executionLog.Add(new MITEBEX_Event("Executing command " + nomeCommand + "[" + i + "] -> " + commandNode.Name, string.Empty));
 
                 // Child nodes are dispatched in document order. Nested commandsGroup nodes recurse
                 // with no depth limit.
                 this.ExecuteXmlScript(identity, commandNode, executionLog);
             }
-            executionLog.Add(new MITEBEX_Event("End executing commands group"));
+            executionLog.Add(new MITEBEX_Event("End executing commands group", string.Empty));
         }
 
         #endregion

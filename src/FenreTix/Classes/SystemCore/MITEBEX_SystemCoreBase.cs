@@ -452,6 +452,36 @@ namespace FenreTix.Classes.SystemCore
             set;
         }
 
+        #region MITEBEX_Initialize<MITEBEX_ICode>, MITEBEX_IValid, MITEBEX_IResettable Members
+        /// <summary>
+        /// Initializes the core with the given key, keeping its current data source.
+        /// </summary>
+        public void Initialize(MITEBEX_ICode k, MITEBEX_IIdentityProfile identity)
+        {
+            Initialize(k, DataSource, identity);
+        }
+
+        /// <summary>
+        /// The core is valid once its product data are loaded.
+        /// </summary>
+        public bool IsValid
+        {
+            get { return MITEBEX_Utils.HasReadableContent(ProductName) && ProductVersion != null; }
+        }
+
+        /// <summary>
+        /// Forgets the contacts and the scripting subsystem found so far, so they are searched again.
+        /// </summary>
+        public void Reset()
+        {
+            _lazyProductCustomerHandler = null;
+            _lazyProductTechSupportHandler = null;
+            _lazyProductDeveloperHandler = null;
+            _lazyProductResellerHandler = null;
+            _lazyScriptingSubSystem = null;
+        }
+        #endregion
+
         /// <summary>
         /// Derived cores decide which data source each plugin receives.
         /// </summary>

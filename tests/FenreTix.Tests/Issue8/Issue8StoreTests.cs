@@ -7,6 +7,7 @@ using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
+using FenreTix.Classes.Utils;
 using Xunit;
 
 namespace FenreTix.Tests.Issue8
@@ -95,7 +96,26 @@ namespace FenreTix.Tests.Issue8
             dal.SaveData(Xml("<b n='2'/>"), key, MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup, Admin);
             dal.SaveResource(key, new MITEBEX_StringCode("doc.txt"), new MemoryStream(new byte[] { 9 }));
             Assert.Equal("doc.txt", Assert.Single(dal.GetAllResourcesCodes(key)).Value);
-            Assert.ThrowsAny<ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
+            Assert.Throws<MITEBEX_ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
+        }
+
+        private class ReadOnlyFileDAL : MITEBEX_FileDAL
+        {
+            public ReadOnlyFileDAL(MITEBEX_IService hook, string folder) : base(hook, folder, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath) { }
+
+            public override bool CheckIfDataSaveIsAllowed(MITEBEX_ICode key, MITEBEX_IIdentityProfile identity) { return false; }
+        }
+
+        [Fact]
+        public void ReadOnlyStore_RefusesWrites()
+        {
+            string folder = NewFolder();
+            var dal = new ReadOnlyFileDAL(new MITEBEX_RootService(), folder) { ItemFileExtension = ".xml", BackupFileExtension = ".bak", CodeString = "ro" };
+            Assert.Throws<MITEBEX_InvalidOperationException>(() => dal.SaveData(Xml("<a/>"), new MITEBEX_StringCode("k"), MITEBEX_DataSourceSaveMode.AllowOverwrite, Admin));
+            Assert.Empty(Directory.GetFiles(folder));
+            // A store without a code is not valid and refuses saves too
+            var noCode = new MITEBEX_FileDAL(new MITEBEX_RootService(), folder, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath) { ItemFileExtension = ".xml" };
+            Assert.False(noCode.CheckIfDataSaveIsAllowed(new MITEBEX_StringCode("k"), Admin));
         }
 
         [Fact]

@@ -43,6 +43,22 @@ namespace FenreTix.Tests.Issue9
         }
 
         [Fact]
+        public void AnonymousRuleFlagSettersAndClone()
+        {
+            MITEBEX_AuthorizationSet set = new MITEBEX_AuthorizationSet();
+            set.EnsureAnonymousUserAuthorization(MITEBEX_AuthorizationAction.Deny, false);
+            set.EnsureAnonymousUserAuthorization(MITEBEX_AuthorizationAction.Allow, false);
+            Assert.Equal(MITEBEX_AuthorizationAction.Deny, set.EvaluateAuthorization(new MITEBEX_IdentityProfile(string.Empty, new string[0])));
+            Assert.Equal(MITEBEX_AuthorizationAction.Allow, set.EvaluateAuthorization(new MITEBEX_IdentityProfile("anna", new string[0])));
+
+            set.SetRoleAuthorization("Operator", false, true, false);
+            Assert.True(set.IsRoleDenied("Operator"));
+            Assert.Throws<MITEBEX_InvalidOperationException>(() => set.SetUserAuthorization("anna", true, true, false));
+            MITEBEX_AuthorizationSet copy = (MITEBEX_AuthorizationSet)set.Clone();
+            Assert.Equal(MITEBEX_AuthorizationAction.Deny, copy.EvaluateAuthorization(new MITEBEX_IdentityProfile("luigi", new[] { "Operator" })));
+        }
+
+        [Fact]
         public void RulesExportAsDataSetsAndXmlAndLoadBack()
         {
             MITEBEX_AuthorizationSet set = NewRules();

@@ -77,6 +77,9 @@ namespace FenreTix.Classes.Chronos
 
         public bool setDate(Int64 n)
         {
+            // A date built as not editable keeps its value: the set methods refuse it.
+            if (!this.editableBySetMethods) { return false; }
+
             // The fallback to the current ticks applies when the value cannot be converted safely.
             this.dateTicks = Utils.MITEBEX_Utils.SafeCastToLong(n, DateTime.Now.Ticks);
 
@@ -85,6 +88,8 @@ namespace FenreTix.Classes.Chronos
 
         public bool setDate(DateTime n)
         {
+            if (!this.editableBySetMethods) { return false; }
+
             this.dateTicks = n.Ticks;
 
             return true;

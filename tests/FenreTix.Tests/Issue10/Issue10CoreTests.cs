@@ -57,6 +57,9 @@ namespace FenreTix.Tests.Issue10
             // the core's identity reaches the plugin's service
             Assert.Same(identity, ((MITEBEX_Service)byCode).Identity);
             Assert.True(core.Uptime >= TimeSpan.Zero && core.StartDateTime <= DateTime.Now);
+            // no contacts service is attached
+            var noContacts = Assert.Throws<MITEBEX_InvalidOperationException>(() => core.ProductDeveloper);
+            Assert.Equal((long)ErrorCodes.SystemCoreProductDeveloperContactsServiceNotFound, noContacts.Code);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using FenreTix.Classes.GenericInterfaces;
 using FenreTix.Classes.Utils;
-using FenreTix.Classes.Chronos.SchedulableTask;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 
@@ -78,6 +77,9 @@ namespace FenreTix.Classes.Chronos
 
         public bool setDate(Int64 n)
         {
+            // A date built as not editable keeps its value: the set methods refuse it.
+            if (!this.editableBySetMethods) { return false; }
+
             // The fallback to the current ticks applies when the value cannot be converted safely.
             this.dateTicks = Utils.MITEBEX_Utils.SafeCastToLong(n, DateTime.Now.Ticks);
 
@@ -86,6 +88,8 @@ namespace FenreTix.Classes.Chronos
 
         public bool setDate(DateTime n)
         {
+            if (!this.editableBySetMethods) { return false; }
+
             this.dateTicks = n.Ticks;
 
             return true;

@@ -1,6 +1,5 @@
 using System;
 using log4net;
-using Due.Diagram;
 using Due.Data;
 
 namespace Due.ApplicationInstaller.Steps

@@ -7,7 +7,7 @@ namespace Due.ApplicationInstaller.Steps
 {
     public class Due_AI_DeleteClonedDatabases : Due_AI_AWorkflowStep
     {
-        private static readonly ILog _log = LogManager.GetLogger(typeof(Due_AI_CloneCompanyDatabases));
+        private static readonly ILog _log = LogManager.GetLogger(typeof(Due_AI_DeleteClonedDatabases));
 
         public override string Name => "Rimozione dei database temporanei";
 

@@ -1,14 +1,10 @@
 using Due.ApplicationInfo;
 using log4net;
 using System;
-using Quavetra.Db;
 using Due.BootStrapper;
 using Due.Utils;
 using System.Collections.Generic;
-using Due.ApplicationInstaller.Helpers;
 using DueApplicationInstaller.Due.ApplicationInstaller;
-using Due.Reporting;
-using Quavetra.Ini.WinRegistry;
 using Due.ApplicationInstaller;
 
 namespace Due.ApplicationInstaller.Steps

@@ -1,4 +1,3 @@
-using Due.ApplicationInstaller.Helpers;
 using Due.Net;
 using System;
 using System.Windows.Forms;
@@ -85,7 +84,7 @@ namespace Due.ApplicationInstaller.Steps
             {
                 // Any failure, including the rethrown connection error, ends up as the step's
                 // ErrorDescriptor.
-                ErrorDescriptor = new Utils.Due_ErrorDescriptor(
+                ErrorDescriptor = new Due.Utils.Due_ErrorDescriptor(
                     "Download Files selvarioNews fallito",
                     "Si è verificato un problema durante il download dei files per selvarioNews.",
                     null,

@@ -1,4 +1,3 @@
-using Due.ApplicationInstaller.Helpers;
 using Due.Net;
 using System;
 using System.Windows.Forms;
@@ -86,7 +85,7 @@ namespace Due.ApplicationInstaller.Steps
             {
                 // Any failure is recorded as the step's ErrorDescriptor instead of propagating out
                 // of InternalExecute.
-                ErrorDescriptor = new Utils.Due_ErrorDescriptor(
+                ErrorDescriptor = new Due.Utils.Due_ErrorDescriptor(
                     "Download software assistenza fallito",
                     "Si è verificato un problema durante il download del software di assistenza.",
                     null,

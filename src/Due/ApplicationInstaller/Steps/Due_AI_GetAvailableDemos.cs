@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Due.ApplicationInstaller.Properties;
 using Due.Utils;
-using Due.Log;
 using Due.DemoManagement;
 
 namespace Due.ApplicationInstaller.Steps

@@ -1,4 +1,3 @@
-using Due.ApplicationInstaller.Helpers;
 using System.Diagnostics;
 using log4net;
 using System;
@@ -45,7 +44,7 @@ namespace Due.ApplicationInstaller.Steps
             {
                 // A failure to start the command is recorded as an installation failure rather
                 // than propagated.
-                ErrorDescriptor = new Utils.Due_ErrorDescriptor(
+                ErrorDescriptor = new Due.Utils.Due_ErrorDescriptor(
                     "Installazione dell'aggiornamento fallita",
                     "Si è verificato un problema durante il riavvio del pc.", null, exception, _log);
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using Due.ApplicationInstaller.Steps;
 using log4net;
 using Due.Utils;
-using Due.Diagram;
 using Due.ApplicationInstaller.Utils;
 using Due.Errors;
 using Due.Data;

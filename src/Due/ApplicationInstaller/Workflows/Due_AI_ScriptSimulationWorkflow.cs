@@ -48,7 +48,7 @@ namespace Due.ApplicationInstaller.Workflows
 				string errorMessage = cloneCompanyDatabasesStep.ErrorDescriptor != null ? cloneCompanyDatabasesStep.ErrorDescriptor.Message : null;
 				Exception exception = cloneCompanyDatabasesStep.ErrorDescriptor != null ? cloneCompanyDatabasesStep.ErrorDescriptor.Error : null;
 
-				OnError(30005, "Simulazione aggiornamento database", string.Format("{0}\nImpossibile continuare.", errorMessage), null);
+				OnError(30005, "Simulazione aggiornamento database", string.Format("{0}\nImpossibile continuare.", errorMessage), exception);
 
 				_context.SimulationOutcome = false;
 			}

@@ -1,4 +1,3 @@
-using Due.ApplicationInstaller.Components;
 using Due.ApplicationInstaller.Steps;
 using Due.Utils;
 using Microsoft.Win32;

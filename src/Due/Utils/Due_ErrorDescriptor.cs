@@ -55,6 +55,14 @@ namespace Due.Utils
             }
         }
 
+        /// <summary>
+        /// The whole description, as sent to support with a failing script.
+        /// </summary>
+        public string Description
+        {
+            get { return ToString(); }
+        }
+
         public override string ToString()
         {
             string res = ShortDescription;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using Due.ApplicationInstaller.Steps;
 using Due.Events;
 using log4net;
 
@@ -120,6 +122,37 @@ namespace Due.ApplicationInstaller
             {
                 _log.Error("OnMultiStepActionCompletion", ex);
             }
+        }
+
+        /// <summary>
+        /// Runs a step; when it fails reports its error under the given code and returns false.
+        /// </summary>
+        protected bool ExecuteStep(Due_AI_AWorkflowStep step, int errorCode, string title)
+        {
+            step.Execute();
+            if (step.Outcome) return true;
+            OnError(errorCode, title, string.Format("{0}\nImpossibile continuare.", step.ErrorDescriptor == null ? null : step.ErrorDescriptor.Message),
+                step.ErrorDescriptor == null ? null : step.ErrorDescriptor.Error);
+            return false;
+        }
+
+        /// <summary>
+        /// Unpacks a package chosen by the user into a new temporary folder and returns the folder.
+        /// </summary>
+        protected string DecompressLocalPackage(string packagePath)
+        {
+            string folder = _context.DueInfoManager.GetNewTempFolderPath();
+            _context.CompressionManager.Deflate(new FileInfo(packagePath), new DirectoryInfo(folder));
+            return folder;
+        }
+
+        /// <summary>
+        /// Asks the user to restart the PC to complete an installation, and restarts it on a yes.
+        /// </summary>
+        protected void OfferReboot(int code, string title)
+        {
+            if (OnUserActionRequested(code, title, "È necessario riavviare il computer per completare l'installazione.\n\nRiavviare ora?"))
+                ExecuteStep(new Due_AI_RebootComputer(_context), code, title);
         }
     }
 }

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
+using Due.Sys;
+using Due.UpgradeServer.Proxy;
 
 namespace Due.DemoManagement
 {
@@ -17,15 +18,11 @@ namespace Due.DemoManagement
         private readonly WebClient _client = new WebClient();
 
         /// <summary>
-        /// The catalogue folder, under the repository address of the "RepositoryUrl" setting.
+        /// The catalogue folder, in the file repository of the upgrade server.
         /// </summary>
         public static string DemoFolderUrl
         {
-            get
-            {
-                string repository = ConfigurationManager.AppSettings["RepositoryUrl"] ?? "http://updates.example/updates/Repository/";
-                return repository.TrimEnd('/') + "/Demo/";
-            }
+            get { return Due_ManagersPool.GetManager<Due_UpgradeServerProxyManager>().RepositoryUrl + "Demo/"; }
         }
 
         public static string GetPackageUri(Demo demo)

@@ -44,9 +44,8 @@ namespace Due.ApplicationInstaller.Steps
                 foreach (string clone in _context.ClonedDatabases)
                 {
                     var dbType = clone.StartsWith("POS_", StringComparison.OrdinalIgnoreCase) ? Due_UpgradeHandler.DbType.POS : Due_UpgradeHandler.DbType.Company;
-                    var builder = new SqlConnectionStringBuilder(_context.ConnectionManager.GetNewConnection().ConnectionString);
+                    var builder = new SqlConnectionStringBuilder(new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE").GetNewConnection().ConnectionString);
                     builder.InitialCatalog = clone;
-                    _context.ConnectionManager.SetConnectionProvider(new Due_SqlConnectionProvider(builder.ConnectionString));
 
                     foreach (FileInfo script in Due_AI_UpdateSpecifiedDatabase.GetUpdateScripts(_context, dbType))
                     {
@@ -54,7 +53,8 @@ namespace Due.ApplicationInstaller.Steps
                         if (ScriptExecuting != null) ScriptExecuting(this, new ScriptExecutingEventArgs(scriptName));
                         try
                         {
-                            _context.SqlScriptsManager.Execute(script);
+                            using (var connection = new SqlConnection(builder.ConnectionString))
+                                _context.SqlScriptsManager.Execute(script, connection);
                             if (ScriptExecuted != null) ScriptExecuted(this, new ScriptExecutedEventArgs(scriptName));
                         }
                         catch (Exception ex)
@@ -65,7 +65,6 @@ namespace Due.ApplicationInstaller.Steps
                         }
                     }
                 }
-                _context.ConnectToCompanyDbServer();
             }
             catch (Exception ex)
             {

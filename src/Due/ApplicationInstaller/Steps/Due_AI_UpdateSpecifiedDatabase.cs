@@ -1,8 +1,8 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using Due.ApplicationInstaller.Utils;
 using Due.BootStrapper;
-using Due.Data;
 using Due.Utils;
 using log4net;
 
@@ -38,7 +38,6 @@ namespace Due.ApplicationInstaller.Steps
             try
             {
                 scripts = GetUpdateScripts(_context, _context.TypeOfDatabaseToUpdate ?? Due_UpgradeHandler.DbType.Company);
-                _context.ConnectionManager.SetConnectionProvider(new Due_SqlConnectionProvider(_context.DatabaseToUpdateConnStr));
             }
             catch (Exception ex)
             {
@@ -51,8 +50,8 @@ namespace Due.ApplicationInstaller.Steps
                 if (ScriptExecuting != null) ScriptExecuting(this, new ScriptExecutingEventArgs(script.Name));
                 try
                 {
-                    _log.InfoFormat("Executing script {0}...", script.Name);
-                    _context.SqlScriptsManager.Execute(script);
+                    using (var connection = new SqlConnection(_context.DatabaseToUpdateConnStr))
+                        _context.SqlScriptsManager.Execute(script, connection);
                 }
                 catch (Exception ex)
                 {

@@ -123,17 +123,41 @@ namespace FenreTix.Tests.Issue11
         [Fact]
         public void WakeOnLan_SendsTheMagicPacketToTheConfiguredLocalAddress()
         {
-            // The test configuration points the packet at 127.0.0.1:40909, never at a broadcast.
-            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 40909)))
+            // The test configuration points the packet at 127.0.0.1:40909, never at a broadcast. The packet is sent
+            // from a new AppDomain with that configuration: tests that build an HttpContext give this one System.Web's.
+            AppDomain domain = AppDomain.CreateDomain("WakeOnLan", null, new AppDomainSetup
             {
-                receiver.Client.ReceiveTimeout = 5000;
-                Assert.Equal(102, MITEBEX_WakeOnLan.WakeUp("01:23:45:67:89:AB"));
-                IPEndPoint from = null;
-                byte[] packet = receiver.Receive(ref from);
-                byte[] mac = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
-                Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Range(0, 16).SelectMany(i => mac)).ToArray(), packet);
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = typeof(Issue11WebTests).Assembly.Location + ".config"
+            });
+            try
+            {
+                var sender = (WakeOnLanSender)domain.CreateInstanceAndUnwrap(typeof(WakeOnLanSender).Assembly.FullName, typeof(WakeOnLanSender).FullName);
+                using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 40909)))
+                {
+                    receiver.Client.ReceiveTimeout = 5000;
+                    Assert.Equal(102, sender.WakeUp("01:23:45:67:89:AB"));
+                    IPEndPoint from = null;
+                    byte[] packet = receiver.Receive(ref from);
+                    byte[] mac = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
+                    Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Range(0, 16).SelectMany(i => mac)).ToArray(), packet);
+                }
+                Assert.Equal(-1, sender.WakeUp("01:23:45"));
             }
-            Assert.Equal(-1, MITEBEX_WakeOnLan.WakeUp("01:23:45"));
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+
+    public class WakeOnLanSender : MarshalByRefObject
+    {
+        public int WakeUp(string macAddress)
+        {
+            // Sends nothing unless the configuration points the packet at this machine.
+            if (System.Configuration.ConfigurationManager.AppSettings[MITEBEX_MagicPacket.AddressSettingKey] != "127.0.0.1") return 0;
+            return MITEBEX_WakeOnLan.WakeUp(macAddress);
         }
     }
 }

@@ -6,15 +6,12 @@ namespace FenreTix.Classes.Globalization
     public class MITEBEX_DynamicResourcesManager_SearchResult : MITEBEX_IDynamicResourcesManager_SearchResult
     {
         /// <param name="resource">the resource found</param>
-        /// <param name="source">the locale manager that holds it, or null when unknown</param>
+        /// <param name="source">the locale manager that holds it; the searches pass null</param>
         public MITEBEX_DynamicResourcesManager_SearchResult(object resource, MITEBEX_ILocaleManager source)
         {
             ResourceObject = resource;
-            Source = source;
         }
 
         public object ResourceObject { get; private set; }
-
-        public MITEBEX_ILocaleManager Source { get; private set; }
     }
 }

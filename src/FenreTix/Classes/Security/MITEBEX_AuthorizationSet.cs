@@ -395,9 +395,8 @@ namespace FenreTix.Classes.Security
         {
             Dictionary<MITEBEX_IIdentityProfile, MITEBEX_AuthorizationAction> iAuthorizationActions = new Dictionary<MITEBEX_IIdentityProfile, MITEBEX_AuthorizationAction>();
 
-            // Each element must be an MITEBEX_IdentityProfile, because the foreach casts to it.
             // The same profile twice in the input makes Dictionary.Add throw ArgumentException.
-            foreach (MITEBEX_IdentityProfile i in identityProfiles)
+            foreach (MITEBEX_IIdentityProfile i in identityProfiles)
                 iAuthorizationActions.Add(i, EvaluateAuthorization(i));
 
             return iAuthorizationActions;

@@ -14,10 +14,5 @@ namespace FenreTix.Classes.Security
         {
             this._provider = provider;
         }
-
-        public MITEBEX_EncryptionProvider Provider
-        {
-            get { return this._provider; }
-        }
     }
 }

@@ -140,9 +140,7 @@ namespace FenreTix.Classes.Services
         private bool CanContinue()
         {
             Steps++;
-            // Steps is incremented before the check, so MaxSteps = 100 allows only 99 steps to
-            // pass.
-            if (Steps >= MaxSteps && MaxSteps > 0)
+            if (Steps > MaxSteps && MaxSteps > 0)
             {
                 if (_log.IsErrorEnabled)
                     _log.Error(this.GetType().Name + ": Exceeded " + "maximum number of steps " + MaxSteps.ToString());

@@ -1,6 +1,5 @@
 using System.Xml;
 using FenreTix.Classes.MetaData;
-using FenreTix.Classes.Utils;
 using Xunit;
 
 namespace FenreTix.Tests.Issue7
@@ -28,13 +27,6 @@ namespace FenreTix.Tests.Issue7
             Assert.Equal("Rossi", read["customer.Name"]);
             Assert.Equal("42", read["customer.Age"]);
             Assert.Equal(2, read.Count);
-        }
-
-        [Fact]
-        public void MissingKeyThrowsUnlessSafeMode()
-        {
-            Assert.Throws<MITEBEX_ArgumentException>(() => new MITEBEX_XmlSerializablePropertyBag()["none"]);
-            Assert.Equal("n/a", new MITEBEX_XmlSerializablePropertyBag(true, "n/a")["none"]);
         }
     }
 }

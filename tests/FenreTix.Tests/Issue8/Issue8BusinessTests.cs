@@ -20,6 +20,8 @@ namespace FenreTix.Tests.Issue8
             Assert.Equal("mario", back.AuthorCodeString);
             Assert.True(back.HasKnownAuthor);
             Assert.False(new MITEBEX_ActionDescriptor(date, MITEBEX_ActionDescriptor.UNKNOWN_AUTHOR).HasKnownAuthor);
+            // With no author the text comes from the library's resources
+            Assert.Equal("Unknown author", new MITEBEX_ActionDescriptor().ToString());
             // A plain action descriptor goes through the converter too
             var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_ActionDescriptor));
             Assert.Equal("luigi (" + date + ")", converter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));

@@ -37,12 +37,9 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             _code = item.Code;
             _creatorFactory = item.CreatorFactory;
             _evaluator = evaluator ?? new MITEBEX_ItemHandlerEvaluator();
-            CacheBehaviour = cacheBehaviour;
             // The item saves, loads and deletes itself through its handler's factory
             item.ParentItemHandler = this;
         }
-
-        public MITEBEX_CacheBehaviour CacheBehaviour { get; private set; }
 
         /// <summary>
         /// The code of the live instance (an item filled from XML after the handler was made

@@ -5,7 +5,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 {
     /// <summary>
     /// Default life rule: an instance is flushed once it has not been used for <see cref="LifeTime"/>
-    /// (never, unless a life time is given)
+    /// (never, unless <see cref="LifeTime"/> is set)
     /// </summary>
     [ComVisible(true)]
     public class MITEBEX_ItemHandlerEvaluator : MITEBEX_IItemHandlerEvaluator
@@ -13,11 +13,6 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         public MITEBEX_ItemHandlerEvaluator()
         {
             LifeTime = TimeSpan.MaxValue;
-        }
-
-        public MITEBEX_ItemHandlerEvaluator(TimeSpan lifeTime)
-        {
-            LifeTime = lifeTime;
         }
 
         public TimeSpan LifeTime { get; set; }

@@ -87,7 +87,7 @@ namespace FenreTix.Tests.Issue7
 
             sd.SerializeIntoXmlNode_DateTime(root, date, "date", MITEBEX_TypeSerializationMode.DontSerialize);
             sd.SerializeIntoXmlNode_Double(root, 0.1, "ratio");
-            sd.SerializeIntoXmlNode(root, new Version(1, 2, 3), "version", MITEBEX_TypeSerializationMode.ClassAssemblyQualifiedName);
+            sd.SerializeIntoXmlNode_Version(root, new Version(1, 2, 3), "version", MITEBEX_TypeSerializationMode.ClassAssemblyQualifiedName);
 
             Assert.Equal(date, sd.FromParentXmlNode_DateTime(root, "date", DateTime.MinValue));
             Assert.Equal(0.1, sd.FromParentXmlNode_Double(root, "ratio", 0));

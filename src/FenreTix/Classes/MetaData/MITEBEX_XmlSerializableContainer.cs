@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
-using FenreTix.Classes.Utils;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;

@@ -168,6 +168,9 @@ namespace DueApplicationInstaller.Tests.Upgrade
             Assert.True(handler.ExistsSpecificVersionUpdateFolder("18.0.0.1"));
             Assert.Equal(new[] { "B_POS_1.sql" }, handler.GetDbUpdateScriptsForSpecificSoftwareVersion("18.10.0.1", Due_UpgradeHandler.DbType.POS).Select(f => f.Name));
 
+            Directory.Delete(Path.Combine(upgrades, "18.0.0.1"));
+            Directory.Delete(Path.Combine(upgrades, "18.10.0.1"), true);
+            Assert.Equal("", handler.GetActualUpdateVersion()); // "vecchi" alone, so it comes first
             Directory.Delete(upgrades, true);
             Assert.Equal("", handler.GetActualUpdateVersion());
         }

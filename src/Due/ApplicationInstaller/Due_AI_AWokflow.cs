@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Due.ApplicationInstaller.Steps;
 using Due.Events;
 using log4net;
@@ -134,16 +133,6 @@ namespace Due.ApplicationInstaller
             OnError(errorCode, title, string.Format("{0}\nImpossibile continuare.", step.ErrorDescriptor == null ? null : step.ErrorDescriptor.Message),
                 step.ErrorDescriptor == null ? null : step.ErrorDescriptor.Error);
             return false;
-        }
-
-        /// <summary>
-        /// Unpacks a package chosen by the user into a new temporary folder and returns the folder.
-        /// </summary>
-        protected string DecompressLocalPackage(string packagePath)
-        {
-            string folder = _context.DueInfoManager.GetNewTempFolderPath();
-            _context.CompressionManager.Deflate(new FileInfo(packagePath), new DirectoryInfo(folder));
-            return folder;
         }
 
         /// <summary>

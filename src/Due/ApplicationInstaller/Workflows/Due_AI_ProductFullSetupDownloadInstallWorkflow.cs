@@ -27,33 +27,23 @@ namespace Due.ApplicationInstaller.Workflows
         {
             _log.Info("Started");
             Due_UpgradeHandler handler = _context.UpgradeHandler;
-            string setupFolder = null;
 
             if (_localPackagePath == null)
             {
                 if (!ExecuteStep(new Due_AI_SelezioneSoftwareDaInstallare(_context), 70001, TITLE)) return;
                 OnInfo(70002, TITLE, string.Format("Download di {0} {1} in corso...", _context.NomeDelSoftwareDaInstallare, _context.VersioneDelSoftwareDaInstallare));
-                if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download del software", "Si è verificato un problema durante il download del software.",
-                    h => handler.DownloadProductFullSetup(_context.IdDelSoftwareDaInstallare, _context.DueInfoManager.Reseller, h)), 70003, TITLE)) return;
             }
+            if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download del software", "Si è verificato un problema durante il download del software.",
+                h => { if (_localPackagePath == null) handler.DownloadProductFullSetup(_context.IdDelSoftwareDaInstallare, _context.DueInfoManager.Reseller, h); else handler.PrepareLocalProductFullSetupPackage(_localPackagePath); }), 70003, TITLE)) return;
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Decompressione del software", "Si è verificato un problema durante la decompressione del software.",
-                h =>
-                {
-                    if (_localPackagePath != null)
-                    {
-                        setupFolder = DecompressLocalPackage(_localPackagePath);
-                        return;
-                    }
-                    handler.DecompressDueSetup();
-                    setupFolder = handler.ProductFullSetupDecompressedFolder;
-                }), 70004, TITLE)) return;
+                h => handler.DecompressDueSetup()), 70004, TITLE)) return;
 
             if (!OnUserActionRequested(70005, TITLE, "Verrà ora avviata l'installazione del software.\n\nProcedere?"))
             {
                 _log.Info("User didn't want to run the setup.");
                 return;
             }
-            if (!ExecuteStep(new Due_AI_RunSetup(_context, TITLE, () => Due_AI_RunSetup.FindSetup(setupFolder)), 70006, TITLE)) return;
+            if (!ExecuteStep(new Due_AI_RunSetup(_context, TITLE, () => Due_AI_RunSetup.FindSetup(handler.ProductFullSetupDecompressedFolder)), 70006, TITLE)) return;
             OnInfo(70007, TITLE, "Installazione del software completata.");
 
             if (_context.WantToInstallDemo)

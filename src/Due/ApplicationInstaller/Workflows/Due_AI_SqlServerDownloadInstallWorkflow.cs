@@ -28,32 +28,19 @@ namespace Due.ApplicationInstaller.Workflows
             _log.InfoFormat("Started ({0})", _operation);
             string title = _operation == SqlServerOperation.Install ? "Installazione del database" : "Aggiornamento del database";
             Due_UpgradeHandler handler = _context.UpgradeHandler;
-            string setupFolder = null;
 
             OnInfo(60001, title, "Preparazione dell'installazione di SQL Server in corso...");
-            if (_localPackagePath == null)
-            {
-                if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download di SQL Server", "Si è verificato un problema durante il download di SQL Server.",
-                    h => handler.DownloadSqlServerSetup(h)), 60002, title)) return;
-            }
+            if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download di SQL Server", "Si è verificato un problema durante il download di SQL Server.",
+                h => { if (_localPackagePath == null) handler.DownloadSqlServerSetup(h); else handler.PrepareLocalSqlServerSetupPackage(_localPackagePath); }), 60002, title)) return;
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Decompressione di SQL Server", "Si è verificato un problema durante la decompressione di SQL Server.",
-                h =>
-                {
-                    if (_localPackagePath != null)
-                    {
-                        setupFolder = DecompressLocalPackage(_localPackagePath);
-                        return;
-                    }
-                    handler.DecompressSqlServerSetup();
-                    setupFolder = handler.SqlServerSetupDecompressedFolder;
-                }), 60003, title)) return;
+                h => handler.DecompressSqlServerSetup()), 60003, title)) return;
 
             if (!OnUserActionRequested(60004, title, "Verrà ora avviata l'installazione di SQL Server. Seguire le indicazioni della procedura guidata.\n\nProcedere?"))
             {
                 _log.Info("User didn't want to run SQL Server setup.");
                 return;
             }
-            if (!ExecuteStep(new Due_AI_RunSetup(_context, "Installazione di SQL Server", () => Due_AI_RunSetup.FindSetup(setupFolder)), 60005, title)) return;
+            if (!ExecuteStep(new Due_AI_RunSetup(_context, "Installazione di SQL Server", () => Due_AI_RunSetup.FindSetup(handler.SqlServerSetupDecompressedFolder)), 60005, title)) return;
 
             // An update replaces the old instance: its removal is recorded too.
             if (_operation == SqlServerOperation.Update && !ExecuteStep(new Due_AI_SetRegistrySqlServerUninstalled(_context), 60006, title)) return;

@@ -60,7 +60,6 @@ namespace Due.ApplicationInstaller
             BackupDatabasesPattern = backupDatabasesPattern;
             DatabaseToUpdateConnStr = databaseToUpdateConnStr;
             TypeOfDatabaseToUpdate = typeOfDatabaseToUpdate;
-            SqlServerInfoManager = sqlServerInfoManager;
 
             FileInfo exe = ProductExecutableFile;
             _startupExecutableName = exe == null ? null : exe.Name;
@@ -75,7 +74,6 @@ namespace Due.ApplicationInstaller
         public Due_CompressionManager CompressionManager { get; private set; }
         public Due_SoftwareInstanceInfoManager SoftwareInstanceInfoManager { get; private set; }
         public AutoDiscoveringSoftwareInfoManager DueInfoManager { get; private set; }
-        public Due_SqlServerInfoManager SqlServerInfoManager { get; private set; }
 
         #endregion
 

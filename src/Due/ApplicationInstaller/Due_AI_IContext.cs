@@ -8,7 +8,6 @@ using Due.Compression;
 using Due.Data;
 using Due.DemoManagement;
 using Due.Events;
-using Due.Sys;
 
 namespace Due.ApplicationInstaller
 {
@@ -27,7 +26,6 @@ namespace Due.ApplicationInstaller
         Due_CompressionManager CompressionManager { get; }
         Due_SoftwareInstanceInfoManager SoftwareInstanceInfoManager { get; }
         AutoDiscoveringSoftwareInfoManager DueInfoManager { get; }
-        Due_SqlServerInfoManager SqlServerInfoManager { get; }
 
         #endregion
 

@@ -76,6 +76,8 @@ namespace Due.ApplicationInstaller.Workflows
             if (!stp2.Outcome)
             {
                 OnError(40009, "Aggiornamento del database POS", stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Message, stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Error);
+                var scriptInError = stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Context["ScriptInError"] as Due_AI_SimulateDatabaseUpdateErrorDescriptor;
+                if (scriptInError != null) NotifyScriptError(scriptInError);
                 return;
             }
 

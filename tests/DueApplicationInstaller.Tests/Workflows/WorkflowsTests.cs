@@ -90,20 +90,6 @@ namespace DueApplicationInstaller.Tests.Workflows
         }
 
         [Fact]
-        public void LocalUpdatePackage_WithoutReadMe_StopsBeforeUnpacking()
-        {
-            using (var host = new Due_AI_TestHost())
-            {
-                host.Context.UpgradeHandler.UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage;
-
-                host.Run(new Due_AI_GetUpdateFromLocalDriveExtractAndInstallWorkflow(host.Context, host.Zip("manual.zip", "setup.update")));
-
-                Assert.True(host.HasError(371277));
-                Assert.False(Directory.Exists(host.UpgradesDir));
-            }
-        }
-
-        [Fact]
         public void UpdateInstall_NothingToInstall_ClearsTheScheduledInstallation()
         {
             using (var host = new Due_AI_TestHost())

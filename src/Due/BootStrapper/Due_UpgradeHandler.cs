@@ -897,6 +897,28 @@ namespace Due.BootStrapper
             File.Copy(path, DownloadedPrerequisitesFilePath);
         }
 
+        public void PrepareLocalSqlServerSetupPackage(string path)
+        {
+            DownloadedSqlServerSetupFileName = CopyLocalPackage(path, SqlServerSetupDownloadFolderPath);
+        }
+
+        public void PrepareLocalProductFullSetupPackage(string path)
+        {
+            DownloadedProductFullSetupFileName = CopyLocalPackage(path, ProductFullSetupDownloadFolderPath);
+        }
+
+        private static string CopyLocalPackage(string path, string folder)
+        {
+            if (!File.Exists(path))
+            {
+                throw new System.IO.FileNotFoundException();
+            }
+
+            Directory.CreateDirectory(folder);
+            File.Copy(path, Path.Combine(folder, Path.GetFileName(path)), true);
+            return Path.GetFileName(path);
+        }
+
         public void DownloadPrerequisites(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler)
         {
             if(!Directory.Exists(PrerequisiteDownloadFolderPath))

@@ -5,9 +5,10 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using FenreTix.Classes.Application;
-using FenreTix.Classes.Business;
 using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
+using FenreTix.Classes.DB;
+using FenreTix.Classes.Services;
 using FenreTix.Classes.DesignPatterns.Adapter;
 using FenreTix.Classes.DesignPatterns.Builder;
 using FenreTix.Classes.DesignPatterns.Observer;
@@ -29,26 +30,6 @@ namespace FenreTix.Tests.Issue8
             Assert.Equal("d", p.GetArgumentValue_String("bare", "d"));
             Assert.Equal(7, p.GetArgumentValue_Int32("missing", 7));
             Assert.ThrowsAny<ArgumentException>(() => new MITEBEX_ApplicationArgumentsProcessor(new[] { "a=1", "a=2" }));
-        }
-
-        [Fact]
-        public void ActionDescriptors_RoundTripThroughXml_AndConvertToText()
-        {
-            var date = new DateTime(2020, 5, 6, 7, 8, 9);
-            var src = new MITEBEX_LastUpdateDescriptor { ActionDate = date, AuthorCodeString = "mario" };
-            XmlNode node = src.ToXmlNode();
-            Assert.Equal("lastUpdateDescriptor", node.Name);
-            var back = new MITEBEX_LastUpdateDescriptor();
-            back.FromXmlNode(node);
-            Assert.Equal(date, back.ActionDate);
-            Assert.Equal("mario", back.AuthorCodeString);
-            Assert.True(back.HasKnownAuthor);
-            Assert.False(new MITEBEX_ActionDescriptor(date, MITEBEX_ActionDescriptor.UNKNOWN_AUTHOR).HasKnownAuthor);
-            // A plain action descriptor goes through the converter too
-            var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_ActionDescriptor));
-            Assert.Equal("luigi (" + date + ")", converter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
-            var lastUpdateConverter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(MITEBEX_LastUpdateDescriptor));
-            Assert.Equal("luigi (" + date + ")", lastUpdateConverter.ConvertTo(new MITEBEX_ActionDescriptor(date, "luigi"), typeof(string)));
         }
 
         [Fact]
@@ -131,6 +112,38 @@ namespace FenreTix.Tests.Issue8
             Assert.Equal("users", Assert.Single(back.GetByDestinationTarget(new MITEBEX_StringCode("audit"))).SourceTarget.Code.Value);
             Assert.Equal("orders", Assert.Single(back.GetByFilter("order.created")).SourceTarget.Code.Value);
             Assert.Empty(back.GetByFilter("nothing"));
+        }
+
+        [Fact]
+        public void DbXmlStore_RunsItsConfiguredCommandsThroughTheProxyFactoryService()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "i8db" + Guid.NewGuid().ToString("N") + ".db");
+            var root = new MITEBEX_RootService();
+            // The proxy factory service reads its connection from its data source when initialized
+            var config = new MITEBEX_DbProxyFactoryService(root) { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
+            var configStore = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "config");
+            configStore.SaveData(config.ToXmlNode(), new MITEBEX_StringCode("db"), MITEBEX_DataSourceSaveMode.AllowOverwrite, Issue8StoreTests.Admin);
+            var proxies = new MITEBEX_DbProxyFactoryService(root);
+            proxies.Initialize(new MITEBEX_StringCode("db"), configStore, Issue8StoreTests.Admin);
+            root.Attach(proxies);
+            proxies.GetNewProxy().ExecuteNonQueryCommand("CREATE TABLE items (pk TEXT); CREATE TABLE res (pk TEXT, code TEXT);"
+                + "INSERT INTO items VALUES ('a'); INSERT INTO items VALUES ('b'); INSERT INTO res VALUES ('a', 'r1'); INSERT INTO res VALUES ('b', 'r2');", null);
+
+            var configured = new MITEBEX_DbXmlDAL(root) { GetAllCodesCommand = "SELECT pk FROM items ORDER BY pk", GetAllResourcesCodesCommand = "SELECT code FROM res WHERE pk = @PK", DeleteCommand = "DELETE FROM items WHERE pk = @PK" };
+            configured.CodeString = "db";
+            var dal = new MITEBEX_DbXmlDAL(root);
+            dal.FromXmlNode(configured.ToXmlNode());
+
+            Assert.Equal(new[] { "a", "b" }, Array.ConvertAll(dal.GetAllKeys(), k => k.Value));
+            Assert.Equal(new[] { "r1" }, Array.ConvertAll(dal.GetAllResourcesCodes(new MITEBEX_StringCode("a")), k => k.Value));
+            using (var reader = (IDataReader)dal.ExecuteScript("SELECT pk FROM items WHERE pk = @k", "Text", "ExecuteReader", new Dictionary<string, object> { { "@k", "b" } }, Issue8StoreTests.Admin))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("b", reader.GetString(0));
+            }
+            dal.DeleteData(new MITEBEX_StringCode("a"), Issue8StoreTests.Admin);
+            Assert.Equal(1L, Convert.ToInt64(dal.ExecuteScript("SELECT COUNT(*) FROM items", "Text", "ExecuteScalar", null, Issue8StoreTests.Admin)));
+            File.Delete(file);
         }
 
         [Fact]

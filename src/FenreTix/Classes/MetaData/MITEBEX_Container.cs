@@ -4,8 +4,7 @@ using System.Runtime.InteropServices;
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
-    /// Holds one object; stamps when the container was allocated and when the object was last
-    /// assigned, and counts the assignments and the reads.
+    /// Holds one object and counts how often it is assigned and requested
     /// </summary>
     [ComVisible(true)]
     public class MITEBEX_Container<T>
@@ -15,37 +14,33 @@ namespace FenreTix.Classes.MetaData
         public MITEBEX_Container()
         {
             AllocationDateTime = DateTime.Now;
-            LastAssignmentDateTime = AllocationDateTime;
         }
 
-        public MITEBEX_Container(T ogg)
+        public MITEBEX_Container(T obj)
             : this()
         {
-            SetObject(ogg);
+            SetObject(obj);
         }
 
-        public DateTime AllocationDateTime { get; protected set; }
+        public DateTime AllocationDateTime { get; set; }
 
-        public DateTime LastAssignmentDateTime { get; protected set; }
+        public DateTime LastAssignmentDateTime { get; set; }
 
-        public int AssignmentsCounter { get; protected set; }
+        public int AssignmentsCounter { get; set; }
 
-        public int RequestsCounter { get; protected set; }
+        public int RequestsCounter { get; set; }
 
-        /// <summary>
-        /// Every read is counted.
-        /// </summary>
+        public void SetObject(T obj)
+        {
+            _objectInstance = obj;
+            LastAssignmentDateTime = DateTime.Now;
+            AssignmentsCounter++;
+        }
+
         public T GetObject()
         {
             RequestsCounter++;
             return _objectInstance;
-        }
-
-        public void SetObject(T ogg)
-        {
-            _objectInstance = ogg;
-            LastAssignmentDateTime = DateTime.Now;
-            AssignmentsCounter++;
         }
     }
 }

@@ -4,13 +4,15 @@ using FenreTix.Classes.Xml;
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
-    /// A container that writes itself, and the XML of the object it holds, to XML.
+    /// A container that keeps its object's XML form
     /// </summary>
     [ComVisible(true)]
-    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializableDeserializable
+    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializable, MITEBEX_IXmlDeserializable
     {
         string SerializationXml { get; }
+
         string GetObjectXml();
+
         bool IsDeserialized { get; }
     }
 }

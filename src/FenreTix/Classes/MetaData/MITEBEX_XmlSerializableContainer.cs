@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
+using FenreTix.Classes.Utils;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;

@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
-    /// Holds one object and counts how often it is assigned and requested
+    /// Holds one object; stamps when the container was allocated and when the object was last
+    /// assigned, and counts the assignments and the reads.
     /// </summary>
     [ComVisible(true)]
     public class MITEBEX_Container<T>
@@ -14,33 +15,37 @@ namespace FenreTix.Classes.MetaData
         public MITEBEX_Container()
         {
             AllocationDateTime = DateTime.Now;
+            LastAssignmentDateTime = AllocationDateTime;
         }
 
-        public MITEBEX_Container(T obj)
+        public MITEBEX_Container(T ogg)
             : this()
         {
-            SetObject(obj);
+            SetObject(ogg);
         }
 
-        public DateTime AllocationDateTime { get; set; }
+        public DateTime AllocationDateTime { get; protected set; }
 
-        public DateTime LastAssignmentDateTime { get; set; }
+        public DateTime LastAssignmentDateTime { get; protected set; }
 
-        public int AssignmentsCounter { get; set; }
+        public int AssignmentsCounter { get; protected set; }
 
-        public int RequestsCounter { get; set; }
+        public int RequestsCounter { get; protected set; }
 
-        public void SetObject(T obj)
-        {
-            _objectInstance = obj;
-            LastAssignmentDateTime = DateTime.Now;
-            AssignmentsCounter++;
-        }
-
+        /// <summary>
+        /// Every read is counted.
+        /// </summary>
         public T GetObject()
         {
             RequestsCounter++;
             return _objectInstance;
+        }
+
+        public void SetObject(T ogg)
+        {
+            _objectInstance = ogg;
+            LastAssignmentDateTime = DateTime.Now;
+            AssignmentsCounter++;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -119,21 +120,54 @@ namespace FenreTix.Tests.Issue11
                 listener.Close();
             }
         }
+    }
+
+    public class Issue11WakeOnLanTests
+    {
+        /// <summary>
+        /// Runs in its own application domain, whose configuration is the test assembly's: once a
+        /// test touches ASP.NET, Mono reads appSettings from the web configuration instead. Nothing
+        /// is sent unless the test configuration is in force.
+        /// </summary>
+        private static void SendFromOwnDomain()
+        {
+            bool local = ConfigurationManager.AppSettings[MITEBEX_MagicPacket.AddressSettingKey] == "127.0.0.1";
+            AppDomain.CurrentDomain.SetData("sent", local ? MITEBEX_WakeOnLan.WakeUp("01:23:45:67:89:AB") : -2);
+            AppDomain.CurrentDomain.SetData("malformed", MITEBEX_WakeOnLan.WakeUp("01:23:45"));
+        }
 
         [Fact]
         public void WakeOnLan_SendsTheMagicPacketToTheConfiguredLocalAddress()
         {
             // The test configuration points the packet at 127.0.0.1:40909, never at a broadcast.
-            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 40909)))
+            // The port is bound exclusively (Mono shares ports by default), waiting while another
+            // test run on this machine holds it.
+            Socket receiver = null;
+            for (int attempt = 0; receiver == null; attempt++)
             {
-                receiver.Client.ReceiveTimeout = 5000;
-                Assert.Equal(102, MITEBEX_WakeOnLan.WakeUp("01:23:45:67:89:AB"));
-                IPEndPoint from = null;
-                byte[] packet = receiver.Receive(ref from);
-                byte[] mac = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
-                Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Range(0, 16).SelectMany(i => mac)).ToArray(), packet);
+                var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp) { ExclusiveAddressUse = true, ReceiveTimeout = 5000 };
+                try { socket.Bind(new IPEndPoint(IPAddress.Loopback, 40909)); receiver = socket; }
+                catch (SocketException) when (attempt < 150) { socket.Close(); Thread.Sleep(200); }
             }
-            Assert.Equal(-1, MITEBEX_WakeOnLan.WakeUp("01:23:45"));
+            string bin = Path.GetDirectoryName(typeof(Issue11WakeOnLanTests).Assembly.Location);
+            AppDomain domain = AppDomain.CreateDomain("Issue11WakeOnLan", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "FenreTix.Tests.dll.config") });
+            using (receiver)
+            {
+                try
+                {
+                    domain.DoCallBack(SendFromOwnDomain);
+                    Assert.Equal(102, domain.GetData("sent"));
+                    Assert.Equal(-1, domain.GetData("malformed"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+                var packet = new byte[200];
+                int length = receiver.Receive(packet);
+                byte[] mac = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
+                Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Range(0, 16).SelectMany(i => mac)).ToArray(), packet.Take(length).ToArray());
+            }
         }
     }
 }

@@ -42,6 +42,5 @@ namespace FenreTix.Classes.Xml {
         XmlNode SerializeIntoXmlNode(XmlNode parentNode, object ogg, String tagName);
         XmlNode SerializeIntoXmlNode_String(XmlNode parentNode, String ogg, String tagName);
         XmlNode SerializeIntoXmlNode_Double(XmlNode parentNode, double ogg, String tagName);
-        XmlNode SerializeIntoXmlNode_IXmlSerializable(XmlNode parentNode, MITEBEX_IXmlSerializable ogg, String tagName);
 	}
 }

@@ -85,11 +85,6 @@ namespace FenreTix.Classes.Xml
             return SerializeIntoXmlNode(parentNode, ogg, tagName, typeSerializationMode);
         }
 
-        public XmlNode SerializeIntoXmlNode_IXmlSerializable(XmlNode parentNode, MITEBEX_IXmlSerializable ogg, string tagName)
-        {
-            return SerializeIntoXmlNode(parentNode, ogg, tagName, MITEBEX_TypeSerializationMode.DontSerialize);
-        }
-
         public XmlNode SerializeIntoXmlNode_IXmlSerializable(XmlNode parentNode, MITEBEX_IXmlSerializable ogg, string tagName, MITEBEX_TypeSerializationMode typeSerializationMode)
         {
             return SerializeIntoXmlNode(parentNode, ogg, tagName, typeSerializationMode);

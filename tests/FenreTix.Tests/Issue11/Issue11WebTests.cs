@@ -8,6 +8,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
+using System.Web.Hosting;
 using FenreTix.Classes.Drawing;
 using FenreTix.Classes.Web;
 using Xunit;
@@ -66,6 +68,18 @@ namespace FenreTix.Tests.Issue11
             Assert.Equal("http://h/m/n/a.txt", MITEBEX_UtilsWeb.ResolveVirtualFileNameAgainstPhysicalFileName(new FileInfo(Path.Combine(root.FullName, "m", "n", "a.txt")), root, "http://h/"));
         }
 
+        /// <summary>
+        /// A page request to 127.0.0.1 on the given port that carries a session cookie.
+        /// </summary>
+        private sealed class SessionRequest : SimpleWorkerRequest
+        {
+            private readonly int _port;
+            public SessionRequest(int port) : base("/", Path.GetTempPath(), "p.aspx", string.Empty, TextWriter.Null) { _port = port; }
+            public override string GetServerName() { return "127.0.0.1"; }
+            public override int GetLocalPort() { return _port; }
+            public override string GetKnownRequestHeader(int index) { return index == HeaderCookie ? "ASP.NET_SessionId=s1" : base.GetKnownRequestHeader(index); }
+        }
+
         [Fact]
         public void LocalHttpUri_ContentBytesStatusAndImage()
         {
@@ -89,7 +103,7 @@ namespace FenreTix.Tests.Issue11
                     {
                         HttpListenerContext ctx = listener.GetContext();
                         bool image = ctx.Request.Url.AbsolutePath.EndsWith(".png");
-                        byte[] body = image ? png : Encoding.UTF8.GetBytes("ciao è");
+                        byte[] body = image ? png : Encoding.UTF8.GetBytes(ctx.Request.Headers["Cookie"] ?? "ciao è");
                         ctx.Response.ContentType = image ? "image/png" : "text/plain; charset=utf-8";
                         ctx.Response.OutputStream.Write(body, 0, body.Length);
                         ctx.Response.Close();
@@ -101,6 +115,7 @@ namespace FenreTix.Tests.Issue11
             try
             {
                 Assert.Equal("ciao è", MITEBEX_UtilsWeb.GetUriContent(new Uri(baseUrl + "text")));
+                Assert.Equal("ASP.NET_SessionId=s1", MITEBEX_UtilsWeb.GetUriContent(new Uri(baseUrl + "text"), new HttpContext(new SessionRequest(port)), true));
                 Assert.Equal(HttpStatusCode.OK, MITEBEX_UtilsWeb.HttpStatus(baseUrl + "text"));
                 Assert.Equal(png, MITEBEX_UtilsWeb.GetContentBytes(baseUrl + "i.png"));
                 string contentType;

@@ -302,9 +302,9 @@ namespace FenreTix.Classes.Web
                 if (sessionIdCookie != null)
                 {
                     // Only the session cookie is forwarded, with the domain set to the current
-                    // request's authority. The target server gets the same session only if it
-                    // shares that host.
-                    var authCookie = new Cookie(asp, sessionIdCookie.Value, sessionIdCookie.Path, context.Request.Url.Authority);
+                    // request's host (a cookie domain holds no port). The target server gets the
+                    // same session only if it shares that host.
+                    var authCookie = new Cookie(asp, sessionIdCookie.Value, sessionIdCookie.Path, context.Request.Url.Host);
                     req.CookieContainer = new CookieContainer();
                     req.CookieContainer.Add(authCookie);
                 }

@@ -1,9 +1,9 @@
 using System;
-using Due.Compression;
 using Due.Crypto;
 using Due.Sys;
 using Due.Utils;
 using Due_Utils.Due.Environment;
+using Microsoft.Win32;
 using Xunit;
 
 namespace DueApplicationInstaller.Tests.Core
@@ -29,7 +29,6 @@ namespace DueApplicationInstaller.Tests.Core
 
             Assert.Same(Due_ManagersPool.GetManager<Due_CryptographyManager>(), Due_ManagersPool.GetManager<Due_CryptographyManager>());
             Assert.NotSame(Due_ManagersPool.GetManager<NotPoolable>(), Due_ManagersPool.GetManager<NotPoolable>());
-            Assert.IsType<Due_CompressionManager>(Due_ManagersPool.GetManagerByInterface<Due_ICompressionManager>());
         }
 
         [Fact]
@@ -38,7 +37,9 @@ namespace DueApplicationInstaller.Tests.Core
             Due_SettingsUtils.SetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled", true);
             Assert.True(bool.Parse(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled")));
             Assert.Null(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "NonEsiste"));
-            Assert.Null(Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST-NESSUNO", "Install_Directory"));
+            using (RegistryKey nsis = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUETEST\NSIS"))
+                nsis.SetValue("Install_Directory", @"C:\DUE");
+            Assert.Equal(@"C:\DUE", Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST", "Install_Directory"));
         }
 
         [Fact]

@@ -729,7 +729,7 @@ namespace Due.BootStrapper
             _log.InfoFormat("sqlServerInstallationFromLocalPackageRequested={0}", sqlServerInstallationFromLocalPackageRequested);
 
             bool productInstallationFromLocalPackageRequested = this.InstallProductFromLocalPackageHasBeenRequested;
-            _log.InfoFormat("sqlServerInstallationFromLocalPackageRequested={0}", productInstallationFromLocalPackageRequested);
+            _log.InfoFormat("productInstallationFromLocalPackageRequested={0}", productInstallationFromLocalPackageRequested);
 
             bool demoManagementRequested = this.DemoManagementHasBeenRequested;
             _log.InfoFormat("demoManagementRequested={0}", demoManagementRequested);
@@ -750,6 +750,7 @@ namespace Due.BootStrapper
             _log.InfoFormat("posDbCheckRequested={0}", posDbCheckRequested);
 
             _log.InfoFormat("DueReservedOperationHaveBeenRequested={0}",
+                installationAutoCheck ||
                 installationDelayedRunNow ||
                 prerequisiteInstallationFromLocalPackageRequested ||
                 sqlServerInstallationFromLocalPackageRequested ||
@@ -757,6 +758,7 @@ namespace Due.BootStrapper
                 demoManagementRequested ||
                 updateFromLocalPackageRequested ||
                 dbUpdateRequested ||
+                dbCheckEPOSRequested ||
                 binUpdateRequested ||
                 posDbCheckRequested);
             return installationAutoCheck ||
@@ -767,6 +769,7 @@ namespace Due.BootStrapper
                 demoManagementRequested ||
                 updateFromLocalPackageRequested ||
                 dbUpdateRequested ||
+                dbCheckEPOSRequested ||
                 binUpdateRequested ||
                 posDbCheckRequested;
         }
@@ -1837,13 +1840,6 @@ namespace Due.BootStrapper
                                 OnInfo(614676, "Ricerca aggiornamenti", "Non è stata trovata una licenza valida");
                                 Thread.Sleep(10000);
                             }
-
-                            _log.InfoFormat("workflow != null = {0}", workflow != null);
-                            if (workflow != null)
-                            {
-                                _log.InfoFormat("workflow = {0}", workflow.GetType().ToString());
-                                workflow.Execute();
-                            }
                         }
                     }
 
@@ -2101,7 +2097,7 @@ namespace Due.BootStrapper
                 Thread.Sleep(10000);
             }
             
-            this.InstallationDate = this.Context.InstallationDate;
+            this.InstallationDate = this.Context != null ? this.Context.InstallationDate : null;
             this.Completed = true;
          }
 
@@ -2116,7 +2112,7 @@ namespace Due.BootStrapper
             {
                 while (Due_ProcessUtils.IsRunning(bootstrapperExecutableFileName))
                 {
-
+                    Thread.Sleep(1000);
                 }
 
                 File.Delete(bootstrapperExecutableDesktopLookupPath);
@@ -2144,7 +2140,7 @@ namespace Due.BootStrapper
                         int processId = Process.GetCurrentProcess().Id;
                         while (Due_ProcessUtils.IsRunning(currentExecutableFileName, processId))
                         {
-
+                            Thread.Sleep(1000);
                         }
 
                         File.Delete(applicationInstallerExecutableDesktopLookupPath);
@@ -2197,7 +2193,7 @@ namespace Due.BootStrapper
                     string currentExecutableFileName = IOPath.GetFileName(currentExecutableFilePath);
                     _log.Debug("MustDeployExecutableInVelrovelDirectory:currentExecutableFileName = " + currentExecutableFileName);
 
-                    string preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, currentExecutableFileName);
+                    string preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, "selvaRio Installer.exe");
                     _log.Debug("MustDeployExecutableInVelrovelDirectory:finalExecutableFilePath = " + preferredExecutableFilePath);
 
                     bool preferredExecutableFileExists = File.Exists(preferredExecutableFilePath);
@@ -2311,8 +2307,6 @@ namespace Due.BootStrapper
                     string preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, currentExecutableFileName);
                     _log.Info("DeployExecutableInVelrovelDirectory:finalExecutableFilePath = " + preferredExecutableFilePath);
                     System.Threading.Thread.Sleep(10000);
-                    if (!"selvaRio Installer.exe".Equals(currentExecutableFileName))
-                    {
                         preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, "selvaRio Installer.exe");
                         _log.Info("DeployExecutableInVelrovelDirectory:finalExecutableFilePath " + preferredExecutableFilePath);
                         if (!preferredExecutableFilePath.Equals(currentExecutableFilePath))
@@ -2320,7 +2314,6 @@ namespace Due.BootStrapper
                             _log.Info("copying from " + currentExecutableFilePath + " to: " + preferredExecutableFilePath);
                             File.Copy(currentExecutableFilePath, preferredExecutableFilePath, true);
                         }
-                    }
                 }
             }
         }
@@ -2352,7 +2345,7 @@ namespace Due.BootStrapper
                     string currentExecutableFileName = IOPath.GetFileName(currentExecutableFilePath);
                     _log.Debug("CreateShortcutInDesktop:currentExecutableFileName = " + currentExecutableFileName);
 
-                    string preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, currentExecutableFileName);
+                    string preferredExecutableFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, "selvaRio Installer.exe");
                     _log.Debug("CreateShortcutInDesktop:finalExecutableFilePath = " + preferredExecutableFilePath);
 
                     string shortcutName = Due.ApplicationInstaller.Program.UpdaterName;
@@ -2549,7 +2542,7 @@ namespace Due.BootStrapper
 
                     Process p = new Process();
                     p.StartInfo.FileName = preferredExecutableFilePath;
-                    p.StartInfo.Arguments = "";
+                    p.StartInfo.Arguments = BuildArgumentsString();
                     p.Start();
                 }
             }
@@ -2560,9 +2553,9 @@ namespace Due.BootStrapper
             string arguments = string.Empty;
             foreach (string key  in this.Parameters.Keys)
             {
-                arguments += string.Format("/{0}=\"{1}\"", key, this.Parameters[key]);
+                arguments += string.Format("/{0}=\"{1}\" ", key, this.Parameters[key]);
             }
-            return arguments;
+            return arguments.TrimEnd();
         }
 
         private bool EnsureGlobalConnectionManager(string databaseName)

@@ -6,7 +6,10 @@ using System.Windows.Forms;
 
 using log4net;
 
+using Microsoft.Win32;
+
 using Due.ApplicationInstaller.Windows.Forms;
+using Due.BootStrapper;
 using Due.Events;
 using DueApplicationInstaller.Due.ApplicationInstaller.Utils;
 
@@ -77,6 +80,33 @@ namespace Due.ApplicationInstaller
         private void Execute()
         {
             _log.InfoFormat("Esecuzione con {0} parametri", _parameters.Count);
+
+            Due_BootStrapperWorkFlow workflow = new Due_BootStrapperWorkFlow();
+            workflow.Info = Workflow_Info;
+            workflow.Warning = Workflow_Warning;
+            workflow.Error = Workflow_Error;
+            workflow.UserActionRequested = Workflow_UserActionRequested;
+            workflow.FileSelectionRequested = Workflow_FileSelectionRequested;
+            workflow.StepStarted = (sender, e) => StepStarted(e.Step.Name);
+            workflow.StepCompleted = (sender, e) => StepCompleted(e.Step.Name, e.Step.Outcome);
+            workflow.Execute(_parameters);
+
+            StoreInstallationDate(workflow.InstallationDate);
+        }
+
+        /// <summary>
+        /// La data di installazione differita di un aggiornamento scaricato, letta all'avvio successivo.
+        /// </summary>
+        private static void StoreInstallationDate(DateTime? installationDate)
+        {
+            if (!installationDate.HasValue)
+            {
+                return;
+            }
+            using (RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUE\NSIS"))
+            {
+                regKey.SetValue("InstallationDate", installationDate.Value.ToString());
+            }
         }
 
         /// <summary>

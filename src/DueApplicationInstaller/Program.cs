@@ -50,6 +50,7 @@ namespace Due.ApplicationInstaller
                 Due_ManagersPool.AddManager(new Due_SqlServerInfoManager(
                     new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE"),
                     new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE")));
+                Due_ManagersPool.AddManager(new Due_ConnectionManager(new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE")));
 
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);

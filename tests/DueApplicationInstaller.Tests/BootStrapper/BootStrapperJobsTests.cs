@@ -281,17 +281,18 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         }
 
         [Theory]
-        [InlineData("/dbUpd=1 /dbType=Company")]
-        [InlineData("/checkPosDb=1")]
-        public void DatabaseJobs_WithNoServer_EndInTheHandledError(string job)
+        [InlineData("/dbUpd=1 /dbType=Company", "001_CMP_prova.sql")]
+        [InlineData("/checkPosDb=1", "creazione del database")]
+        public void DatabaseJobs_WithNoServer_EndInTheHandledError(string job, string error)
         {
-            InstalledInPlace();
+            string scripts = Directory.CreateDirectory(Path.Combine(InstalledInPlace() + "_Upgrades", "18.2.0.5", "update", "scripts")).FullName;
+            File.WriteAllText(Path.Combine(scripts, "001_CMP_prova.sql"), "SELECT 1");
 
             Due_BootStrapperWorkFlow workflow = Run(job.Split(' ').Concat(new[] { "/server=127.0.0.1,1", "/dbName=DD_PROVA", "/userName=sa", "/password=x" }).ToArray());
 
             Assert.True(workflow.Completed);
             AssertNoUnexpectedError();
-            Assert.NotEmpty(_errors);
+            Assert.Contains(_errors, e => e.Contains(error));
         }
 
         [Fact]

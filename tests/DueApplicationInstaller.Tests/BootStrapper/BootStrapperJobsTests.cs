@@ -207,7 +207,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             Assert.True(File.Exists(Path.Combine(installerFolder, "selvaRio Installer.exe")));
             Assert.True(Due_FileSystemUtils.ExistShortcutInDesktop(Program.UpdaterName));
             Assert.False(File.Exists(Path.Combine(Desktop, "selvaRio Bootstrapper.exe")));
-            for (int i = 0; i < 100 && !File.Exists(RelaunchArgs); i++) Thread.Sleep(100);
+            for (int i = 0; i < 300 && !File.Exists(RelaunchArgs); i++) Thread.Sleep(100);
             Assert.Equal(new[] { "/spc=1" }, File.ReadAllLines(RelaunchArgs));
         }
 

@@ -67,7 +67,7 @@ namespace Due.ApplicationInstaller.Windows.Forms
             step.CompletedAt = null;
             item.ImageKey = IMAGE_LOADING;
             item.EnsureVisible();
-            _lvwSteps.Refresh();
+            Application.DoEvents();
         }
 
         public void StepCompleted(string name, bool outcome)
@@ -75,13 +75,13 @@ namespace Due.ApplicationInstaller.Windows.Forms
             ListViewItem item = GetStepItem(name);
             ((Due_AI_StepInfo)item.Tag).CompletedAt = DateTime.Now;
             item.ImageKey = outcome ? IMAGE_DONE : IMAGE_ERROR;
-            _lvwSteps.Refresh();
+            Application.DoEvents();
         }
 
         public void ShowMessage(string title, string description)
         {
             _txtMessages.AppendText(string.Format("{0}: {1}{2}", title, description, System.Environment.NewLine));
-            _txtMessages.Refresh();
+            Application.DoEvents();
         }
 
         private ListViewItem GetStepItem(string name)

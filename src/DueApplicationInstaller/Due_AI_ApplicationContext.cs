@@ -43,6 +43,8 @@ namespace Due.ApplicationInstaller
             _notifyIcon.Text = Resources.NotifyIconText;
             _notifyIcon.Visible = true;
             _notifyIcon.ShowBalloonTip(BALLOON_TIMEOUT, Resources.NotifyIconStartupTitle, Resources.NotifyIconStartupText, ToolTipIcon.Info);
+            // un'esecuzione può chiudere il programma da sé (Environment.Exit): l'icona va tolta prima
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => _notifyIcon.Dispose();
 
             _processStatusForm = new Due_FrmProcessStatus();
             _processStatusForm.Show();

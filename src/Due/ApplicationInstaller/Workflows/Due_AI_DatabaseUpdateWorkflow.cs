@@ -93,11 +93,10 @@ namespace Due.ApplicationInstaller.Workflows
                 OnError(40012, "Aggiornamento del database", classicMessage, ex);
                 OnError(40013, "Aggiornamento del database", "L'aggiornamento del database è fallito.", null);
 
-                // This assumes that a failed update always fills ErrorDescriptor and puts a
-                // Due_AI_SimulateDatabaseUpdateErrorDescriptor under "ScriptInError"; otherwise
-                // the cast or lookup throws here, outside the guarded notifier.
-                Due_AI_SimulateDatabaseUpdateErrorDescriptor scriptInError = (Due_AI_SimulateDatabaseUpdateErrorDescriptor)updateStep.ErrorDescriptor.Context["ScriptInError"];
-                NotifyScriptError(scriptInError);
+                // Support is told only of a failing script: a failure before any script ran (e.g. the
+                // scripts folder missing) leaves no "ScriptInError".
+                Due_AI_SimulateDatabaseUpdateErrorDescriptor scriptInError = updateStep.ErrorDescriptor?.Context["ScriptInError"] as Due_AI_SimulateDatabaseUpdateErrorDescriptor;
+                if (scriptInError != null) NotifyScriptError(scriptInError);
             }
             else
             {

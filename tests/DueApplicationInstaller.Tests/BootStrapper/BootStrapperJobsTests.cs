@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading;
@@ -15,7 +13,6 @@ using Due.Data;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
-using Ionic.Zip;
 using Microsoft.Win32;
 using Stubs.UpgradeServer;
 using Xunit;
@@ -55,11 +52,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
 
         public BootStrapperJobsTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _stub = new UpgradeServerStub(Directory.CreateDirectory(Path.Combine(_case, "server")).FullName, "http://127.0.0.1:" + port + "/");
+            _stub = StandInFiles.StartUpgradeServer(Path.Combine(_case, "server"));
 
             Due_ManagersPool.AddManager(new Due_UpgradeServerProxyManager { UpgradeServerUrl = _stub.BaseUrl + "UpgradeServer/", RepositoryUrl = _stub.BaseUrl + "Repository/" });
             Due_ManagersPool.AddManager(new Due_SoftwareInstanceInfoManager { WorkFolderPath = Path.Combine(_case, "work") });
@@ -91,7 +84,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         private static string EmitInstaller()
         {
             Directory.CreateDirectory(InstallerFolder);
-            var name = new AssemblyName("selvaRio Installer") { Version = new Version(18, 2, 0, 5) };
+            var name = new AssemblyName("selvaRio Installer") { Version = new Version(18, 2, 0, 4) };
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Save, InstallerFolder);
             TypeBuilder type = assembly.DefineDynamicModule(name.Name + ".exe", name.Name + ".exe").DefineType("Program", TypeAttributes.Public);
             MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(string[]) });
@@ -158,22 +151,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
 
         private string ServerFile(string relativePath, string content = "x")
         {
-            string path = Path.Combine(_case, "server", relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, content);
-            return path;
-        }
-
-        private static string Zip(string path, params string[] entries)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var zip = new ZipFile())
-            {
-                foreach (string entry in entries)
-                    zip.AddEntry(entry, entry == "ReadMe.txt" ? "Aggiornamento selvaRio\r\nVersione 18.2.6" : "x");
-                zip.Save(path);
-            }
-            return path;
+            return StandInFiles.WriteFile(Path.Combine(_case, "server", relativePath), content);
         }
 
         #endregion
@@ -219,7 +197,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             DesktopFile("Due Update.lnk");
             Due_FileSystemUtils.CreateApplicationShortcutInDesktop("Due Update", "/old/Due Update.exe");
             ServerFile("Repository/Support/assistenza.exe");
-            Zip(Path.Combine(_case, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
+            StandInFiles.Zip(Path.Combine(_case, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
             _restore.Add(() => Directory.Delete(Path.Combine(InstallerFolder, "selvarioNews"), true));
 
             Due_BootStrapperWorkFlow workflow = Run();
@@ -239,7 +217,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             Product(Path.Combine(_case, "selvario", "DUE"), installed: false);
             Seed("ApplicationInstaller", "PrerequisitesInstalled", null);
             Seed("ApplicationInstaller", "UserSkippedSQLServerInstallation", null);
-            Zip(Path.Combine(_case, "server/Lookup/Prerequisites/prerequisiti.zip"), "setup.exe");
+            StandInFiles.Zip(Path.Combine(_case, "server/Lookup/Prerequisites/prerequisiti.zip"), "setup.exe");
 
             Run();
             Assert.Equal(new[] { "Installazione dei prerequisiti" }, _questions);
@@ -258,7 +236,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         public void LocalPackage_IsCheckedUnpackedAndInstalled()
         {
             string product = InstalledInPlace();
-            string package = Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt", "selvario.main.exe");
+            string package = StandInFiles.Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt", "selvario.main.exe");
             PropertyInfo applicationContext = typeof(Program).GetProperty("ApplicationContext");
             using (var context = new Due_AI_ApplicationContext(new Hashtable()))
             {
@@ -274,7 +252,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             }
 
             AssertNoUnexpectedError();
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(product + "_Upgrades", "18.2.0.6"), "ReadMe.txt", SearchOption.AllDirectories));
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine(product + "_Upgrades", "18.2.0.5"), "ReadMe.txt", SearchOption.AllDirectories));
             Assert.Equal(new[] { "Installazione aggiornamento" }, _questions); // the backup, declined
             Assert.DoesNotContain("Analisi dell'aggiornamento", _failedSteps);
             Assert.Contains("Installazione dell'aggiornamento", _failedSteps); // the package holds no installer
@@ -285,7 +263,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         [InlineData("/checkPosDb=1", "creazione del database")]
         public void DatabaseJobs_WithNoServer_EndInTheHandledError(string job, string error)
         {
-            string scripts = Directory.CreateDirectory(Path.Combine(InstalledInPlace() + "_Upgrades", "18.2.0.5", "update", "scripts")).FullName;
+            string scripts = Directory.CreateDirectory(Path.Combine(InstalledInPlace() + "_Upgrades", "18.2.0.4", "update", "scripts")).FullName;
             File.WriteAllText(Path.Combine(scripts, "001_CMP_prova.sql"), "SELECT 1");
 
             Due_BootStrapperWorkFlow workflow = Run(job.Split(' ').Concat(new[] { "/server=127.0.0.1,1", "/dbName=DD_PROVA", "/userName=sa", "/password=x" }).ToArray());
@@ -337,7 +315,7 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         public void ScheduledInstallation_OfTheVersionAlreadyInstalled_IsRevoked()
         {
             string product = InstalledInPlace();
-            Directory.CreateDirectory(Path.Combine(product + "_Upgrades", "18.2.0.5"));
+            Directory.CreateDirectory(Path.Combine(product + "_Upgrades", "18.2.0.4"));
             SetValue(@"DUE\NSIS", "InstallationDate", DateTime.Now.AddDays(-1).ToString());
 
             Due_BootStrapperWorkFlow workflow = Run();

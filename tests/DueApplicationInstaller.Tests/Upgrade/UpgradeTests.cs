@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Due.ApplicationInfo;
 using Due.BootStrapper;
@@ -12,7 +10,6 @@ using Due.Errors;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
-using Ionic.Zip;
 using Stubs.UpgradeServer;
 using Xunit;
 
@@ -38,11 +35,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
             SetInstallDirectory(_installDir);
             Due_SettingsUtils.SetConfigurationValueFromRegistry("DUE", "LicenseKey", "");
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _stub = new UpgradeServerStub(Directory.CreateDirectory(Path.Combine(_root, "server")).FullName, "http://127.0.0.1:" + port + "/");
+            _stub = StandInFiles.StartUpgradeServer(Path.Combine(_root, "server"));
 
             Due_ManagersPool.AddManager(new Due_UpgradeServerProxyManager { UpgradeServerUrl = _stub.BaseUrl + "UpgradeServer/", RepositoryUrl = _stub.BaseUrl + "Repository/" });
             _info = new AutoDiscoveringSoftwareInfoManager { WorkFolderPath = Path.Combine(_root, "work") };
@@ -64,22 +57,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
 
         private string ServerFile(string relativePath, string content = "x")
         {
-            string path = Path.Combine(_root, "server", relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, content);
-            return path;
-        }
-
-        private static string Zip(string path, params string[] entries)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var zip = new ZipFile())
-            {
-                foreach (string entry in entries)
-                    zip.AddEntry(entry, entry.StartsWith("ReadMe") ? "Aggiornamento selvaRio\r\nVersione 18.2.5" : "x");
-                zip.Save(path);
-            }
-            return path;
+            return StandInFiles.WriteFile(Path.Combine(_root, "server", relativePath), content);
         }
 
         [Fact]
@@ -87,9 +65,9 @@ namespace DueApplicationInstaller.Tests.Upgrade
         {
             ServerFile("Repository/Support/assistenza.exe");
             ServerFile("Repository/requisites/framework/ndp48-web.exe");
-            Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
-            Zip(Path.Combine(_root, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
-            Zip(Path.Combine(_root, "server/Repository/RustDesk/rustdesk_v1.2.zip"), "rustdesk.txt");
+            StandInFiles.Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
+            StandInFiles.Zip(Path.Combine(_root, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
+            StandInFiles.Zip(Path.Combine(_root, "server/Repository/RustDesk/rustdesk_v1.2.zip"), "rustdesk.txt");
             var handler = new Due_UpgradeHandler();
             int progressEvents = 0;
 
@@ -110,7 +88,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
         [Fact]
         public void SideTools_AlreadyDownloadedOrNotListed()
         {
-            Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
+            StandInFiles.Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
             Directory.CreateDirectory(Path.Combine(_root, "server/Repository/FE/19"));
             var handler = new Due_UpgradeHandler();
 
@@ -131,7 +109,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
         [Fact]
         public void ManualUpdatePackage_CheckedVersionReadAndUnpacked_ThenItsScriptsAndInstaller()
         {
-            string package = Zip(Path.Combine(_root, "manual.zip"), "ReadMe.txt", "setup.update", "scripts/A_CMP_1.sql", "scripts/B_POS_1.sql");
+            string package = StandInFiles.Zip(Path.Combine(_root, "manual.zip"), "ReadMe.txt", "setup.update", "scripts/A_CMP_1.sql", "scripts/B_POS_1.sql");
             var handler = new Due_UpgradeHandler { UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage };
 
             handler.CopyManualUpdatePackageToTempFile(package);
@@ -148,7 +126,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
         public void ManualUpdatePackage_WithoutReadMe_IsRefused()
         {
             var handler = new Due_UpgradeHandler { UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage };
-            handler.CopyManualUpdatePackageToTempFile(Zip(Path.Combine(_root, "manual.zip"), "setup.update"));
+            handler.CopyManualUpdatePackageToTempFile(StandInFiles.Zip(Path.Combine(_root, "manual.zip"), "setup.update"));
             Assert.Throws<InvalidOperationException>(() => handler.AnalyzeManualProductUpdatePackageValidity());
         }
 
@@ -178,9 +156,9 @@ namespace DueApplicationInstaller.Tests.Upgrade
         [Fact]
         public void Lookups_PrerequisitesAndSetupsDownloadedAndUnpacked_ServiceVersion_ErrorReport()
         {
-            Zip(Path.Combine(_root, "server/Lookup/Prerequisites/prerequisiti.zip"), "vcredist.exe");
-            Zip(Path.Combine(_root, "server/Lookup/SqlServerSetup/sqlserver.zip"), "setup.exe");
-            Zip(Path.Combine(_root, "server/Lookup/ProductFullSetup/3/selvario.zip"), "install.exe");
+            StandInFiles.Zip(Path.Combine(_root, "server/Lookup/Prerequisites/prerequisiti.zip"), "vcredist.exe");
+            StandInFiles.Zip(Path.Combine(_root, "server/Lookup/SqlServerSetup/sqlserver.zip"), "setup.exe");
+            StandInFiles.Zip(Path.Combine(_root, "server/Lookup/ProductFullSetup/3/selvario.zip"), "install.exe");
             ServerFile("Lookup/ServiceVersion.txt", "7");
             var handler = new Due_UpgradeHandler();
 
@@ -207,7 +185,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
         public void LocalPrerequisitesPackage_TakenAndUnpacked()
         {
             var handler = new Due_UpgradeHandler();
-            handler.PrepareLocalPrerequisitesSetupPackage(Zip(Path.Combine(_root, "local", "prerequisiti.zip"), "vcredist.exe"));
+            handler.PrepareLocalPrerequisitesSetupPackage(StandInFiles.Zip(Path.Combine(_root, "local", "prerequisiti.zip"), "vcredist.exe"));
             handler.DecompressPrerequisites();
             Assert.True(File.Exists(Path.Combine(handler.PrerequisitesDecompressedFolder, "vcredist.exe")));
         }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
@@ -17,7 +15,6 @@ using Due.Events;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
-using Ionic.Zip;
 using Stubs.UpgradeServer;
 
 namespace DueApplicationInstaller.Tests.Workflows
@@ -53,11 +50,7 @@ namespace DueApplicationInstaller.Tests.Workflows
             Set(@"DUE\NSIS|InstallationDate", "");
             Set("DUE|server", "");
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _stub = new UpgradeServerStub(Directory.CreateDirectory(Path.Combine(Root, "server")).FullName, "http://127.0.0.1:" + port + "/");
+            _stub = StandInFiles.StartUpgradeServer(Path.Combine(Root, "server"));
             Due_ManagersPool.AddManager(new Due_UpgradeServerProxyManager
             {
                 UpgradeServerUrl = online ? _stub.BaseUrl + "UpgradeServer/" : "http://127.0.0.1:1/",
@@ -124,23 +117,12 @@ namespace DueApplicationInstaller.Tests.Workflows
 
         public string ServerFile(string relativePath, string content = "x")
         {
-            string path = Path.Combine(Root, "server", relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, content);
-            return path;
+            return StandInFiles.WriteFile(Path.Combine(Root, "server", relativePath), content);
         }
 
         public string Zip(string relativePath, params string[] entries)
         {
-            string path = Path.Combine(Root, relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var zip = new ZipFile())
-            {
-                foreach (string entry in entries)
-                    zip.AddEntry(entry, entry == "ReadMe.txt" ? "Aggiornamento selvaRio\r\nVersione 18.2.5" : "x");
-                zip.Save(path);
-            }
-            return path;
+            return StandInFiles.Zip(Path.Combine(Root, relativePath), entries);
         }
 
         public static string Get(string sectionAndKey)

@@ -452,15 +452,7 @@ namespace FenreTix.Classes.SystemCore
             set;
         }
 
-        #region MITEBEX_Initialize<MITEBEX_ICode>, MITEBEX_IValid, MITEBEX_IResettable Members
-        /// <summary>
-        /// Initializes the core with the given key, keeping its current data source.
-        /// </summary>
-        public void Initialize(MITEBEX_ICode k, MITEBEX_IIdentityProfile identity)
-        {
-            Initialize(k, DataSource, identity);
-        }
-
+        #region MITEBEX_IValid, MITEBEX_IResettable Members
         /// <summary>
         /// The core is valid once its product data are loaded.
         /// </summary>

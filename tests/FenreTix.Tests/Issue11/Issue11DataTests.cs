@@ -15,7 +15,7 @@ namespace FenreTix.Tests.Issue11
 {
     public class Issue11DataTests
     {
-        private static string NewFolder()
+        internal static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "i11_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);

@@ -27,11 +27,6 @@ namespace FenreTix.Tests.Issue11
             protected override string GetFileName() { return Path.Combine(TargetFolder.FullName, string.Format(FileNameFormat, 1)); }
         }
 
-        private static DirectoryInfo NewFolder()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "i11d_" + Guid.NewGuid().ToString("N")));
-        }
-
         [Fact]
         public void ProcessDriver_StartsWatchesAndStops_AndKeepsItsStartConfigurationAsXml()
         {
@@ -99,7 +94,7 @@ namespace FenreTix.Tests.Issue11
         public void MessageTemplate_KeepsItsStylesheetInAStore()
         {
             MITEBEX_IIdentityProfile admin = MITEBEX_IdentityProfile.CreateSuperAdministrator();
-            var store = new MITEBEX_FileDAL(new MITEBEX_RootService(), NewFolder().FullName, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
+            var store = new MITEBEX_FileDAL(new MITEBEX_RootService(), Issue11DataTests.NewFolder(), MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
             store.ItemFileExtension = ".xsl";
             store.BackupFileExtension = ".bak";
             store.CodeType = typeof(MITEBEX_StringCode);
@@ -123,7 +118,7 @@ namespace FenreTix.Tests.Issue11
         [Fact]
         public void FileBufferedWriter_FlushesIntoItsFolder_AndCleansUp()
         {
-            DirectoryInfo folder = NewFolder();
+            DirectoryInfo folder = new DirectoryInfo(Issue11DataTests.NewFolder());
             var writer = new EventsFileWriter(folder);
             writer.Add(new MITEBEX_Event("primo", "evento con una descrizione lunga"));
             writer.Add(new MITEBEX_Event("secondo", "altro evento"));

@@ -28,8 +28,7 @@ namespace FenreTix.Tests.Issue11
         [Fact]
         public void Bitmap_SavesAsJpegAndPng_AndResamplesIntoALetterbox()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "i11_draw_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = Issue11DataTests.NewFolder();
             using (Bitmap bmp = RedBitmap(40, 20))
             {
                 var jpg = new MemoryStream();

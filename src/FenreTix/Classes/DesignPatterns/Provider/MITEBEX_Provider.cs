@@ -942,17 +942,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             }
             else
             {
-                Type t = null;
                 // The first factory able to generate the key gives the type, as in
                 // GetNewItemInstanceFromKey.
-                foreach (MITEBEX_IAbstractFactory factory in Factories)
-                {
-                    if (factory.CanGenerateInstancesOfKey(key))
-                    {
-                        t = factory.GetRequestedObjectTypeFromKey(key);
-                        break;
-                    }
-                }
+                MITEBEX_IAbstractFactory keyFactory = FindFactoryAbleToGenerateInstancesOfKey(key);
+                Type t = keyFactory == null ? null : keyFactory.GetRequestedObjectTypeFromKey(key);
 
                 if (t == null)
                 {

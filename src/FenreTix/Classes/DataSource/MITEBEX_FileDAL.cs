@@ -147,13 +147,9 @@ namespace FenreTix.Classes.DataSource
         public override MITEBEX_ICode FindResourceByCode(MITEBEX_ICode itemCode, MITEBEX_ICode resourceCode, bool generateNewResourceCodeIfNotFound)
         {
             string path = GetResourceFileFullPathForItemKey(itemCode, resourceCode);
-            if (File.Exists(path))
+            if (File.Exists(path) || generateNewResourceCodeIfNotFound)
             {
                 //si existe devolvemos un código de recursos a partir de el, que especializa al código genérico de recurso
-                return new MITEBEX_FSResource(new FileInfo(path), resourceCode.Value);
-            }
-            if (generateNewResourceCodeIfNotFound)
-            {
                 return new MITEBEX_FSResource(new FileInfo(path), resourceCode.Value);
             }
             return null;

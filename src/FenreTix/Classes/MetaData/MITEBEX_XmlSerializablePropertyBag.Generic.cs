@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
 using FenreTix.Classes.Security;
@@ -297,9 +296,7 @@ namespace FenreTix.Classes.MetaData
 
         private void CheckItemValidity(T value)
         {
-            if (value == null || !CheckItemsValidityByReflectionInspection()) { return; }
-            PropertyInfo isValid = value.GetType().GetProperty("IsValid", typeof(bool));
-            if (isValid != null && !(bool)isValid.GetValue(value, null))
+            if (value != null && CheckItemsValidityByReflectionInspection() && !MITEBEX_Utils.IsValidByReflection(value))
             {
                 throw new MITEBEX_ArgumentException(5934L, "Cannot add the invalid value '" + value + "' to " + GetType(), "value");
             }

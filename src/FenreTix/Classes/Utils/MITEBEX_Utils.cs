@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 
@@ -153,6 +154,16 @@ namespace FenreTix.Classes.Utils
         #endregion
 
         #region collections
+
+        /// <summary>
+        /// The rule of the lists and bags that check their items by reflection: an item is
+        /// invalid only when it has a bool IsValid property that reads false.
+        /// </summary>
+        public static bool IsValidByReflection(object item)
+        {
+            PropertyInfo isValid = item.GetType().GetProperty("IsValid", typeof(bool));
+            return isValid == null || (bool)isValid.GetValue(item, null);
+        }
 
         public static int CountTrueValues(bool[] values)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
 using FenreTix.Classes.Security;
@@ -77,13 +76,9 @@ namespace FenreTix.Classes.Xml
                 return;
             }
 
-            if (CheckItemsValidityByReflectionInspection())
+            if (CheckItemsValidityByReflectionInspection() && !MITEBEX_Utils.IsValidByReflection(item))
             {
-                PropertyInfo isValid = item.GetType().GetProperty("IsValid", typeof(bool));
-                if (isValid != null && !(bool)isValid.GetValue(item, null))
-                {
-                    throw new MITEBEX_ArgumentException(5921L, "Cannot add the invalid item '" + item + "' to " + GetType(), "item");
-                }
+                throw new MITEBEX_ArgumentException(5921L, "Cannot add the invalid item '" + item + "' to " + GetType(), "item");
             }
         }
 

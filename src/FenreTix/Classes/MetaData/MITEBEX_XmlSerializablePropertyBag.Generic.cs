@@ -244,7 +244,7 @@ namespace FenreTix.Classes.MetaData
         public KeyValuePair<string, T>[] FindAsArrayBySearchString(string searchString, MITEBEX_IIdentityProfile identity)
         {
             if (!MITEBEX_Utils.HasReadableContent(searchString)) { return ToArray(); }
-            return _internalList.Where(kvp => Matches(kvp.Key, searchString) || Matches(MITEBEX_Utils.SafeCastToString(kvp.Value), searchString)).ToArray();
+            return _internalList.Where(kvp => MITEBEX_Utils.ContainsIgnoreCase(kvp.Key, searchString) || MITEBEX_Utils.ContainsIgnoreCase(MITEBEX_Utils.SafeCastToString(kvp.Value), searchString)).ToArray();
         }
 
         public DataSet FindAsDataSetBySearchString(string searchString, MITEBEX_IIdentityProfile identity)
@@ -300,11 +300,6 @@ namespace FenreTix.Classes.MetaData
             {
                 throw new MITEBEX_ArgumentException(5934L, "Cannot add the invalid value '" + value + "' to " + GetType(), "value");
             }
-        }
-
-        private static bool Matches(string text, string searchString)
-        {
-            return text != null && text.IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0;
         }
 
         private static DataSet GetDataSet(IEnumerable<KeyValuePair<string, T>> items, bool withKeys, bool withValues)

@@ -129,6 +129,14 @@ namespace FenreTix.Classes.Utils
         }
 
         /// <summary>
+        /// The search rule of the lists and bags: text holds searchString, ignoring case.
+        /// </summary>
+        public static bool ContainsIgnoreCase(string text, string searchString)
+        {
+            return text != null && text.IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0;
+        }
+
+        /// <summary>
         /// Trims every item in place; null items stay null.
         /// </summary>
         public static void SafeTrim(string[] values)

@@ -297,7 +297,7 @@ namespace FenreTix.Classes.Xml
         public virtual T[] FindAsArrayBySearchString(string searchString, MITEBEX_IIdentityProfile identity)
         {
             if (!MITEBEX_Utils.HasReadableContent(searchString)) { return ToArray(); }
-            return _items.FindAll(i => MITEBEX_Utils.SafeCastToString(i).IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0).ToArray();
+            return _items.FindAll(i => MITEBEX_Utils.ContainsIgnoreCase(MITEBEX_Utils.SafeCastToString(i), searchString)).ToArray();
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.Utils;
+using FenreTix.Classes.Xml;
 using Xunit;
 
 namespace FenreTix.Tests.Issue8
@@ -23,9 +24,7 @@ namespace FenreTix.Tests.Issue8
 
         internal static XmlNode Xml(string xml)
         {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
+            return MITEBEX_UtilsXml.GetDocumentElementFromXmlString(xml);
         }
 
         internal static T NewStore<T>(string folder, string code) where T : MITEBEX_FSDAL

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
 using FenreTix.Classes.Security;
@@ -77,13 +76,9 @@ namespace FenreTix.Classes.Xml
                 return;
             }
 
-            if (CheckItemsValidityByReflectionInspection())
+            if (CheckItemsValidityByReflectionInspection() && !MITEBEX_Utils.IsValidByReflection(item))
             {
-                PropertyInfo isValid = item.GetType().GetProperty("IsValid", typeof(bool));
-                if (isValid != null && !(bool)isValid.GetValue(item, null))
-                {
-                    throw new MITEBEX_ArgumentException(5921L, "Cannot add the invalid item '" + item + "' to " + GetType(), "item");
-                }
+                throw new MITEBEX_ArgumentException(5921L, "Cannot add the invalid item '" + item + "' to " + GetType(), "item");
             }
         }
 
@@ -302,7 +297,7 @@ namespace FenreTix.Classes.Xml
         public virtual T[] FindAsArrayBySearchString(string searchString, MITEBEX_IIdentityProfile identity)
         {
             if (!MITEBEX_Utils.HasReadableContent(searchString)) { return ToArray(); }
-            return _items.FindAll(i => MITEBEX_Utils.SafeCastToString(i).IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0).ToArray();
+            return _items.FindAll(i => MITEBEX_Utils.ContainsIgnoreCase(MITEBEX_Utils.SafeCastToString(i), searchString)).ToArray();
         }
 
         /// <summary>

@@ -6,11 +6,10 @@ using System.Windows.Forms;
 
 using log4net;
 
-using Microsoft.Win32;
-
 using Due.ApplicationInstaller.Windows.Forms;
 using Due.BootStrapper;
 using Due.Events;
+using Due.Utils;
 using DueApplicationInstaller.Due.ApplicationInstaller.Utils;
 
 using Resources = DueApplicationInstaller.Resources;
@@ -105,10 +104,7 @@ namespace Due.ApplicationInstaller
             {
                 return;
             }
-            using (RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUE\NSIS"))
-            {
-                regKey.SetValue("InstallationDate", installationDate.Value.ToString());
-            }
+            Due_SettingsUtils.SetConfigurationValueFromRegistry(@"DUE\NSIS", "InstallationDate", installationDate.Value);
         }
 
         /// <summary>

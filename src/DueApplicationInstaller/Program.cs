@@ -47,10 +47,9 @@ namespace Due.ApplicationInstaller
             {
                 Hashtable parameters = ParseArguments(args);
 
-                Due_ManagersPool.AddManager(new Due_SqlServerInfoManager(
-                    new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE"),
-                    new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE")));
-                Due_ManagersPool.AddManager(new Due_ConnectionManager(new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE")));
+                Due_SqlRegistryCurrentApplicationInstanceConnectionProvider connectionProvider = new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE");
+                Due_ManagersPool.AddManager(new Due_SqlServerInfoManager(connectionProvider, connectionProvider));
+                Due_ManagersPool.AddManager(new Due_ConnectionManager(connectionProvider));
 
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);

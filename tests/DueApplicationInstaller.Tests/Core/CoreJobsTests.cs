@@ -74,12 +74,10 @@ namespace DueApplicationInstaller.Tests.Core
             string root = Path.Combine(Path.GetTempPath(), "due-zip-" + Guid.NewGuid().ToString("N"));
             try
             {
-                Directory.CreateDirectory(Path.Combine(root, "src", "sub"));
-                Directory.CreateDirectory(Path.Combine(root, "src", "Log"));
-                File.WriteAllText(Path.Combine(root, "src", "a.txt"), "A");
-                File.WriteAllText(Path.Combine(root, "src", "b.tmp"), "B");
-                File.WriteAllText(Path.Combine(root, "src", "sub", "c.txt"), "C");
-                File.WriteAllText(Path.Combine(root, "src", "Log", "d.txt"), "D");
+                StandInFiles.WriteFile(Path.Combine(root, "src", "a.txt"), "A");
+                StandInFiles.WriteFile(Path.Combine(root, "src", "b.tmp"), "B");
+                StandInFiles.WriteFile(Path.Combine(root, "src", "sub", "c.txt"), "C");
+                StandInFiles.WriteFile(Path.Combine(root, "src", "Log", "d.txt"), "D");
                 var zip = new FileInfo(Path.Combine(root, "backup.zip"));
 
                 Due_ICompressionManager manager = Due_ManagersPool.GetManagerByInterface<Due_ICompressionManager>();

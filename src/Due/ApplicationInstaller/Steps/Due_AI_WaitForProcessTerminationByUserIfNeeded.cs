@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Threading;
 using Due.Events;
@@ -27,7 +26,7 @@ namespace Due.ApplicationInstaller.Steps
         /// <param name="label">Name shown to the user</param>
         public Due_AI_WaitForProcessTerminationByUserIfNeeded(Due_AI_IContext context, string exeName, string label) : base(context)
         {
-            _processName = exeName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ? exeName.Substring(0, exeName.Length - 4) : exeName;
+            _processName = exeName;
             _label = label;
         }
 

@@ -34,7 +34,6 @@ namespace Due.ApplicationInstaller.Steps
             try
             {
                 string folder = _context.DueInfoManager.GetNewTempFolderPath();
-                Directory.CreateDirectory(folder);
                 string package = Path.Combine(folder, _demo.FileName);
 
                 _log.InfoFormat("Downloading demo {0}...", _demo.Name);

@@ -15,24 +15,16 @@ namespace Due.ApplicationInstaller.Steps
     /// clones, company scripts on the others). Every failing script is collected in
     /// ErrorDescriptor.Context["ScriptsInError"].
     /// </summary>
-    public class Due_AI_SimulateCompanyDatabasesUpdate : Due_AI_AWorkflowStep
+    public class Due_AI_SimulateCompanyDatabasesUpdate : Due_AI_ARunUpdateScriptsStep
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(Due_AI_SimulateCompanyDatabasesUpdate));
-
-        public event EventHandler<ScriptExecutingEventArgs> ScriptExecuting;
-        public event EventHandler<ScriptExecutedEventArgs> ScriptExecuted;
-        public event EventHandler<ScriptExecutionErrorEventArgs> ScriptExecutionError;
 
         public override string Name
         {
             get { return "Simulazione dell'aggiornamento dei database"; }
         }
 
-        public Due_AI_SimulateCompanyDatabasesUpdate(Due_AI_IContext context) : base(context)
-        {
-            if (context.UpgradeHandler == null) throw new ArgumentException("context.UpgradeHandler can not be null");
-            if (context.SqlScriptsManager == null) throw new ArgumentException("context.SqlScriptsManager can not be null");
-        }
+        public Due_AI_SimulateCompanyDatabasesUpdate(Due_AI_IContext context) : base(context) { }
 
         protected override void InternalExecute()
         {
@@ -47,22 +39,13 @@ namespace Due.ApplicationInstaller.Steps
                     var builder = new SqlConnectionStringBuilder(new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE").GetNewConnection().ConnectionString);
                     builder.InitialCatalog = clone;
 
-                    foreach (FileInfo script in Due_AI_UpdateSpecifiedDatabase.GetUpdateScripts(_context, dbType))
+                    foreach (FileInfo script in GetUpdateScripts(dbType))
                     {
                         string scriptName = string.Format("{0} - {1}", clone, script.Name);
-                        if (ScriptExecuting != null) ScriptExecuting(this, new ScriptExecutingEventArgs(scriptName));
-                        try
-                        {
-                            using (var connection = new SqlConnection(builder.ConnectionString))
-                                _context.SqlScriptsManager.Execute(script, connection);
-                            if (ScriptExecuted != null) ScriptExecuted(this, new ScriptExecutedEventArgs(scriptName));
-                        }
-                        catch (Exception ex)
-                        {
-                            if (ScriptExecutionError != null) ScriptExecutionError(this, new ScriptExecutionErrorEventArgs(scriptName));
+                        Exception error = ExecuteScript(script, builder.ConnectionString, scriptName);
+                        if (error != null)
                             scriptsInError.Add(new Due_AI_SimulateDatabaseUpdateErrorDescriptor(scriptName,
-                                string.Format("Errore nello script {0} sul database {1}.", script.Name, clone), ex.Message, ex, _log, script));
-                        }
+                                string.Format("Errore nello script {0} sul database {1}.", script.Name, clone), error.Message, error, _log, script));
                     }
                 }
             }

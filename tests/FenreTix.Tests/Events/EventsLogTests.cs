@@ -10,9 +10,9 @@ using log4net.Core;
 using log4net.Repository.Hierarchy;
 using Xunit;
 
-namespace FenreTix.Tests.Issue10
+namespace FenreTix.Tests.Events
 {
-    public class Issue10EventsLogTests
+    public class EventsLogTests
     {
         [Fact]
         public void EventAndEventsList_GoToXmlAndBack()

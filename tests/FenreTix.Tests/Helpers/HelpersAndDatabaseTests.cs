@@ -13,12 +13,13 @@ using FenreTix.Classes.DesignPatterns.Adapter;
 using FenreTix.Classes.DesignPatterns.Builder;
 using FenreTix.Classes.DesignPatterns.Observer;
 using FenreTix.Classes.MetaData;
+using FenreTix.Tests.Stores;
 using Mono.Data.Sqlite;
 using Xunit;
 
-namespace FenreTix.Tests.Issue8
+namespace FenreTix.Tests.Helpers
 {
-    public class Issue8MiscTests
+    public class HelpersAndDatabaseTests
     {
         [Fact]
         public void ArgumentsProcessor_ParsesNameValuePairs_AndRefusesDuplicates()
@@ -121,10 +122,10 @@ namespace FenreTix.Tests.Issue8
             var root = new MITEBEX_RootService();
             // The proxy factory service reads its connection from its data source when initialized
             var config = new MITEBEX_DbProxyFactoryService(root) { ConnectionType = typeof(SqliteConnection), ConnectionString = "Data Source=" + file };
-            var configStore = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "config");
-            configStore.SaveData(config.ToXmlNode(), new MITEBEX_StringCode("db"), MITEBEX_DataSourceSaveMode.AllowOverwrite, Issue8StoreTests.Admin);
+            var configStore = StoreTests.NewStore<MITEBEX_FileDAL>(StoreTests.NewFolder(), "config");
+            configStore.SaveData(config.ToXmlNode(), new MITEBEX_StringCode("db"), MITEBEX_DataSourceSaveMode.AllowOverwrite, StoreTests.Admin);
             var proxies = new MITEBEX_DbProxyFactoryService(root);
-            proxies.Initialize(new MITEBEX_StringCode("db"), configStore, Issue8StoreTests.Admin);
+            proxies.Initialize(new MITEBEX_StringCode("db"), configStore, StoreTests.Admin);
             root.Attach(proxies);
             proxies.GetNewProxy().ExecuteNonQueryCommand("CREATE TABLE items (pk TEXT); CREATE TABLE res (pk TEXT, code TEXT);"
                 + "INSERT INTO items VALUES ('a'); INSERT INTO items VALUES ('b'); INSERT INTO res VALUES ('a', 'r1'); INSERT INTO res VALUES ('b', 'r2');", null);
@@ -136,13 +137,13 @@ namespace FenreTix.Tests.Issue8
 
             Assert.Equal(new[] { "a", "b" }, Array.ConvertAll(dal.GetAllKeys(), k => k.Value));
             Assert.Equal(new[] { "r1" }, Array.ConvertAll(dal.GetAllResourcesCodes(new MITEBEX_StringCode("a")), k => k.Value));
-            using (var reader = (IDataReader)dal.ExecuteScript("SELECT pk FROM items WHERE pk = @k", "Text", "ExecuteReader", new Dictionary<string, object> { { "@k", "b" } }, Issue8StoreTests.Admin))
+            using (var reader = (IDataReader)dal.ExecuteScript("SELECT pk FROM items WHERE pk = @k", "Text", "ExecuteReader", new Dictionary<string, object> { { "@k", "b" } }, StoreTests.Admin))
             {
                 Assert.True(reader.Read());
                 Assert.Equal("b", reader.GetString(0));
             }
-            dal.DeleteData(new MITEBEX_StringCode("a"), Issue8StoreTests.Admin);
-            Assert.Equal(1L, Convert.ToInt64(dal.ExecuteScript("SELECT COUNT(*) FROM items", "Text", "ExecuteScalar", null, Issue8StoreTests.Admin)));
+            dal.DeleteData(new MITEBEX_StringCode("a"), StoreTests.Admin);
+            Assert.Equal(1L, Convert.ToInt64(dal.ExecuteScript("SELECT COUNT(*) FROM items", "Text", "ExecuteScalar", null, StoreTests.Admin)));
             File.Delete(file);
         }
 

@@ -12,11 +12,12 @@ using System.Web;
 using System.Web.Hosting;
 using FenreTix.Classes.Drawing;
 using FenreTix.Classes.Web;
+using FenreTix.Tests.Data;
 using Xunit;
 
-namespace FenreTix.Tests.Issue11
+namespace FenreTix.Tests.Web
 {
-    public class Issue11WebTests
+    public class WebTests
     {
         private static Bitmap RedBitmap(int w, int h)
         {
@@ -28,7 +29,7 @@ namespace FenreTix.Tests.Issue11
         [Fact]
         public void Bitmap_SavesAsJpegAndPng_AndResamplesIntoALetterbox()
         {
-            string dir = Issue11DataTests.NewFolder();
+            string dir = DataTests.NewFolder();
             using (Bitmap bmp = RedBitmap(40, 20))
             {
                 var jpg = new MemoryStream();
@@ -136,7 +137,7 @@ namespace FenreTix.Tests.Issue11
         }
     }
 
-    public class Issue11WakeOnLanTests
+    public class WakeOnLanTests
     {
         /// <summary>
         /// Runs in its own application domain, whose configuration is the test assembly's: once a
@@ -163,7 +164,7 @@ namespace FenreTix.Tests.Issue11
                 try { socket.Bind(new IPEndPoint(IPAddress.Loopback, 40909)); receiver = socket; }
                 catch (SocketException) when (attempt < 150) { socket.Close(); Thread.Sleep(200); }
             }
-            string bin = Path.GetDirectoryName(typeof(Issue11WakeOnLanTests).Assembly.Location);
+            string bin = Path.GetDirectoryName(typeof(WakeOnLanTests).Assembly.Location);
             AppDomain domain = AppDomain.CreateDomain("Issue11WakeOnLan", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "FenreTix.Tests.dll.config") });
             using (receiver)
             {

@@ -8,7 +8,7 @@ using FenreTix.Classes.DataSource;
 using FenreTix.Classes.Plugins;
 using FenreTix.Classes.SystemCore;
 
-namespace FenreTix.Tests.Issue10
+namespace FenreTix.Tests.Shared
 {
     /// <summary>
     /// An application core of the tests' own: the product decides the plugins' data source.

@@ -9,39 +9,40 @@ using FenreTix.Classes.DesignPatterns.Provider;
 using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.Utils;
+using FenreTix.Tests.Stores;
 using Xunit;
 
-namespace FenreTix.Tests.Issue8
+namespace FenreTix.Tests.Providers
 {
-    public class Issue8Note : MITEBEX_FactoryGeneratedObject
+    public class Note : MITEBEX_FactoryGeneratedObject
     {
-        public Issue8Note() { }
+        public Note() { }
 
-        public Issue8Note(MITEBEX_IAbstractFactory factory) : base(factory) { }
+        public Note(MITEBEX_IAbstractFactory factory) : base(factory) { }
 
         protected override MITEBEX_ICode GetNewCodeInstance() { return new MITEBEX_StringCode(); }
 
         public override string XmlNodeTagName { get { return "note"; } }
     }
 
-    public class Issue8NoteFactory : MITEBEX_AbstractFactory
+    public class NoteFactory : MITEBEX_AbstractFactory
     {
-        public Issue8NoteFactory(MITEBEX_IDAL ds) : base(ds) { }
+        public NoteFactory(MITEBEX_IDAL ds) : base(ds) { }
 
-        public override void InitializeSupportedBasicTypesArray() { SupportedBasicTypes = new[] { typeof(Issue8Note) }; }
+        public override void InitializeSupportedBasicTypesArray() { SupportedBasicTypes = new[] { typeof(Note) }; }
 
-        public override MITEBEX_IFactoryGeneratedObject GetNewItemInstanceFromType(Type itemType, MITEBEX_IIdentityProfile identity) { return new Issue8Note(this); }
+        public override MITEBEX_IFactoryGeneratedObject GetNewItemInstanceFromType(Type itemType, MITEBEX_IIdentityProfile identity) { return new Note(this); }
 
-        public override Type GetRequestedObjectTypeFromKey(MITEBEX_ICode key) { return typeof(Issue8Note); }
+        public override Type GetRequestedObjectTypeFromKey(MITEBEX_ICode key) { return typeof(Note); }
     }
 
-    public class Issue8ProviderTests
+    public class ProviderTests
     {
-        private static readonly MITEBEX_IIdentityProfile Admin = Issue8StoreTests.Admin;
+        private static readonly MITEBEX_IIdentityProfile Admin = StoreTests.Admin;
 
         private static XmlDocument NoteXml(string code, string property)
         {
-            var note = new Issue8Note();
+            var note = new Note();
             note.CodeString = code;
             note.ExtendedProperties["p"] = property;
             return note.ToXmlDom();
@@ -50,17 +51,17 @@ namespace FenreTix.Tests.Issue8
         [Fact]
         public void FactoryMadeObject_SavesAndLoadsItselfThroughItsStore()
         {
-            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
-            var factory = new Issue8NoteFactory(dal);
+            var dal = StoreTests.NewStore<MITEBEX_FileDAL>(StoreTests.NewFolder(), "notes");
+            var factory = new NoteFactory(dal);
             Assert.True(factory.CanGenerateInstancesOfKey(new MITEBEX_StringCode("n1")));
             Assert.False(factory.CanGenerateInstancesOfType(typeof(MITEBEX_FactoryGeneratedObject)));
 
-            var note = (Issue8Note)factory.GetNewItemInstanceFromType(typeof(Issue8Note), Admin);
+            var note = (Note)factory.GetNewItemInstanceFromType(typeof(Note), Admin);
             note.CodeString = "n1";
             note.ExtendedProperties["color"] = "red";
             note.SaveToDataSource(dal, MITEBEX_DataSourceSaveMode.AllowOverwrite, Admin);
 
-            var loaded = (Issue8Note)factory.GetItem(new MITEBEX_StringCode("n1"), Admin);
+            var loaded = (Note)factory.GetItem(new MITEBEX_StringCode("n1"), Admin);
             Assert.Equal("n1", loaded.CodeString);
             Assert.Equal("red", loaded.ExtendedProperties["color"]);
             Assert.Throws<MITEBEX_Exception>(() => factory.GetItem(new MITEBEX_StringCode("missing"), Admin));
@@ -72,8 +73,8 @@ namespace FenreTix.Tests.Issue8
         [Fact]
         public void Provider_GetsFindsPrecachesSavesAndCleansItsCache()
         {
-            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
-            var provider = new MITEBEX_Provider(new Issue8NoteFactory(dal));
+            var dal = StoreTests.NewStore<MITEBEX_FileDAL>(StoreTests.NewFolder(), "notes");
+            var provider = new MITEBEX_Provider(new NoteFactory(dal));
 
             var created = provider.CreateOrUpdateByXmlDocument(NoteXml("n1", "one"), null, Admin, MITEBEX_DataSourceSaveMode.AllowOverwrite);
             Assert.Equal("n1", created.CodeString);
@@ -108,13 +109,13 @@ namespace FenreTix.Tests.Issue8
         [Fact]
         public void DynamicMetadata_IsSavedAndLoadedThroughAProviderService()
         {
-            var dal = Issue8StoreTests.NewStore<MITEBEX_FileDAL>(Issue8StoreTests.NewFolder(), "notes");
+            var dal = StoreTests.NewStore<MITEBEX_FileDAL>(StoreTests.NewFolder(), "notes");
             var root = new MITEBEX_RootService();
-            var service = new MITEBEX_ProviderService(root, new MITEBEX_Provider(new Issue8NoteFactory(dal)));
+            var service = new MITEBEX_ProviderService(root, new MITEBEX_Provider(new NoteFactory(dal)));
             service.Code = new MITEBEX_StringCode("notesService");
             root.Attach(service);
 
-            var holder = new Issue8Note();
+            var holder = new Note();
             holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_LOADER_KEY] = "notesService";
             holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_REFERENCE_KEY] = "meta1";
             holder.ExtendedMetadata = NoteXml("meta1", "saved");

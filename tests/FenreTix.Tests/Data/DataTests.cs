@@ -11,9 +11,9 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
 
-namespace FenreTix.Tests.Issue11
+namespace FenreTix.Tests.Data
 {
-    public class Issue11DataTests
+    public class DataTests
     {
         internal static string NewFolder()
         {

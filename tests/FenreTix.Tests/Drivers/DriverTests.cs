@@ -14,11 +14,12 @@ using FenreTix.Classes.Security;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.Text;
 using FenreTix.Classes.Xml;
+using FenreTix.Tests.Data;
 using Xunit;
 
-namespace FenreTix.Tests.Issue11
+namespace FenreTix.Tests.Drivers
 {
-    public class Issue11DriverTests
+    public class DriverTests
     {
         private sealed class EventsFileWriter : MITEBEX_FileSystemBufferedWriter<MITEBEX_IEvent>
         {
@@ -94,7 +95,7 @@ namespace FenreTix.Tests.Issue11
         public void MessageTemplate_KeepsItsStylesheetInAStore()
         {
             MITEBEX_IIdentityProfile admin = MITEBEX_IdentityProfile.CreateSuperAdministrator();
-            var store = new MITEBEX_FileDAL(new MITEBEX_RootService(), Issue11DataTests.NewFolder(), MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
+            var store = new MITEBEX_FileDAL(new MITEBEX_RootService(), DataTests.NewFolder(), MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
             store.ItemFileExtension = ".xsl";
             store.BackupFileExtension = ".bak";
             store.CodeType = typeof(MITEBEX_StringCode);
@@ -118,7 +119,7 @@ namespace FenreTix.Tests.Issue11
         [Fact]
         public void FileBufferedWriter_FlushesIntoItsFolder_AndCleansUp()
         {
-            DirectoryInfo folder = new DirectoryInfo(Issue11DataTests.NewFolder());
+            DirectoryInfo folder = new DirectoryInfo(DataTests.NewFolder());
             var writer = new EventsFileWriter(folder);
             writer.Add(new MITEBEX_Event("primo", "evento con una descrizione lunga"));
             writer.Add(new MITEBEX_Event("secondo", "altro evento"));

@@ -2,9 +2,9 @@ using System.Xml;
 using FenreTix.Classes.MetaData;
 using Xunit;
 
-namespace FenreTix.Tests.Issue7
+namespace FenreTix.Tests.Xml
 {
-    public class Issue7PropertyBagTests
+    public class PropertyBagTests
     {
         public sealed class Customer
         {

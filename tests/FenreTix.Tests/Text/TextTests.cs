@@ -6,9 +6,9 @@ using FenreTix.Classes.Messaging;
 using FenreTix.Classes.Text;
 using Xunit;
 
-namespace FenreTix.Tests.Issue11
+namespace FenreTix.Tests.Text
 {
-    public class Issue11TextTests
+    public class TextTests
     {
         private sealed class Named : MITEBEX_IHasName_Get
         {

@@ -7,9 +7,9 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
 
-namespace FenreTix.Tests.Issue7
+namespace FenreTix.Tests.Xml
 {
-    public class Issue7XmlRoundTripTests : IDisposable
+    public class XmlRoundTripTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "fenretix-i7-" + Guid.NewGuid().ToString("N"));
 

@@ -6,9 +6,9 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
 
-namespace FenreTix.Tests.Issue7
+namespace FenreTix.Tests.Codes
 {
-    public class Issue7CodeTests
+    public class CodeTests
     {
         /// <summary>
         /// A caller's time code, as the library expects callers to write them.

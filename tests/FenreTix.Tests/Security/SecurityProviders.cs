@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Security;
 
-namespace FenreTix.Tests.Issue9
+namespace FenreTix.Tests.Security
 {
     /// <summary>In-memory role provider: the caller's object handed to the role subsystem.</summary>
-    public class Issue9RoleProvider : RoleProvider
+    public class InMemoryRoleProvider : RoleProvider
     {
         private readonly Dictionary<string, HashSet<string>> _roles = new Dictionary<string, HashSet<string>>();
 
@@ -34,23 +34,23 @@ namespace FenreTix.Tests.Issue9
     }
 
     /// <summary>Membership provider that only lists its users.</summary>
-    public class Issue9MembershipProvider : MembershipProvider
+    public class ListedUsersMembershipProvider : MembershipProvider
     {
         private readonly string[] _users;
-        public Issue9MembershipProvider(params string[] users) { _users = users; }
+        public ListedUsersMembershipProvider(params string[] users) { _users = users; }
 
         public override MembershipUserCollection GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
         {
             MembershipUserCollection c = new MembershipUserCollection();
-            foreach (string u in _users) c.Add(new Issue9User(u));
+            foreach (string u in _users) c.Add(new ListedUser(u));
             totalRecords = c.Count;
             return c;
         }
 
-        private class Issue9User : MembershipUser
+        private class ListedUser : MembershipUser
         {
             private readonly string _name;
-            public Issue9User(string name) { _name = name; }
+            public ListedUser(string name) { _name = name; }
             public override string UserName => _name;
         }
 

@@ -3,9 +3,9 @@ using System.Xml;
 using FenreTix.Classes.Business;
 using Xunit;
 
-namespace FenreTix.Tests.Issue8
+namespace FenreTix.Tests.Business
 {
-    public class Issue8BusinessTests
+    public class BusinessTests
     {
         [Fact]
         public void ActionDescriptors_RoundTripThroughXml_AndConvertToText()

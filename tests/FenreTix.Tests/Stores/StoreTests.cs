@@ -11,9 +11,9 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
 
-namespace FenreTix.Tests.Issue8
+namespace FenreTix.Tests.Stores
 {
-    public class Issue8StoreTests
+    public class StoreTests
     {
         internal static readonly MITEBEX_IIdentityProfile Admin = MITEBEX_IdentityProfile.CreateSuperAdministrator();
 

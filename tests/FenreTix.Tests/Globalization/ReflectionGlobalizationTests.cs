@@ -11,9 +11,10 @@ using FenreTix.Classes.Services;
 using FenreTix.Classes.SharedRepository;
 using FenreTix.Classes.Trace;
 using FenreTix.Classes.Utils;
+using FenreTix.Tests.Shared;
 using Xunit;
 
-namespace FenreTix.Tests.Issue10
+namespace FenreTix.Tests.Globalization
 {
     public class TestTracker : MITEBEX_TrackingHandler
     {
@@ -24,7 +25,7 @@ namespace FenreTix.Tests.Issue10
         }
     }
 
-    public class Issue10ReflectionGlobalizationTests
+    public class ReflectionGlobalizationTests
     {
         private class SamePluginConstructor
         {

@@ -12,11 +12,12 @@ using FenreTix.Classes.SharedRepository;
 using FenreTix.Classes.SystemCore;
 using FenreTix.Classes.SystemServices;
 using FenreTix.Classes.Utils;
+using FenreTix.Tests.Shared;
 using Xunit;
 
-namespace FenreTix.Tests.Issue10
+namespace FenreTix.Tests.SystemCore
 {
-    public class Issue10CoreTests
+    public class CoreTests
     {
         private const string SharedRepositoryPlugin =
             "FenreTix.Classes.SharedRepository.MITEBEX_SharedRepositoryServicePlugin, FenreTix";

@@ -2,9 +2,9 @@ using System;
 using FenreTix.Classes.Chronos;
 using Xunit;
 
-namespace FenreTix.Tests.Issue7
+namespace FenreTix.Tests.Dates
 {
-    public class Issue7SmartDateTests
+    public class SmartDateTests
     {
         [Fact]
         public void SmartDateHoldsTicksAndDateAndResetsToNow()

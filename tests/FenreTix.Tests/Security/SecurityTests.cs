@@ -16,9 +16,9 @@ using FenreTix.Classes.Services;
 using FenreTix.Classes.Utils;
 using Xunit;
 
-namespace FenreTix.Tests.Issue9
+namespace FenreTix.Tests.Security
 {
-    public class Issue9SecurityTests
+    public class SecurityTests
     {
         private static MITEBEX_AuthorizationSet NewRules()
         {
@@ -118,7 +118,7 @@ namespace FenreTix.Tests.Issue9
             Assert.Null(md5.GetFileHash(file));
         }
 
-        private static MITEBEX_RoleSubSystem NewRoleSubSystem(MITEBEX_IService parent, Issue9RoleProvider provider)
+        private static MITEBEX_RoleSubSystem NewRoleSubSystem(MITEBEX_IService parent, InMemoryRoleProvider provider)
         {
             provider.CreateRole("Operator");
             provider.AddUsersToRoles(new[] { "luigi" }, new[] { "Operator" });
@@ -129,7 +129,7 @@ namespace FenreTix.Tests.Issue9
         public void IdentityProfileFromPrincipalAndUserName()
         {
             MITEBEX_RootService root = new MITEBEX_RootService();
-            MITEBEX_RoleSubSystem roles = NewRoleSubSystem(root, new Issue9RoleProvider());
+            MITEBEX_RoleSubSystem roles = NewRoleSubSystem(root, new InMemoryRoleProvider());
             root.Attach(roles);
 
             IPrincipal principal = new GenericPrincipal(new GenericIdentity("luigi"), new string[0]);
@@ -146,7 +146,7 @@ namespace FenreTix.Tests.Issue9
         [Fact]
         public void RoleSubSystemManagesRoles()
         {
-            MITEBEX_RoleSubSystem roles = NewRoleSubSystem(new MITEBEX_RootService(), new Issue9RoleProvider());
+            MITEBEX_RoleSubSystem roles = NewRoleSubSystem(new MITEBEX_RootService(), new InMemoryRoleProvider());
             roles.CreateRole("Cassa");
             roles.CreateRole(MITEBEX_IdentityProfile.RoleAdministrators);
             Assert.True(roles.UpdateUserRoles("luigi", new[] { "Cassa", "Missing" }));
@@ -165,8 +165,8 @@ namespace FenreTix.Tests.Issue9
             rules.SetRoleAuthorization("Operator", MITEBEX_AuthorizationAction.Deny);
             MITEBEX_AuthorizationMapping mapping = new MITEBEX_AuthorizationMapping { { "print", rules } };
             MITEBEX_MembershipAuthorizationEvaluator evaluator = new MITEBEX_MembershipAuthorizationEvaluator(
-                new MITEBEX_MembershipSubSystem(root, new Issue9MembershipProvider("mario", "luigi", "anna")),
-                NewRoleSubSystem(root, new Issue9RoleProvider()), mapping, "print", "I");
+                new MITEBEX_MembershipSubSystem(root, new ListedUsersMembershipProvider("mario", "luigi", "anna")),
+                NewRoleSubSystem(root, new InMemoryRoleProvider()), mapping, "print", "I");
 
             DataTable table = evaluator.FindAuthorizedMappingDataSetBySearchString().Tables[0];
             Assert.Equal(new[] { "mario", "luigi" }, table.Rows.Cast<DataRow>().Select(r => (string)r[0]));

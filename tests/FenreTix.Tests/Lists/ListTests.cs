@@ -4,9 +4,9 @@ using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 using Xunit;
 
-namespace FenreTix.Tests.Issue7
+namespace FenreTix.Tests.Lists
 {
-    public class Issue7ListTests
+    public class ListTests
     {
         [Fact]
         public void StringListAddsMovesReversesSearchesAndRoundTrips()

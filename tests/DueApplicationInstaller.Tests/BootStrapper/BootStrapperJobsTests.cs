@@ -197,6 +197,8 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             DesktopFile("Due Update.lnk");
             Due_FileSystemUtils.CreateApplicationShortcutInDesktop("Due Update", "/old/Due Update.exe");
             ServerFile("Repository/Support/assistenza.exe");
+            Seed("ApplicationInstaller", "NomeSoftwareAssistenza", null);
+            StandInFiles.Zip(Path.Combine(_case, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
             StandInFiles.Zip(Path.Combine(_case, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
             _restore.Add(() => Directory.Delete(Path.Combine(InstallerFolder, "selvarioNews"), true));
 
@@ -207,6 +209,8 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             Assert.False(File.Exists(Path.Combine(Desktop, "Due Update.exe")));
             Assert.False(Due_FileSystemUtils.ExistShortcutInDesktop("Due Update"));
             Assert.True(File.Exists(Path.Combine(product, "assistenza.exe")));
+            Assert.Equal("assistenza.exe", Due_SettingsUtils.GetConfigurationValueFromRegistry("ApplicationInstaller", "NomeSoftwareAssistenza"));
+            Assert.True(File.Exists(Path.Combine(product, "Lib", "Net", "DueFatturaElettronica", "fe.dll")));
             Assert.True(File.Exists(Path.Combine(InstallerFolder, "selvarioNews", "news.txt")));
             Assert.Contains("Ricerca aggiornamenti: Non è stata trovata una licenza valida", _messages);
         }
@@ -236,14 +240,15 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         public void LocalPackage_IsCheckedUnpackedAndInstalled()
         {
             string product = InstalledInPlace();
-            string package = StandInFiles.Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt", "selvario.main.exe");
+            string package = StandInFiles.Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt", "selvario.main.exe", "setup.update");
+            Due_BootStrapperWorkFlow workflow;
             PropertyInfo applicationContext = typeof(Program).GetProperty("ApplicationContext");
             using (var context = new Due_AI_ApplicationContext(new Hashtable()))
             {
                 applicationContext.SetValue(null, context);
                 try
                 {
-                    Run("/upp=" + package);
+                    workflow = Run("/upp=" + package);
                 }
                 finally
                 {
@@ -255,7 +260,8 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(product + "_Upgrades", "18.2.0.5"), "ReadMe.txt", SearchOption.AllDirectories));
             Assert.Equal(new[] { "Installazione aggiornamento" }, _questions); // the backup, declined
             Assert.DoesNotContain("Analisi dell'aggiornamento", _failedSteps);
-            Assert.Contains("Installazione dell'aggiornamento", _failedSteps); // the package holds no installer
+            Assert.Equal(Path.Combine(product + "_Upgrades", "18.2.0.5", "update", "setup.update"), workflow.Context.UpgradeHandler.GetActualUpdateInstallerPath());
+            Assert.Contains("Installazione dell'aggiornamento", _failedSteps); // its installer is no program
         }
 
         [Theory]

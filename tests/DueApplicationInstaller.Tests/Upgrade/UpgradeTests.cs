@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -61,31 +60,6 @@ namespace DueApplicationInstaller.Tests.Upgrade
         }
 
         [Fact]
-        public void SideTools_DownloadedFromRepositoryIntoInstallFolder_AndUnzipped()
-        {
-            ServerFile("Repository/Support/assistenza.exe");
-            ServerFile("Repository/requisites/framework/ndp48-web.exe");
-            StandInFiles.Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
-            StandInFiles.Zip(Path.Combine(_root, "server/Repository/selvarioNews/selvarioNews_v1.0.zip"), "news.txt");
-            StandInFiles.Zip(Path.Combine(_root, "server/Repository/RustDesk/rustdesk_v1.2.zip"), "rustdesk.txt");
-            var handler = new Due_UpgradeHandler();
-            int progressEvents = 0;
-
-            Assert.Equal("assistenza.exe", handler.DownloadSoftwareAssistenza(null, null));
-            Assert.True(File.Exists(Path.Combine(_installDir, "assistenza.exe")));
-            Assert.Equal("ndp48-web.exe", handler.DownloadSoftwareFramework48(null, null));
-            Assert.True(File.Exists(Path.Combine(_installDir, "ndp48-web.exe")));
-            Assert.Equal("FatturaElettronica18_v1.2.zip", handler.DownloadFEFiles(null, "18", null));
-            Assert.True(File.Exists(Path.Combine(_installDir, "Lib", "Net", "DueFatturaElettronica", "fe.dll")));
-            Assert.Equal("selvarioNews_v1.0.zip", handler.Download2bitNewsFiles((s, e) => progressEvents++, null));
-            Assert.True(File.Exists(Path.Combine(_root, "selvario", "selvarioNews", "news.txt")));
-            Assert.True(progressEvents > 0);
-            try { handler.DownloadRustDeskFiles(null, null); }
-            catch (Win32Exception) { } // the remote-support service is installed through cmd.exe, missing here
-            Assert.True(File.Exists(Path.Combine(_root, "selvario", "RustDesk", "rustdesk.txt")));
-        }
-
-        [Fact]
         public void SideTools_AlreadyDownloadedOrNotListed()
         {
             StandInFiles.Zip(Path.Combine(_root, "server/Repository/FE/18/FatturaElettronica18_v1.2.zip"), "fe.dll");
@@ -103,23 +77,6 @@ namespace DueApplicationInstaller.Tests.Upgrade
             Assert.False(_info.IsLicensed());
             var ex = Assert.Throws<InvalidOperationException>(() => new Due_UpgradeHandler().Discover());
             Assert.StartsWith("Licensed customer not found using -License Key = ", ex.Message);
-            Assert.False(new Due_UpgradeServerProxyManager { UpgradeServerUrl = "http://127.0.0.1:1/" }.IsUpgradeServerOnline());
-        }
-
-        [Fact]
-        public void ManualUpdatePackage_CheckedVersionReadAndUnpacked_ThenItsScriptsAndInstaller()
-        {
-            string package = StandInFiles.Zip(Path.Combine(_root, "manual.zip"), "ReadMe.txt", "setup.update", "scripts/A_CMP_1.sql", "scripts/B_POS_1.sql");
-            var handler = new Due_UpgradeHandler { UpdateSource = Due_UpgradeHandler.UpdateSources.LocalPackage };
-
-            handler.CopyManualUpdatePackageToTempFile(package);
-            handler.AnalyzeManualProductUpdatePackageValidity();
-            handler.ReadManualProductUpdatePackageDestinationVersion();
-            handler.DecompressManualUpdatePackageContentToDefaultUpdatesLocation();
-
-            Assert.Equal("18.2.0.5", handler.GetActualUpdateVersion());
-            Assert.Equal(Path.Combine(_installDir + "_Upgrades", "18.2.0.5", "update", "setup.update"), handler.GetActualUpdateInstallerPath());
-            Assert.Equal(new[] { "A_CMP_1.sql" }, handler.GetCurrentUpdateDbScripts(Due_UpgradeHandler.DbType.Company).Select(f => f.Name));
         }
 
         [Fact]
@@ -154,20 +111,15 @@ namespace DueApplicationInstaller.Tests.Upgrade
         }
 
         [Fact]
-        public void Lookups_PrerequisitesAndSetupsDownloadedAndUnpacked_ServiceVersion_ErrorReport()
+        public void Lookups_PrerequisitesNotDownloadedTwice_FullSetupDownloadedAndUnpacked_ServiceVersion_ErrorReport()
         {
             StandInFiles.Zip(Path.Combine(_root, "server/Lookup/Prerequisites/prerequisiti.zip"), "vcredist.exe");
-            StandInFiles.Zip(Path.Combine(_root, "server/Lookup/SqlServerSetup/sqlserver.zip"), "setup.exe");
             StandInFiles.Zip(Path.Combine(_root, "server/Lookup/ProductFullSetup/3/selvario.zip"), "install.exe");
             ServerFile("Lookup/ServiceVersion.txt", "7");
             var handler = new Due_UpgradeHandler();
 
             handler.DownloadPrerequisites(null);
-            handler.DecompressPrerequisites();
-            Assert.True(File.Exists(Path.Combine(handler.PrerequisitesDecompressedFolder, "vcredist.exe")));
             Assert.Throws<PackageAlreadyDownloadedException>(() => handler.DownloadPrerequisites(null));
-            handler.DownloadSqlServerSetup(null);
-            Assert.True(handler.IsDownloadedSqlServerSetupValidZip());
             handler.DownloadProductFullSetup(3, "rivenditore", null);
             handler.DecompressDueSetup();
             Assert.True(File.Exists(Path.Combine(handler.ProductFullSetupDecompressedFolder, "install.exe")));

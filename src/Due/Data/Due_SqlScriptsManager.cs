@@ -62,7 +62,7 @@ namespace Due.Data
         /// <summary>
         /// The batches of a script, without the GO lines and the blank batches.
         /// </summary>
-        public IList<string> SplitBatches(string script)
+        private IList<string> SplitBatches(string script)
         {
             return BATCH_SEPARATOR.Split(script).Where(batch => batch.Trim().Length > 0).ToList();
         }

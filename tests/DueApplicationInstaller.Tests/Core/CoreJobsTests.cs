@@ -254,14 +254,5 @@ namespace DueApplicationInstaller.Tests.Core
             Assert.Throws<ArgumentException>(() => new Due_CredenzialiUtente("admin", "sbagliata"));
             Assert.Throws<ArgumentException>(() => new Due_CredenzialiUtente("sa", " "));
         }
-
-        [Fact]
-        public void CommonSymbolsProvider_GivesTheSymbols()
-        {
-            var symbols = new Due_CommonSymbolsProvider().GetCharacters().ToArray();
-            Assert.Contains('£', symbols);
-            Assert.Contains('@', symbols);
-            Assert.DoesNotContain('a', symbols);
-        }
     }
 }

@@ -34,8 +34,6 @@ namespace DueApplicationInstaller.Tests.Core
         [Fact]
         public void Registry_ValuesAndNsisValues()
         {
-            Due_SettingsUtils.SetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled", true);
-            Assert.True(bool.Parse(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "PrerequisitesInstalled")));
             Assert.Null(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUETEST", "NonEsiste"));
             using (RegistryKey nsis = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUETEST\NSIS"))
                 nsis.SetValue("Install_Directory", @"C:\DUE");

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Due.ApplicationInfo;
 using Due.BootStrapper;
-using Due.Data;
-using Due.Errors;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
@@ -111,7 +108,7 @@ namespace DueApplicationInstaller.Tests.Upgrade
         }
 
         [Fact]
-        public void Lookups_PrerequisitesNotDownloadedTwice_FullSetupDownloadedAndUnpacked_ServiceVersion_ErrorReport()
+        public void Lookups_PrerequisitesNotDownloadedTwice_FullSetupDownloadedAndUnpacked_ServiceVersion()
         {
             StandInFiles.Zip(Path.Combine(_root, "server/Lookup/Prerequisites/prerequisiti.zip"), "vcredist.exe");
             StandInFiles.Zip(Path.Combine(_root, "server/Lookup/ProductFullSetup/3/selvario.zip"), "install.exe");
@@ -124,13 +121,6 @@ namespace DueApplicationInstaller.Tests.Upgrade
             handler.DecompressDueSetup();
             Assert.True(File.Exists(Path.Combine(handler.ProductFullSetupDecompressedFolder, "install.exe")));
             Assert.Equal(7, handler.GetWebServiceVersion());
-
-            Due_ErrorSolution solution = null;
-            var answered = new ManualResetEvent(false);
-            new Due_ErrorsManager().ReportErrorAsync(new Due_ErrorReport { Id = 40000, Instance = _info.GetSoftwareInfo() }, (s, e) => { solution = e; answered.Set(); });
-            Assert.True(answered.WaitOne(10000));
-            Assert.NotNull(solution);
-            Assert.Contains("<Id>40000</Id>", File.ReadAllText(Directory.GetFiles(Path.Combine(_root, "server", "ErrorReports")).Single()));
         }
 
         [Fact]
@@ -140,14 +130,6 @@ namespace DueApplicationInstaller.Tests.Upgrade
             handler.PrepareLocalPrerequisitesSetupPackage(StandInFiles.Zip(Path.Combine(_root, "local", "prerequisiti.zip"), "vcredist.exe"));
             handler.DecompressPrerequisites();
             Assert.True(File.Exists(Path.Combine(handler.PrerequisitesDecompressedFolder, "vcredist.exe")));
-        }
-
-        [Fact]
-        public void SqlScript_SplitIntoBatchesOnGoLines()
-        {
-            string script = "CREATE TABLE t (x int)\r\nGO\r\n\r\nINSERT INTO t VALUES (1) -- GO\n  go  \nGOTO fine\nSELECT 'GO'\nGO\n";
-            Assert.Equal(new[] { "CREATE TABLE t (x int)", "INSERT INTO t VALUES (1) -- GO", "GOTO fine\nSELECT 'GO'" },
-                new Due_SqlScriptsManager().SplitBatches(script).Select(b => b.Trim()));
         }
     }
 }

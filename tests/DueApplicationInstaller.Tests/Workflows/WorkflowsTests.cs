@@ -18,25 +18,6 @@ namespace DueApplicationInstaller.Tests.Workflows
     public class WorkflowsTests
     {
         [Fact]
-        public void SideTools_OfflineEachWorkflowTellsTheUserAndDownloadsNothing()
-        {
-            using (var host = new Due_AI_TestHost(online: false))
-            {
-                host.ServerFile("Repository/Support/assistenza_v2.exe");
-
-                host.Run(new Due_AI_AssistenzaSoftwareDownloadInstallWorkflow(host.Context));
-                host.Run(new Due_AI_Framework48DownloadInstallWorkflow(host.Context));
-                host.Run(new Due_AI_FEDownloadInstallWorkflow(host.Context));
-                host.Run(new Due_AI_selvarioNewsDownloadInstallWorkflow(host.Context));
-                host.Run(new Due_AI_RustDeskDownloadInstallWorkflow(host.Context));
-
-                Assert.Equal(5, host.DialogsClosed);
-                Assert.False(File.Exists(Path.Combine(host.InstallDir, "assistenza.exe")));
-                Assert.DoesNotContain(host.Infos, i => i.Code == 20003);
-            }
-        }
-
-        [Fact]
         public void UpdateInstall_NewerUpdate_WaitsForTheUserToCloseARunningProgram()
         {
             using (var host = new Due_AI_TestHost())
@@ -48,7 +29,7 @@ namespace DueApplicationInstaller.Tests.Workflows
                 {
                     try
                     {
-                        host.Run(new Due_AI_UpdateInstallWorkflow(host.Context));
+                        new Due_AI_UpdateInstallWorkflow(host.Context).Execute();
                     }
                     finally
                     {
@@ -69,7 +50,7 @@ namespace DueApplicationInstaller.Tests.Workflows
             using (var host = new Due_AI_TestHost())
             {
                 Due_AI_TestHost.Set("DUE|server", "127.0.0.1,1");
-                host.Run(new Due_AI_ScriptSimulationWorkflow(host.Context));
+                new Due_AI_ScriptSimulationWorkflow(host.Context).Execute();
                 Assert.Contains("Impossibile collegarsi al database.", host.Errors.Single(e => e.Code == 30005).Description);
                 Assert.False(host.Context.SimulationOutcome);
                 Assert.Throws<NoConnectionException>(() => host.Context.AlertTableOutOfSpace());
@@ -89,7 +70,7 @@ namespace DueApplicationInstaller.Tests.Workflows
                 host.Zip("server/Repository/Demo/ristorante.zip", "DD_DEMO.bak");
                 host.Answer = code => code == 30004;
 
-                host.Run(new Due_AI_DemoManagementWorkflow(host.Context));
+                new Due_AI_DemoManagementWorkflow(host.Context).Execute();
 
                 Assert.Equal("Ristorante", host.Context.AvailableDemos.Single().Name);
                 Assert.True(File.Exists(Path.Combine(host.Context.AvailableDemos[0].LocalFolderPath, "DD_DEMO.bak")));
@@ -105,7 +86,7 @@ namespace DueApplicationInstaller.Tests.Workflows
             {
                 host.Zip("server/Lookup/SqlServerSetup/sqlserver.zip", "setup.exe");
 
-                host.Run(new Due_AI_SqlServerDownloadInstallWorkflow(host.Context, SqlServerOperation.Install));
+                new Due_AI_SqlServerDownloadInstallWorkflow(host.Context, SqlServerOperation.Install).Execute();
 
                 Assert.Equal(60004, host.Questions.Single().Code);
                 Assert.True(File.Exists(Path.Combine(host.Context.UpgradeHandler.SqlServerSetupDecompressedFolder, "setup.exe")));

@@ -128,7 +128,8 @@ namespace FenreTix.Tests.Helpers
             proxies.Initialize(new MITEBEX_StringCode("db"), configStore, StoreTests.Admin);
             root.Attach(proxies);
             proxies.GetNewProxy().ExecuteNonQueryCommand("CREATE TABLE items (pk TEXT); CREATE TABLE res (pk TEXT, code TEXT);"
-                + "INSERT INTO items VALUES ('a'); INSERT INTO items VALUES ('b'); INSERT INTO res VALUES ('a', 'r1'); INSERT INTO res VALUES ('b', 'r2');", null);
+                + "INSERT INTO items VALUES (@a); INSERT INTO items VALUES (@b); INSERT INTO res VALUES (@a, @r1); INSERT INTO res VALUES (@b, @r2);",
+                new Dictionary<string, object> { { "@a", "a" }, { "@b", "b" }, { "@r1", "r1" }, { "@r2", "r2" } });
 
             var configured = new MITEBEX_DbXmlDAL(root) { GetAllCodesCommand = "SELECT pk FROM items ORDER BY pk", GetAllResourcesCodesCommand = "SELECT code FROM res WHERE pk = @PK", DeleteCommand = "DELETE FROM items WHERE pk = @PK" };
             configured.CodeString = "db";

@@ -4,9 +4,9 @@
 //   /updates/UpgradeServer/<call>   the upgrade server's calls, answered from <folder>/Lookup:
 //     IsOnline, GetPrerequisitesDownloadUrl (Lookup/Prerequisites/<file>), GetSQLServerSetupDownloadUrl
 //     (Lookup/SqlServerSetup/<file>), GetProductFullSetupDownloadUrl (Lookup/ProductFullSetup/<applicationId>/<file>),
-//     GetLookupWebServiceVersion (Lookup/ServiceVersion.txt), NotifyUpgradeCompletion and
+//     GetLookupWebServiceVersion (Lookup/ServiceVersion.txt, else 404), NotifyUpgradeCompletion and
 //     NotifyInstallerDownloadCompletion (lines added to Notifications/notifications.log), ReportError (the
-//     report saved in ErrorReports/). Every call keyed by a licence is refused, always.
+//     report saved in ErrorReports/, an empty answer). Every call keyed by a licence is refused, always.
 using System;
 using System.IO;
 using System.Linq;
@@ -122,8 +122,10 @@ namespace Stubs.UpgradeServer
                     break;
                 case "GetLookupWebServiceVersion":
                     string versionFile = Path.Combine(_root, "Lookup", "ServiceVersion.txt");
-                    string version = File.Exists(versionFile) ? File.ReadAllText(versionFile).Trim() : "1";
-                    Reply(ctx, 200, "<int>" + int.Parse(version) + "</int>", "text/xml");
+                    if (File.Exists(versionFile))
+                        Reply(ctx, 200, "<int>" + int.Parse(File.ReadAllText(versionFile).Trim()) + "</int>", "text/xml");
+                    else
+                        Reply(ctx, 404, "Not found", "text/plain");
                     break;
                 case "NotifyUpgradeCompletion":
                 case "NotifyInstallerDownloadCompletion":
@@ -135,7 +137,7 @@ namespace Stubs.UpgradeServer
                 case "ReportError":
                     Directory.CreateDirectory(Path.Combine(_root, "ErrorReports"));
                     File.WriteAllText(Path.Combine(_root, "ErrorReports", DateTime.Now.Ticks + ".xml"), body);
-                    Reply(ctx, 200, "<Due_ErrorSolution><Description>Segnalazione ricevuta.</Description></Due_ErrorSolution>", "text/xml");
+                    Reply(ctx, 200, "", "text/xml");
                     break;
                 default:
                     Reply(ctx, 404, "Unknown call " + call, "text/plain");

@@ -51,9 +51,9 @@ namespace FenreTix.Tests.Text
         [Fact]
         public void MailClientHelper_BuildsTheMailtoAddress()
         {
-            Assert.Equal("mailto:a@x.it;b@x.it?cc=c%40x.it&subject=Fatture%20%26%20note&body=Ciao",
-                MITEBEX_MessagingUtils.GetMailToUri("a@x.it;b@x.it", "c@x.it", null, "Fatture & note", "Ciao", ""));
-            Assert.Equal("mailto:a@x.it?body=x", MITEBEX_MessagingUtils.GetMailToUri("a@x.it", "", " ", null, "x", null));
+            Assert.Equal("mailto:a@b.it;e@f.it?cc=c@d.it&subject=Ordine 12 _ fattura&body=Ciao",
+                MITEBEX_MessagingUtils.GetMailToUri("a@b.it;e@f.it", "c@d.it", null, "Ordine 12 & fattura", "Ciao", ""));
+            Assert.Equal("mailto:a@x.it?body=x&Attach=\"/tmp/a_b.pdf\"", MITEBEX_MessagingUtils.GetMailToUri("a@x.it", "", " ", null, "x", "/tmp/a&b.pdf"));
         }
     }
 }

@@ -41,27 +41,36 @@ namespace FenreTix.Classes.Messaging
         }
 
         /// <summary>
-        /// The mailto: URI that <see cref="OpenDefaultEmailClient"/> opens: the addresses ('&amp;'
-        /// replaced by '_'), then the fields that have content, the first after '?' and the others
-        /// after '&amp;' (RFC 6068). Field values are percent-encoded, so an '&amp;' stays in its value.
+        /// The mailto: link that <see cref="OpenDefaultEmailClient"/> opens: the addresses, then the fields
+        /// that have content, the first after '?' and the others after '&amp;'.
         /// </summary>
         public static string GetMailToUri(string mailToCsvList, string ccCsvList, string bccCsvList, string subjectCsvList, string bodyCsvList, string attachedFilePath)
         {
             // Compongo il commando per la chiamata CLI per mostrare a video il mail client abilitato al send di messaggistica
             StringBuilder messaggio = new StringBuilder();
+            // '&' separates mailto fields, so it is replaced by '_' in every value. Without this,
+            // a value containing '&' would be split into a separate field.
             messaggio.Append(String.Format(@"mailto:{0}", MITEBEX_Utils.SafeCastToString(mailToCsvList).Replace("&", "_")));
-            AppendMailToField(messaggio, "cc", ccCsvList);
-            AppendMailToField(messaggio, "bcc", bccCsvList);
-            AppendMailToField(messaggio, "subject", subjectCsvList);
-            AppendMailToField(messaggio, "body", bodyCsvList);
-            AppendMailToField(messaggio, "Attach", attachedFilePath);
-            return messaggio.ToString();
-        }
+            if (MITEBEX_Utils.HasReadableContent(ccCsvList))
+                messaggio.Append(String.Format(@"&cc={0}", ccCsvList.Replace("&", "_")));
 
-        private static void AppendMailToField(StringBuilder messaggio, string name, string value)
-        {
-            if (MITEBEX_Utils.HasReadableContent(value))
-                messaggio.Append(messaggio.ToString().IndexOf('?') < 0 ? "?" : "&").Append(name).Append("=").Append(Uri.EscapeDataString(value));
+            if (MITEBEX_Utils.HasReadableContent(bccCsvList))
+                messaggio.Append(String.Format(@"&bcc={0}", bccCsvList.Replace("&", "_")));
+
+            if (MITEBEX_Utils.HasReadableContent(subjectCsvList))
+                messaggio.Append(String.Format(@"&subject={0}", subjectCsvList.Replace("&", "_")));
+
+            if (MITEBEX_Utils.HasReadableContent(bodyCsvList))
+                messaggio.Append(String.Format(@"&body={0}", bodyCsvList.Replace("&", "_")));
+
+            if (MITEBEX_Utils.HasReadableContent(attachedFilePath))
+                messaggio.Append(String.Format(@"&Attach=""{0}""", attachedFilePath.Replace("&", "_")));
+
+            // No value holds '&' any more: the first one is the first field's, which follows '?'.
+            int firstField = messaggio.ToString().IndexOf('&');
+            if (firstField >= 0)
+                messaggio[firstField] = '?';
+            return messaggio.ToString();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace FenreTix.Classes.Web
         public const string PortSettingKey = "MITEBEX_MagicPacket.Port";
         private const int _defaultPort = 9;
 
-        private static readonly ILog log = LogManager.GetLogger(typeof(MITEBEX_MagicPacket));
+        private static readonly ILog _log = LogManager.GetLogger(typeof(MITEBEX_MagicPacket));
 
         private readonly byte[] _packet = new byte[6 + 16 * 6];
 
@@ -62,7 +62,7 @@ namespace FenreTix.Classes.Web
             using (UdpClient client = new UdpClient())
             {
                 client.EnableBroadcast = true;
-                log.Info("Sending the magic packet to " + target);
+                _log.Info("Sending the magic packet to " + target);
                 return client.Send(_packet, _packet.Length, target);
             }
         }

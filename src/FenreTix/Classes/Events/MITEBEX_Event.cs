@@ -20,6 +20,7 @@ namespace FenreTix.Classes.Events
     /// Event data that saves to and loads from XML. Binary serialization (ISerializable) and
     /// XmlSerializer (IXmlSerializable) both go through that same XML form.
     /// </summary>
+    [Serializable]
     [ComVisible( true )]
     public class MITEBEX_Event : EventArgs, MITEBEX_IEvent {
         private const String _toStringSeparator      = " | ";

@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
 using FenreTix.Classes.Codes;
 using FenreTix.Classes.MetaData;
 using FenreTix.Classes.Xml;
@@ -11,7 +13,7 @@ namespace FenreTix.Classes.Events
     /// properties, serializable to XML.
     /// </summary>
     [ComVisible(true)]
-    public interface MITEBEX_IEvent : MITEBEX_IXmlSerializableDeserializable
+    public interface MITEBEX_IEvent : MITEBEX_IXmlSerializableDeserializable, ISerializable, IXmlSerializable
     {
         DateTime ActionDate { get; }
         MITEBEX_ICode Code { get; set; }

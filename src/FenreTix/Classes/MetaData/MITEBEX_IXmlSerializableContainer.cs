@@ -1,4 +1,6 @@
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
 using FenreTix.Classes.Xml;
 
 namespace FenreTix.Classes.MetaData
@@ -7,7 +9,7 @@ namespace FenreTix.Classes.MetaData
     /// A container that writes itself, and the XML of the object it holds, to XML.
     /// </summary>
     [ComVisible(true)]
-    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializableDeserializable
+    public interface MITEBEX_IXmlSerializableContainer : MITEBEX_IXmlSerializableDeserializable, ISerializable, IXmlSerializable
     {
         string SerializationXml { get; }
         string GetObjectXml();

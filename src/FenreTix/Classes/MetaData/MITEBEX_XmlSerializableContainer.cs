@@ -14,6 +14,7 @@ namespace FenreTix.Classes.MetaData
     /// <summary>
     /// Represents a serializable container
     /// </summary>
+    [Serializable]
     [ComVisible(true)]
     public sealed class MITEBEX_XmlSerializableContainer : MITEBEX_Container<Object>, MITEBEX_IXmlSerializableContainer
     {

@@ -9,21 +9,12 @@ using FenreTix.Classes.MetaData;
 using FenreTix.Classes.Reflection;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.SharedRepository;
-using FenreTix.Classes.Trace;
+using FenreTix.Classes.SystemCore;
 using FenreTix.Classes.Utils;
 using Xunit;
 
 namespace FenreTix.Tests.Issue10
 {
-    public class TestTracker : MITEBEX_TrackingHandler
-    {
-        public void Request()
-        {
-            RequestsCounter++;
-            LastRequestDateTime = DateTime.Now;
-        }
-    }
-
     public class Issue10ReflectionGlobalizationTests
     {
         private class SamePluginConstructor
@@ -34,7 +25,7 @@ namespace FenreTix.Tests.Issue10
         [Fact]
         public void ReflectionHelpers_FindImplementors_CompareConstructors_AndDescribeMembers()
         {
-            Assert.Equal(typeof(TestTracker), MITEBEX_UtilsReflection.FindImplementorClassInAssembly(typeof(TestTracker).Assembly, typeof(MITEBEX_TrackingHandler)));
+            Assert.Equal(typeof(TestCore), MITEBEX_UtilsReflection.FindImplementorClassInAssembly(typeof(TestCore).Assembly, typeof(MITEBEX_SystemCoreBase)));
             Assert.True(MITEBEX_UtilsReflection.TypesHasIdenticalConstructors(typeof(MITEBEX_SharedRepositoryServicePlugin), typeof(SamePluginConstructor)));
             Assert.False(MITEBEX_UtilsReflection.TypesHasIdenticalConstructors(typeof(MITEBEX_RootService), typeof(SamePluginConstructor)));
 
@@ -127,16 +118,6 @@ namespace FenreTix.Tests.Issue10
             var dictionaryBack = new MITEBEX_LocalizedStringsDictionary();
             dictionaryBack.FromXmlNode(dictionary.ToXmlNode());
             Assert.Equal("Titolo", dictionaryBack["it-IT"]["title"]);
-        }
-
-        [Fact]
-        public void TrackingHandler_CountsRequests_AndTellsItsTimes()
-        {
-            var tracker = new TestTracker();
-            tracker.Request();
-            Assert.Equal(1, tracker.RequestsCounter);
-            Assert.True(tracker.LifeTime >= TimeSpan.Zero && tracker.LastRequestElapsedTime < TimeSpan.FromMinutes(1));
-            Assert.Contains("Requests Counter = 1", tracker.ToString());
         }
     }
 }

@@ -1,21 +1,20 @@
 using System;
 using System.Runtime.InteropServices;
+using FenreTix.Classes.Trace;
 
 namespace FenreTix.Classes.MetaData
 {
     /// <summary>
     /// Holds one object; stamps when the container was allocated and when the object was last
-    /// assigned, and counts the assignments and the reads.
+    /// assigned and last read, and counts the assignments and the reads.
     /// </summary>
     [ComVisible(true)]
-    public class MITEBEX_Container<T>
+    public class MITEBEX_Container<T> : MITEBEX_TrackingHandler
     {
         protected T _objectInstance;
 
         public MITEBEX_Container()
         {
-            AllocationDateTime = DateTime.Now;
-            LastAssignmentDateTime = AllocationDateTime;
         }
 
         public MITEBEX_Container(T ogg)
@@ -24,20 +23,13 @@ namespace FenreTix.Classes.MetaData
             SetObject(ogg);
         }
 
-        public DateTime AllocationDateTime { get; protected set; }
-
-        public DateTime LastAssignmentDateTime { get; protected set; }
-
-        public int AssignmentsCounter { get; protected set; }
-
-        public int RequestsCounter { get; protected set; }
-
         /// <summary>
         /// Every read is counted.
         /// </summary>
         public T GetObject()
         {
             RequestsCounter++;
+            LastRequestDateTime = DateTime.Now;
             return _objectInstance;
         }
 

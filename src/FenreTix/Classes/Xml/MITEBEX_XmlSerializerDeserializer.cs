@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Text;
 using System.Xml;
 using FenreTix.Classes.Utils;
@@ -14,9 +15,10 @@ namespace FenreTix.Classes.Xml
     /// <summary>
     /// The engine behind every SerializationProcessor. A writer adds the element tagName under the
     /// parent: an MITEBEX_IXmlSerializable fills it through its own SerializeIntoXmlNode, any other
-    /// value becomes the element's text (invariant culture). A null value writes nothing. A
-    /// reader looks for the child tagName: when it is missing the default comes back, else an
-    /// MITEBEX_IXmlDeserializable reads itself from it and other values are parsed from its text.
+    /// value becomes the element's text (invariant culture), a plain object an empty one. A null
+    /// value or a SecureString writes nothing. A reader looks for the child tagName: when it is
+    /// missing the default comes back, else an MITEBEX_IXmlDeserializable reads itself from it and
+    /// other values are parsed from its text.
     /// </summary>
     [ComVisible(true)]
     public sealed class MITEBEX_XmlSerializerDeserializer : MITEBEX_IXmlSerializerDeserializer
@@ -56,7 +58,7 @@ namespace FenreTix.Classes.Xml
         {
             if (parentNode == null) { throw new MITEBEX_ArgumentNullException(5910L, "parentNode", "Cannot serialize '" + tagName + "' into a null parent node"); }
             if (!MITEBEX_Utils.HasReadableContent(tagName)) { throw new MITEBEX_ArgumentException(5911L, "Cannot serialize using an empty tag name", "tagName"); }
-            if (ogg == null) { return null; }
+            if (ogg == null || ogg is SecureString) { return null; }
 
             XmlDocument dom = parentNode as XmlDocument ?? parentNode.OwnerDocument;
             XmlElement element = dom.CreateElement(tagName);
@@ -339,6 +341,7 @@ namespace FenreTix.Classes.Xml
         private static string ToText(object ogg)
         {
             if (ogg is string) { return (string)ogg; }
+            if (ogg.GetType() == typeof(object)) { return string.Empty; }
             if (ogg is DateTime) { return XmlConvert.ToString((DateTime)ogg, XmlDateTimeSerializationMode.RoundtripKind); }
             if (ogg is double) { return ((double)ogg).ToString("R", CultureInfo.InvariantCulture); }
             if (ogg is float) { return ((float)ogg).ToString("R", CultureInfo.InvariantCulture); }

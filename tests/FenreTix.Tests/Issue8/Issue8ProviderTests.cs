@@ -129,6 +129,15 @@ namespace FenreTix.Tests.Issue8
             holder.ExtendedProperties[MITEBEX_ProviderUtils.META_DATA_DYNAMIC_REFERENCE_KEY] = "missing";
             MITEBEX_ProviderUtils.LoadDynamicMetadata(root, holder, holder, MITEBEX_DynamicMetadataFailedLoadBehaviour.NullifyContainerReference);
             Assert.Null(holder.ExtendedMetadata);
+
+            // An object without the two keys is left alone
+            holder.ExtendedProperties.Clear();
+            holder.ExtendedMetadata = NoteXml("meta2", "kept");
+            MITEBEX_ProviderUtils.SaveDynamicMetadata(root, holder, holder, MITEBEX_DataSourceSaveMode.AllowOverwrite);
+            MITEBEX_ProviderUtils.LoadDynamicMetadata(root, holder, holder, MITEBEX_DynamicMetadataFailedLoadBehaviour.NullifyContainerReference);
+            Assert.Contains("kept", holder.ExtendedMetadata.OuterXml);
+            Assert.False(dal.CheckDataExistence(new MITEBEX_StringCode("meta2"), Admin));
+            Assert.Null(MITEBEX_ProviderUtils.FindMetadataItemHandler(root, holder, holder, Admin));
         }
     }
 }

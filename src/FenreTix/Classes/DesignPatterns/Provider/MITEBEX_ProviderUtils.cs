@@ -49,9 +49,8 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 				_log.Debug("SaveDynamicMetadata: START");
 			}
 
-			string loaderKeyValue = extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_LOADER_KEY];
-			string dynamicReferenceKeyValue =
-				extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_REFERENCE_KEY];
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_LOADER_KEY, out string loaderKeyValue);
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_REFERENCE_KEY, out string dynamicReferenceKeyValue);
 
 			if (MITEBEX_Utils.HasReadableContent(loaderKeyValue) && MITEBEX_Utils.HasReadableContent(dynamicReferenceKeyValue))
 			{
@@ -122,13 +121,13 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 				_log.Debug("LoadDynamicMetadata: START");
 			}
 
-			string loaderKeyValue = extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_LOADER_KEY];
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_LOADER_KEY, out string loaderKeyValue);
 			if (_log.IsDebugEnabled)
 			{
 				_log.Debug("LoadDynamicMetadata: loaderKeyValue = " + loaderKeyValue);
 			}
 
-			string dynamicReferenceKeyValue = extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_REFERENCE_KEY];
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_REFERENCE_KEY, out string dynamicReferenceKeyValue);
 			if (_log.IsDebugEnabled)
 			{
 				_log.Debug("LoadDynamicMetadata: dynamicReferenceKeyValue = " + dynamicReferenceKeyValue);
@@ -269,9 +268,8 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 			MITEBEX_IHasExtendedMetadata extendendMetadataContainer,
 			MITEBEX_IIdentityProfile identity)
 		{
-			string loaderKeyValue = extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_LOADER_KEY];
-			string dynamicReferenceKeyValue =
-				extendendPropertiesContainer.ExtendedProperties[META_DATA_DYNAMIC_REFERENCE_KEY];
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_LOADER_KEY, out string loaderKeyValue);
+			extendendPropertiesContainer.ExtendedProperties.TryGetValue(META_DATA_DYNAMIC_REFERENCE_KEY, out string dynamicReferenceKeyValue);
 
 			if (MITEBEX_Utils.HasReadableContent(loaderKeyValue) && MITEBEX_Utils.HasReadableContent(dynamicReferenceKeyValue))
 			{

@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Xml;
 using FenreTix.Classes.Codes;
+using FenreTix.Classes.MetaData;
 using FenreTix.Classes.Utils;
 using FenreTix.Classes.Xml;
 
@@ -29,10 +30,13 @@ namespace FenreTix.Classes.DesignPatterns.Observer
             Filter = filter ?? new MITEBEX_ObserverNotificationFilter();
         }
 
+        [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.DataField)]
         public MITEBEX_IObserverNotificationTarget SourceTarget { get; set; }
 
+        [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.DataField)]
         public MITEBEX_IObserverNotificationTarget DestinationTarget { get; set; }
 
+        [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.DataField)]
         public MITEBEX_ObserverNotificationFilter Filter { get; set; }
 
         public override string XmlNodeTagName

@@ -42,7 +42,7 @@ namespace FenreTix.Tests.Events
         {
             ((Hierarchy)LogManager.GetRepository()).Configured = true;
             var appender = new MemoryAppender();
-            ILog log = LogManager.GetLogger("Issue10.LogTest");
+            ILog log = LogManager.GetLogger("EventsLog.LogTest");
             MITEBEX_LogUtils.AttachCustomAppender(appender);
             MITEBEX_LogUtils.AttachCustomAppender(appender);
             try
@@ -62,7 +62,7 @@ namespace FenreTix.Tests.Events
 
         private static LoggingEvent[] Mine(MemoryAppender appender)
         {
-            return Array.FindAll(appender.GetEvents(), e => e.LoggerName == "Issue10.LogTest");
+            return Array.FindAll(appender.GetEvents(), e => e.LoggerName == "EventsLog.LogTest");
         }
     }
 }

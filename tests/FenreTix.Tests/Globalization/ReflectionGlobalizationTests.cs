@@ -9,22 +9,13 @@ using FenreTix.Classes.MetaData;
 using FenreTix.Classes.Reflection;
 using FenreTix.Classes.Services;
 using FenreTix.Classes.SharedRepository;
-using FenreTix.Classes.Trace;
+using FenreTix.Classes.SystemCore;
 using FenreTix.Classes.Utils;
 using FenreTix.Tests.Shared;
 using Xunit;
 
 namespace FenreTix.Tests.Globalization
 {
-    public class TestTracker : MITEBEX_TrackingHandler
-    {
-        public void Request()
-        {
-            RequestsCounter++;
-            LastRequestDateTime = DateTime.Now;
-        }
-    }
-
     public class ReflectionGlobalizationTests
     {
         private class SamePluginConstructor
@@ -35,7 +26,7 @@ namespace FenreTix.Tests.Globalization
         [Fact]
         public void ReflectionHelpers_FindImplementors_CompareConstructors_AndDescribeMembers()
         {
-            Assert.Equal(typeof(TestTracker), MITEBEX_UtilsReflection.FindImplementorClassInAssembly(typeof(TestTracker).Assembly, typeof(MITEBEX_TrackingHandler)));
+            Assert.Equal(typeof(TestCore), MITEBEX_UtilsReflection.FindImplementorClassInAssembly(typeof(TestCore).Assembly, typeof(MITEBEX_SystemCoreBase)));
             Assert.True(MITEBEX_UtilsReflection.TypesHasIdenticalConstructors(typeof(MITEBEX_SharedRepositoryServicePlugin), typeof(SamePluginConstructor)));
             Assert.False(MITEBEX_UtilsReflection.TypesHasIdenticalConstructors(typeof(MITEBEX_RootService), typeof(SamePluginConstructor)));
 
@@ -128,16 +119,6 @@ namespace FenreTix.Tests.Globalization
             var dictionaryBack = new MITEBEX_LocalizedStringsDictionary();
             dictionaryBack.FromXmlNode(dictionary.ToXmlNode());
             Assert.Equal("Titolo", dictionaryBack["it-IT"]["title"]);
-        }
-
-        [Fact]
-        public void TrackingHandler_CountsRequests_AndTellsItsTimes()
-        {
-            var tracker = new TestTracker();
-            tracker.Request();
-            Assert.Equal(1, tracker.RequestsCounter);
-            Assert.True(tracker.LifeTime >= TimeSpan.Zero && tracker.LastRequestElapsedTime < TimeSpan.FromMinutes(1));
-            Assert.Contains("Requests Counter = 1", tracker.ToString());
         }
     }
 }

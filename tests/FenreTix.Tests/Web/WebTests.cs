@@ -165,7 +165,7 @@ namespace FenreTix.Tests.Web
                 catch (SocketException) when (attempt < 150) { socket.Close(); Thread.Sleep(200); }
             }
             string bin = Path.GetDirectoryName(typeof(WakeOnLanTests).Assembly.Location);
-            AppDomain domain = AppDomain.CreateDomain("Issue11WakeOnLan", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "FenreTix.Tests.dll.config") });
+            AppDomain domain = AppDomain.CreateDomain("WakeOnLan", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "FenreTix.Tests.dll.config") });
             using (receiver)
             {
                 try

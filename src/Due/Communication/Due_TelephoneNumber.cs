@@ -27,7 +27,7 @@ namespace Due.Communication
                 value = Due_CommunicationUtils.CleanPhoneNumber(value);
 
                 //Check the input phone number basing upon international cellular standards
-                if (!Due_CommunicationUtils.IsValidPhoneNumber(value))
+                if (!Due_StringUtils.HasContent(value) || !Due_CommunicationUtils.IsValidPhoneNumber(value))
                     throw new ArgumentException("Il numero di telefono non è valido", "value");
 
                 _value = value;

@@ -1,4 +1,5 @@
 using System;
+using Due.Communication;
 using Due.Crypto;
 using Due.Sys;
 using Due.Utils;
@@ -40,6 +41,15 @@ namespace DueApplicationInstaller.Tests.Core
             using (RegistryKey nsis = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUETEST\NSIS"))
                 nsis.SetValue("Install_Directory", @"C:\DUE");
             Assert.Equal(@"C:\DUE", Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST", "Install_Directory"));
+        }
+
+        [Fact]
+        public void PhoneNumber_WithNoDigits_IsRefused()
+        {
+            var number = new Due_TelephoneNumber();
+            Assert.Throws<ArgumentException>(() => number.Value = "abc");
+            Assert.Throws<ArgumentException>(() => number.Value = "(-)");
+            Assert.Null(number.Value);
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace Due.Utils
             foreach (string s in styleList)
             {
                 string[] prop = s.Split(new char[] { ':' }, 2);
+                if (prop.Length < 2) continue;
                 string value = prop[0].Trim();
                 string key = prop[1].Trim();
                 cssStyleCollection[value] = key;

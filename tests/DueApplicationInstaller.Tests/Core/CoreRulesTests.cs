@@ -1,4 +1,6 @@
 using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 using Due.Communication;
 using Due.Crypto;
 using Due.Sys;
@@ -50,6 +52,16 @@ namespace DueApplicationInstaller.Tests.Core
             Assert.Throws<ArgumentException>(() => number.Value = "abc");
             Assert.Throws<ArgumentException>(() => number.Value = "(-)");
             Assert.Null(number.Value);
+        }
+
+        [Fact]
+        public void Style_EntriesWithoutColonAreSkipped()
+        {
+            CssStyleCollection style = new Label().Style;
+            Due_ControlsUtils.SetStyle(style, "color:red;bold; width:10px; ");
+            Assert.Equal("red", style["color"]);
+            Assert.Equal("10px", style["width"]);
+            Assert.Equal(2, style.Count);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Web;
 
 namespace Due.Utils
 {
@@ -43,10 +44,13 @@ namespace Due.Utils
         }
 
         /// <summary>
-        /// The entry assembly; under ASP.NET, where there is none, the calling assembly.
+        /// Under ASP.NET, where there is no entry assembly, the web application's assembly (the base type
+        /// of its application instance); elsewhere the entry assembly, or this assembly when there is none.
         /// </summary>
         public static Assembly GetApplicationAssembly()
         {
+            if (HttpContext.Current != null && HttpContext.Current.ApplicationInstance != null)
+                return HttpContext.Current.ApplicationInstance.GetType().BaseType.Assembly;
             return Assembly.GetEntryAssembly() ?? Assembly.GetCallingAssembly();
         }
 

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Due.Communication;
@@ -62,6 +65,20 @@ namespace DueApplicationInstaller.Tests.Core
             Assert.Equal("red", style["color"]);
             Assert.Equal("10px", style["width"]);
             Assert.Equal(2, style.Count);
+        }
+
+        private class WebApplication : HttpApplication { }
+        private class GlobalAsax : WebApplication { }
+
+        [Fact]
+        public void AssemblyDescriptor_UnderAspNet_DescribesTheWebApplication()
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", Path.GetTempPath(), "a.aspx", string.Empty, TextWriter.Null)) { ApplicationInstance = new GlobalAsax() };
+            try
+            {
+                Assert.Equal("DueApplicationInstaller.Tests", new Due_ExecutingAssemblyDescriptor().AssemblyTitle);
+            }
+            finally { HttpContext.Current = null; }
         }
 
         [Fact]

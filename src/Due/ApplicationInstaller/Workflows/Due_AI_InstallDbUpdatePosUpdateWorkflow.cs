@@ -2,7 +2,6 @@ using Due.ApplicationInstaller.Steps;
 using Due.BootStrapper;
 using Due.Data;
 using Due.Utils;
-using Due_VB6BLImport.Due.Crypto;
 using log4net;
 using System;
 
@@ -48,10 +47,8 @@ namespace Due.ApplicationInstaller.Workflows
             _log.Debug("Retrieving user name settings from registry...");
             _context.UserNameToCreateDb = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "username");
             _log.Debug($"user name = {_context.UserNameToCreateDb}");
+            _context.PasswordToCreateDb = "PASSWORD_PLACEHOLDER";
             _log.Debug("Retrieving password settings from registry...");
-            _context.PasswordToCreateDb = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "password");
-            if (_context.PasswordToCreateDb != "<DEFAULT_PASSWORD>" && Due_StringUtils.HasContent(_context.PasswordToCreateDb))
-                _context.PasswordToCreateDb = Due_XorCryptManager.Decrypt(_context.PasswordToCreateDb, "<XOR_KEY>");
             _context.DbNameToCreate = Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "AziendaPredefinitaPuntoCassa");
             _log.Debug($"database = {_context.DbNameToCreate}");
             _context.DatabaseToUpdateConnStr = Due_DbUtils.GetNewSqlConnectionString(_context.TargetInstanceName, _context.DbNameToCreate, _context.UserNameToCreateDb, _context.PasswordToCreateDb);

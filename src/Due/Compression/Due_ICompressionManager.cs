@@ -39,10 +39,5 @@ namespace Due.Compression
         void CompressFolder(String folderToCompress, FileInfo destinationFile, Int32 compressionLevel, Regex[] DirectoriesNotBackupedRegex, Regex[] FilesNotBackupedRegex);
 
         #endregion compress folder
-
-        /// <summary>
-        /// Extracts the archive into the destination folder.
-        /// </summary>
-        void Deflate(FileInfo zipFile, DirectoryInfo destinationFolder);
     }
 }

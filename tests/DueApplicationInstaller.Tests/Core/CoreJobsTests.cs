@@ -80,7 +80,7 @@ namespace DueApplicationInstaller.Tests.Core
                 StandInFiles.WriteFile(Path.Combine(root, "src", "Log", "d.txt"), "D");
                 var zip = new FileInfo(Path.Combine(root, "backup.zip"));
 
-                Due_ICompressionManager manager = Due_ManagersPool.GetManagerByInterface<Due_ICompressionManager>();
+                var manager = Due_ManagersPool.GetManager<Due_CompressionManager>();
                 manager.CompressFolder(Path.Combine(root, "src"), zip, 6, new[] { new Regex("^log$", RegexOptions.IgnoreCase) }, new[] { new Regex(@"\.tmp$") });
                 manager.Deflate(zip, new DirectoryInfo(Path.Combine(root, "out")));
 

@@ -2097,7 +2097,7 @@ namespace Due.BootStrapper
                 Thread.Sleep(10000);
             }
             
-            this.InstallationDate = this.Context != null ? this.Context.InstallationDate : null;
+            this.InstallationDate = this.Context.InstallationDate;
             this.Completed = true;
          }
 

@@ -548,14 +548,14 @@ namespace Due.BootStrapper
                 _log.Info("Upgrade server found. Getting upgrade info for currente instance");
                 AvailableUpgrade = Proxy.GetUpgradeInfoForCurrentInstance();
                 response.due_SoftwareDownloadableVersionInfo = AvailableUpgrade;
-                if (AvailableUpgrade != null && AvailableUpgrade.IsLicenseBlocked)
+                if (AvailableUpgrade.IsLicenseBlocked)
                 {
                     Proxy.RemoveLicenseDB();
                     _log.Info("Found error license. please contact administrator");
                     response.IsAvailableUpgrade = false;
                     return response;
                 }
-                if (AvailableUpgrade != null && !AvailableUpgrade.IsNFR)
+                if (!AvailableUpgrade.IsNFR)
                 {
                     Proxy.AlignDatiEModuliLicenza(AvailableUpgrade);                    
                 }

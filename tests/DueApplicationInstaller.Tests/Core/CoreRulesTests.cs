@@ -1,4 +1,10 @@
 using System;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Due.Communication;
 using Due.Crypto;
 using Due.Sys;
 using Due.Utils;
@@ -38,6 +44,39 @@ namespace DueApplicationInstaller.Tests.Core
             using (RegistryKey nsis = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUETEST\NSIS"))
                 nsis.SetValue("Install_Directory", @"C:\DUE");
             Assert.Equal(@"C:\DUE", Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST", "Install_Directory"));
+        }
+
+        [Fact]
+        public void PhoneNumber_WithNoDigits_IsRefused()
+        {
+            var number = new Due_TelephoneNumber();
+            Assert.Throws<ArgumentException>(() => number.Value = "abc");
+            Assert.Throws<ArgumentException>(() => number.Value = "(-)");
+            Assert.Null(number.Value);
+        }
+
+        [Fact]
+        public void Style_EntriesWithoutColonAreSkipped()
+        {
+            CssStyleCollection style = new Label().Style;
+            Due_ControlsUtils.SetStyle(style, "color:red;bold; width:10px; ");
+            Assert.Equal("red", style["color"]);
+            Assert.Equal("10px", style["width"]);
+            Assert.Equal(2, style.Count);
+        }
+
+        private class WebApplication : HttpApplication { }
+        private class GlobalAsax : WebApplication { }
+
+        [Fact]
+        public void AssemblyDescriptor_UnderAspNet_DescribesTheWebApplication()
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", Path.GetTempPath(), "a.aspx", string.Empty, TextWriter.Null)) { ApplicationInstance = new GlobalAsax() };
+            try
+            {
+                Assert.Equal("DueApplicationInstaller.Tests", new Due_ExecutingAssemblyDescriptor().AssemblyTitle);
+            }
+            finally { HttpContext.Current = null; }
         }
 
         [Fact]

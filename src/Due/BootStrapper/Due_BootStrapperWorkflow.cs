@@ -1840,6 +1840,13 @@ namespace Due.BootStrapper
                                 OnInfo(614676, "Ricerca aggiornamenti", "Non è stata trovata una licenza valida");
                                 Thread.Sleep(10000);
                             }
+
+                            _log.InfoFormat("workflow != null = {0}", workflow != null);
+                            if (workflow != null)
+                            {
+                                _log.InfoFormat("workflow = {0}", workflow.GetType().ToString());
+                                workflow.Execute();
+                            }
                         }
                     }
 

@@ -179,7 +179,7 @@ namespace Due.ApplicationInstaller
         }
 
         /// <summary>
-        /// Identity columns of the company database with no more than 4% of their values left.
+        /// Identity columns of the company database the registry names with no more than 4% of their values left.
         /// </summary>
         public List<OutOfSpaceTable> AlertTableOutOfSpace()
         {
@@ -187,10 +187,11 @@ namespace Due.ApplicationInstaller
             using (IDbConnection connection = OpenCompanyDbConnection())
             using (IDbCommand command = connection.CreateCommand())
             {
+                connection.ChangeDatabase(Due_SettingsUtils.GetConfigurationValueFromRegistry("DUE", "AziendaPredefinitaPuntoCassa"));
                 command.CommandText =
                     "SELECT t.name, " +
                     "CAST(ic.last_value AS float), " +
-                    "CASE ty.name WHEN 'tinyint' THEN 255.0 WHEN 'smallint' THEN 32767.0 WHEN 'int' THEN 2147483647.0 ELSE 9223372036854775807.0 END " +
+                    "CAST(CASE ty.name WHEN 'tinyint' THEN 255.0 WHEN 'smallint' THEN 32767.0 WHEN 'int' THEN 2147483647.0 ELSE 9223372036854775807.0 END AS float) " +
                     "FROM sys.identity_columns ic " +
                     "JOIN sys.tables t ON t.object_id = ic.object_id " +
                     "JOIN sys.types ty ON ty.user_type_id = ic.system_type_id " +

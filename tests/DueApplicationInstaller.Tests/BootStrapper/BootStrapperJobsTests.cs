@@ -13,6 +13,7 @@ using Due.Data;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
+using Ionic.Zip;
 using Microsoft.Win32;
 using Stubs.UpgradeServer;
 using Xunit;
@@ -324,6 +325,29 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             AssertNoUnexpectedError();
             Assert.Null(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "InstallationDate"));
             Assert.Empty(_questions);
+        }
+
+        [Fact]
+        public void LocalPackage_Installed_AlignsTheCompanyCopies_NotTheUpgradesFolder()
+        {
+            string product = InstalledInPlace();
+            string package = StandInFiles.Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt");
+            using (ZipFile zip = ZipFile.Read(package))
+            {
+                zip.AddEntry("setup update.exe", File.ReadAllBytes(Path.Combine(InstallerFolder, "selvaRio Installer.exe")));
+                zip.Save();
+            }
+            Directory.CreateDirectory(product + "_AZ2");
+            PropertyInfo applicationContext = typeof(Program).GetProperty("ApplicationContext");
+            var context = new Due_AI_ApplicationContext(new Hashtable());
+            applicationContext.SetValue(null, context);
+            _restore.Add(() => { applicationContext.SetValue(null, null); context.Dispose(); });
+
+            Run("/upp=" + package);
+
+            AssertNoUnexpectedError();
+            Assert.True(File.Exists(Path.Combine(product + "_AZ2", "selvario.main.exe")));
+            Assert.False(File.Exists(Path.Combine(product + "_Upgrades", "selvario.main.exe")));
         }
     }
 }

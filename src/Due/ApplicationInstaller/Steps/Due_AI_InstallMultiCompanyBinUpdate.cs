@@ -7,7 +7,7 @@ namespace Due.ApplicationInstaller.Steps
 {
     /// <summary>
     /// Workflow step that aligns the per-company copies of the program: the folders beside the
-    /// program folder named "&lt;program folder&gt;_&lt;company&gt;" get the freshly installed files.
+    /// program folder named "&lt;program folder&gt;_&lt;company&gt;" (not its upgrades folder) get the freshly installed files.
     /// </summary>
     public class Due_AI_InstallMultiCompanyBinUpdate : Due_AI_AWorkflowStep
     {
@@ -27,6 +27,8 @@ namespace Due.ApplicationInstaller.Steps
                 var programFolder = new DirectoryInfo(_context.DueInfoManager.ProductExecutableFolderPath);
                 foreach (DirectoryInfo copy in programFolder.Parent.GetDirectories(programFolder.Name + "_*"))
                 {
+                    if (copy.Name.Equals(Path.GetFileName(_context.DueInfoManager.ProductUpgradesRootFolderPath), StringComparison.OrdinalIgnoreCase))
+                        continue;
                     _log.InfoFormat("Aligning {0}...", copy.FullName);
                     Due_AI_UpdateSyncToolScripts.CopyFolder(programFolder.FullName, copy.FullName);
                 }

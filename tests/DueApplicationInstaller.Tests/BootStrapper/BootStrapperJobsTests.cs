@@ -349,5 +349,21 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             Assert.True(File.Exists(Path.Combine(product + "_AZ2", "selvario.main.exe")));
             Assert.False(File.Exists(Path.Combine(product + "_Upgrades", "selvario.main.exe")));
         }
+
+        [Fact]
+        public void NotInstalled_SqlServerAccepted_WithNoSetupOffered_EndsWithNothingToInstall()
+        {
+            Product(Path.Combine(_case, "selvario", "DUE"), installed: false);
+            Seed("ApplicationInstaller", "UserSkippedSQLServerInstallation", null);
+            var workflow = new Due_BootStrapperWorkFlow();
+            workflow.Info = (s, e) => _messages.Add(e.Title + ": " + e.Description);
+            workflow.Error = (s, e) => _errors.Add(e.Title + ": " + e.Description);
+            workflow.UserActionRequested = (s, e) => e.UserFeedback = true;
+
+            workflow.Execute(Program.ParseArguments(new string[0]));
+
+            Assert.Empty(_errors);
+            Assert.Contains("Installazione del database: Non c'è un'installazione di SQL Server da eseguire.", _messages);
+        }
     }
 }

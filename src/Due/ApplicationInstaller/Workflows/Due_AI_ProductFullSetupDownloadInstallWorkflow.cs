@@ -35,6 +35,11 @@ namespace Due.ApplicationInstaller.Workflows
             }
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download del software", "Si è verificato un problema durante il download del software.",
                 h => { if (_localPackagePath == null) handler.DownloadProductFullSetup(_context.IdDelSoftwareDaInstallare, _context.DueInfoManager.Reseller, h); else handler.PrepareLocalProductFullSetupPackage(_localPackagePath); }), 70003, TITLE)) return;
+            if (handler.DownloadedProductFullSetupFileName == null)
+            {
+                OnInfo(70007, TITLE, "Non c'è un'installazione del software da eseguire.");
+                return;
+            }
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Decompressione del software", "Si è verificato un problema durante la decompressione del software.",
                 h => handler.DecompressDueSetup()), 70004, TITLE)) return;
 

@@ -32,6 +32,11 @@ namespace Due.ApplicationInstaller.Workflows
             OnInfo(60001, title, "Preparazione dell'installazione di SQL Server in corso...");
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Download di SQL Server", "Si è verificato un problema durante il download di SQL Server.",
                 h => { if (_localPackagePath == null) handler.DownloadSqlServerSetup(h); else handler.PrepareLocalSqlServerSetupPackage(_localPackagePath); }), 60002, title)) return;
+            if (handler.DownloadedSqlServerSetupFileName == null)
+            {
+                OnInfo(60007, title, "Non c'è un'installazione di SQL Server da eseguire.");
+                return;
+            }
             if (!ExecuteStep(new Due_AI_UpgradeHandlerOperation(_context, "Decompressione di SQL Server", "Si è verificato un problema durante la decompressione di SQL Server.",
                 h => handler.DecompressSqlServerSetup()), 60003, title)) return;
 

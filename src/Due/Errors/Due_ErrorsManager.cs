@@ -14,11 +14,12 @@ namespace Due.Errors
         private static readonly ILog _log = LogManager.GetLogger(typeof(Due_ErrorsManager));
 
         /// <summary>
-        /// Sends the report on a pool thread; a failure is only logged. The callback, if any, gets the answer.
+        /// Sends the report on a foreground thread, which the program waits for before it ends; a failure is only
+        /// logged. The callback, if any, gets the answer.
         /// </summary>
         public void ReportErrorAsync(Due_ErrorReport report, EventHandler<Due_ErrorSolution> callback = null)
         {
-            ThreadPool.QueueUserWorkItem(state =>
+            new Thread(() =>
             {
                 try
                 {
@@ -34,7 +35,7 @@ namespace Due.Errors
                 {
                     _log.Error("Can not send the error report", ex);
                 }
-            });
+            }).Start();
         }
     }
 }

@@ -10,6 +10,7 @@ using Due.ApplicationInfo;
 using Due.ApplicationInstaller;
 using Due.BootStrapper;
 using Due.Data;
+using Due.Errors;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
@@ -364,6 +365,20 @@ namespace DueApplicationInstaller.Tests.BootStrapper
 
             Assert.Empty(_errors);
             Assert.Contains("Installazione del database: Non c'è un'installazione di SQL Server da eseguire.", _messages);
+        }
+
+        [Fact]
+        public void ErrorReport_IsSentOnAThreadTheProgramWaitsForBeforeItEnds()
+        {
+            bool? background = null;
+            using (var sent = new ManualResetEventSlim())
+            {
+                new Due_ErrorsManager().ReportErrorAsync(new Due_ErrorReport { Id = 40000 }, (s, e) => { background = Thread.CurrentThread.IsBackground; sent.Set(); });
+                Assert.True(sent.Wait(30000));
+            }
+
+            Assert.False(background);
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine(_case, "server", "ErrorReports")));
         }
     }
 }

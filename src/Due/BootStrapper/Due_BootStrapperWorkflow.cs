@@ -2320,6 +2320,8 @@ namespace Due.BootStrapper
                         {
                             _log.Info("copying from " + currentExecutableFilePath + " to: " + preferredExecutableFilePath);
                             File.Copy(currentExecutableFilePath, preferredExecutableFilePath, true);
+                            if (File.Exists(currentExecutableFilePath + ".config"))
+                                File.Copy(currentExecutableFilePath + ".config", preferredExecutableFilePath + ".config", true);
                         }
                 }
             }

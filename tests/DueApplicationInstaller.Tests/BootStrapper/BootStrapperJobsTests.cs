@@ -329,6 +329,18 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         }
 
         [Fact]
+        public void PlainStart_FromAnotherFolder_DeploysTheInstallersSettingsBesideIt()
+        {
+            string installerFolder = Path.GetDirectoryName(Product(Path.Combine(_case, "selvario", "DUE")));
+            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
+            _restore.Add(() => File.Delete(settings));
+
+            Run("/spc=1");
+
+            Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(installerFolder, "selvaRio Installer.exe.config")));
+        }
+
+        [Fact]
         public void LocalPackage_Installed_AlignsTheCompanyCopies_NotTheUpgradesFolder()
         {
             string product = InstalledInPlace();

@@ -10,9 +10,11 @@ using Due.ApplicationInfo;
 using Due.ApplicationInstaller;
 using Due.BootStrapper;
 using Due.Data;
+using Due.Errors;
 using Due.Sys;
 using Due.UpgradeServer.Proxy;
 using Due.Utils;
+using Ionic.Zip;
 using Microsoft.Win32;
 using Stubs.UpgradeServer;
 using Xunit;
@@ -330,6 +332,71 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             AssertNoUnexpectedError();
             Assert.Null(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "InstallationDate"));
             Assert.Empty(_questions);
+        }
+
+        [Fact]
+        public void PlainStart_FromAnotherFolder_DeploysTheInstallersSettingsBesideIt()
+        {
+            string installerFolder = Path.GetDirectoryName(Product(Path.Combine(_case, "selvario", "DUE")));
+            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
+            _restore.Add(() => File.Delete(settings));
+
+            Run("/spc=1");
+
+            Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(installerFolder, "selvaRio Installer.exe.config")));
+        }
+
+        [Fact]
+        public void LocalPackage_Installed_AlignsTheCompanyCopies_NotTheUpgradesFolder()
+        {
+            string product = InstalledInPlace();
+            string package = StandInFiles.Zip(Path.Combine(_case, "aggiornamento.zip"), "ReadMe.txt");
+            using (ZipFile zip = ZipFile.Read(package))
+            {
+                zip.AddEntry("setup update.exe", File.ReadAllBytes(Path.Combine(InstallerFolder, "selvaRio Installer.exe")));
+                zip.Save();
+            }
+            Directory.CreateDirectory(product + "_AZ2");
+            PropertyInfo applicationContext = typeof(Program).GetProperty("ApplicationContext");
+            var context = new Due_AI_ApplicationContext(new Hashtable());
+            applicationContext.SetValue(null, context);
+            _restore.Add(() => { applicationContext.SetValue(null, null); context.Dispose(); });
+
+            Run("/upp=" + package);
+
+            AssertNoUnexpectedError();
+            Assert.True(File.Exists(Path.Combine(product + "_AZ2", "selvario.main.exe")));
+            Assert.False(File.Exists(Path.Combine(product + "_Upgrades", "selvario.main.exe")));
+        }
+
+        [Fact]
+        public void NotInstalled_SqlServerAccepted_WithNoSetupOffered_EndsWithNothingToInstall()
+        {
+            Product(Path.Combine(_case, "selvario", "DUE"), installed: false);
+            Seed("ApplicationInstaller", "UserSkippedSQLServerInstallation", null);
+            var workflow = new Due_BootStrapperWorkFlow();
+            workflow.Info = (s, e) => _messages.Add(e.Title + ": " + e.Description);
+            workflow.Error = (s, e) => _errors.Add(e.Title + ": " + e.Description);
+            workflow.UserActionRequested = (s, e) => e.UserFeedback = true;
+
+            workflow.Execute(Program.ParseArguments(new string[0]));
+
+            Assert.Empty(_errors);
+            Assert.Contains("Installazione del database: Non c'è un'installazione di SQL Server da eseguire.", _messages);
+        }
+
+        [Fact]
+        public void ErrorReport_IsSentOnAThreadTheProgramWaitsForBeforeItEnds()
+        {
+            bool? background = null;
+            using (var sent = new ManualResetEventSlim())
+            {
+                new Due_ErrorsManager().ReportErrorAsync(new Due_ErrorReport { Id = 40000 }, (s, e) => { background = Thread.CurrentThread.IsBackground; sent.Set(); });
+                Assert.True(sent.Wait(30000));
+            }
+
+            Assert.False(background);
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine(_case, "server", "ErrorReports")));
         }
     }
 }

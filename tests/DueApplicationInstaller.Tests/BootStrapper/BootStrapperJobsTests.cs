@@ -176,15 +176,18 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         }
 
         [Fact]
-        public void PlainStart_FromAnotherFolder_DeploysTheInstaller_AndRelaunchesItThereWithItsSwitches()
+        public void PlainStart_FromAnotherFolder_DeploysTheInstallerWithItsSettings_AndRelaunchesItThereWithItsSwitches()
         {
             string installerFolder = Path.GetDirectoryName(Product(Path.Combine(_case, "selvario", "DUE")));
+            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
+            _restore.Add(() => File.Delete(settings));
             File.WriteAllText(DesktopFile("selvaRio Bootstrapper.exe"), "x");
             File.Delete(RelaunchArgs);
 
             Run("/spc=1");
 
             Assert.True(File.Exists(Path.Combine(installerFolder, "selvaRio Installer.exe")));
+            Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(installerFolder, "selvaRio Installer.exe.config")));
             Assert.True(Due_FileSystemUtils.ExistShortcutInDesktop(Program.UpdaterName));
             Assert.False(File.Exists(Path.Combine(Desktop, "selvaRio Bootstrapper.exe")));
             for (int i = 0; i < 300 && !File.Exists(RelaunchArgs); i++) Thread.Sleep(100);
@@ -332,18 +335,6 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             AssertNoUnexpectedError();
             Assert.Null(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "InstallationDate"));
             Assert.Empty(_questions);
-        }
-
-        [Fact]
-        public void PlainStart_FromAnotherFolder_DeploysTheInstallersSettingsBesideIt()
-        {
-            string installerFolder = Path.GetDirectoryName(Product(Path.Combine(_case, "selvario", "DUE")));
-            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
-            _restore.Add(() => File.Delete(settings));
-
-            Run("/spc=1");
-
-            Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(installerFolder, "selvaRio Installer.exe.config")));
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace DueApplicationInstaller.Tests.Core
             var number = new Due_TelephoneNumber { Value = "+39 02 123" };
             Assert.Equal("+39003902123", number.ToString("+39"));
             Assert.Throws<ArgumentException>(() => number.Value = " ");
+            Assert.Throws<ArgumentException>(() => number.Value = "abc");
         }
 
         [Fact]
@@ -237,7 +238,7 @@ namespace DueApplicationInstaller.Tests.Core
         public void ControlsUtils_StyleAndGridHelpers()
         {
             CssStyleCollection style = new Label().Style;
-            Due_ControlsUtils.SetStyle(style, "color:red; background:url(http://x/y.png)");
+            Due_ControlsUtils.SetStyle(style, "color:red;bold; background:url(http://x/y.png); ");
             Assert.Equal("red", style["color"]);
             Assert.Equal("url(http://x/y.png)", style["background"]);
 

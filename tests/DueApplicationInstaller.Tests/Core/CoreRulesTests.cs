@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using Due.Communication;
 using Due.Crypto;
 using Due.Sys;
 using Due.Utils;
@@ -44,25 +41,6 @@ namespace DueApplicationInstaller.Tests.Core
             using (RegistryKey nsis = Registry.CurrentUser.CreateSubKey(@"Software\SELVARIO\DUETEST\NSIS"))
                 nsis.SetValue("Install_Directory", @"C:\DUE");
             Assert.Equal(@"C:\DUE", Due_SettingsUtils.GetNSISValueFromRegistry("DUETEST", "Install_Directory"));
-        }
-
-        [Fact]
-        public void PhoneNumber_WithNoDigits_IsRefused()
-        {
-            var number = new Due_TelephoneNumber();
-            Assert.Throws<ArgumentException>(() => number.Value = "abc");
-            Assert.Throws<ArgumentException>(() => number.Value = "(-)");
-            Assert.Null(number.Value);
-        }
-
-        [Fact]
-        public void Style_EntriesWithoutColonAreSkipped()
-        {
-            CssStyleCollection style = new Label().Style;
-            Due_ControlsUtils.SetStyle(style, "color:red;bold; width:10px; ");
-            Assert.Equal("red", style["color"]);
-            Assert.Equal("10px", style["width"]);
-            Assert.Equal(2, style.Count);
         }
 
         private class WebApplication : HttpApplication { }

@@ -179,6 +179,8 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         public void PlainStart_FromAnotherFolder_DeploysTheInstallerWithItsSettings_AndRelaunchesItThereWithItsSwitches()
         {
             string installerFolder = Path.GetDirectoryName(Product(Path.Combine(_case, "selvario", "DUE")));
+            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
+            _restore.Add(() => File.Delete(settings));
             File.WriteAllText(DesktopFile("selvaRio Bootstrapper.exe"), "x");
             File.Delete(RelaunchArgs);
             string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");

@@ -183,8 +183,6 @@ namespace DueApplicationInstaller.Tests.BootStrapper
             _restore.Add(() => File.Delete(settings));
             File.WriteAllText(DesktopFile("selvaRio Bootstrapper.exe"), "x");
             File.Delete(RelaunchArgs);
-            string settings = StandInFiles.WriteFile(Path.Combine(InstallerFolder, "selvaRio Installer.exe.config"), "<configuration />");
-            _restore.Add(() => File.Delete(settings));
 
             Run("/spc=1");
 

@@ -5,6 +5,9 @@ using Due.ApplicationInstaller;
 using DueApplicationInstaller.Due.ApplicationInstaller.Utils;
 using Xunit;
 
+// Every application context shows its form and tray icon on the one X display: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DueApplicationInstaller.Tests.ProgramStart
 {
     public class ProgramStartTests

@@ -18,7 +18,6 @@ namespace FenreTix.Classes.MetaData
         }
 
         public MITEBEX_Container(T ogg)
-            : this()
         {
             SetObject(ogg);
         }

@@ -78,7 +78,8 @@ namespace Due.BootStrapper
         {
             get
             {
-                string s = Due_StringUtils.ToString(ProductExecutableFile.Name, "corrente");
+                FileInfo productExecutableFile = ProductExecutableFile;
+                string s = Due_StringUtils.ToString(productExecutableFile != null ? productExecutableFile.Name : null, "corrente");
                 if (s.IndexOf(".") > 0)
                 {
                     s = s.Substring(0, s.LastIndexOf("."));
@@ -2104,7 +2105,7 @@ namespace Due.BootStrapper
                 Thread.Sleep(10000);
             }
             
-            this.InstallationDate = this.Context.InstallationDate;
+            this.InstallationDate = this.Context != null ? this.Context.InstallationDate : null;
             this.Completed = true;
          }
 
@@ -2264,7 +2265,7 @@ namespace Due.BootStrapper
                     {
                         string fullDestinationFilePath = IOPath.Combine(applicationInstallerDefaultDirectory.FullName, targetFileName);
                         _log.Info("fullDestinationFilePath = " + fullDestinationFilePath);
-                        if (File.Exists(fullDestinationFilePath))
+                        if (File.Exists(fullDestinationFilePath) && !fullDestinationFilePath.Equals(currentExecutableFilePath, StringComparison.InvariantCultureIgnoreCase))
                         {
                             // Nessuna sovrascrittura se la copia in destinazione è PIÙ RECENTE della sorgente (no-downgrade).
                             if (IsSourceVersionGreaterOrEqual(currentExecutableFilePath, fullDestinationFilePath))

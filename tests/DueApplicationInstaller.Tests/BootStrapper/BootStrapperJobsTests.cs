@@ -285,6 +285,17 @@ namespace DueApplicationInstaller.Tests.BootStrapper
         }
 
         [Fact]
+        public void DatabaseUpdate_WithoutItsType_IsReportedAndTheRunCompletes()
+        {
+            InstalledInPlace();
+
+            Due_BootStrapperWorkFlow workflow = Run("/dbUpd=1", "/server=127.0.0.1,1");
+
+            Assert.True(workflow.Completed);
+            Assert.Contains(_errors, e => e.Contains("dbType"));
+        }
+
+        [Fact]
         public void CreateDbIfNeeded_WithNoServer_StopsTheRun()
         {
             Product(Path.Combine(_case, "selvario", "DUE"), installed: false);

@@ -548,14 +548,14 @@ namespace Due.BootStrapper
                 _log.Info("Upgrade server found. Getting upgrade info for currente instance");
                 AvailableUpgrade = Proxy.GetUpgradeInfoForCurrentInstance();
                 response.due_SoftwareDownloadableVersionInfo = AvailableUpgrade;
-                if (AvailableUpgrade.IsLicenseBlocked)
+                if (AvailableUpgrade != null && AvailableUpgrade.IsLicenseBlocked)
                 {
                     Proxy.RemoveLicenseDB();
                     _log.Info("Found error license. please contact administrator");
                     response.IsAvailableUpgrade = false;
                     return response;
                 }
-                if (!AvailableUpgrade.IsNFR)
+                if (AvailableUpgrade != null && !AvailableUpgrade.IsNFR)
                 {
                     Proxy.AlignDatiEModuliLicenza(AvailableUpgrade);                    
                 }
@@ -985,7 +985,7 @@ namespace Due.BootStrapper
             WebResponse myWebResponse = myWebRequest.GetResponse();
 
 
-            Regex reDataFile = new Regex(@"[FatturaElettronica" + VersioneSoftware + @"_v]*....zip");
+            Regex reDataFile = new Regex(@"FatturaElettronica" + Regex.Escape(VersioneSoftware) + @"_v[\w.]*\.zip");
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
@@ -1051,7 +1051,7 @@ namespace Due.BootStrapper
             WebResponse myWebResponse = myWebRequest.GetResponse();
 
 
-            Regex reDataFile = new Regex(@"[selvarioNews_v]*....zip");
+            Regex reDataFile = new Regex(@"selvarioNews_v[\w.]*\.zip");
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
@@ -1116,7 +1116,7 @@ namespace Due.BootStrapper
             WebResponse myWebResponse = myWebRequest.GetResponse();
 
 
-            Regex reDataFile = new Regex(@"[rustdesk_v]*....zip");
+            Regex reDataFile = new Regex(@"rustdesk_v[\w.]*\.zip");
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
@@ -1161,7 +1161,7 @@ namespace Due.BootStrapper
             }
             var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
             cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
-            Process.Start("C:\\Windows\\System32\\cmd.exe", "/c \"C:\\selvario\\rustdesk\\rustdesk_portable.exe\" --silent-install --install-service");
+            Process.Start(Path.Combine(percFE, "rustdesk_portable.exe"), "--silent-install --install-service");
             return result.FileName;
         }
 

@@ -98,6 +98,7 @@ namespace Due.Sys
                 if (!result)
                 {
                     SqlDataSourceEnumerator.Instance.GetDataSources();
+                    string thisInstanceName = _serverName.Contains(@"\") ? _serverName.Split('\\')[1] : string.Empty;
 
                     using (DataTable dataSources = SqlDataSourceEnumerator.Instance.GetDataSources())
                     {
@@ -106,7 +107,8 @@ namespace Due.Sys
                             string serverName = dataSources.Rows[i]["ServerName"] as string;
                             string instanceName = dataSources.Rows[i]["InstanceName"] as string;
 
-                            result = Due_NetUtils.IsCurrentPc(serverName);
+                            result = Due_NetUtils.IsCurrentPc(serverName) &&
+                                string.Equals(instanceName ?? string.Empty, thisInstanceName, StringComparison.OrdinalIgnoreCase);
 
                             _log.Info(string.Format("{2} - Server: '{0}' Instance: '{1}'", serverName, instanceName, i));
                         }
@@ -197,7 +199,8 @@ namespace Due.Sys
 
             public bool IsAtLeastSqlServer2005()
             {
-                Version ver = new Version(GetVersion());
+                string version = GetVersion();
+                Version ver = version == null ? null : new Version(version);
 
                 if (ver == null)
                     throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
@@ -215,7 +218,8 @@ namespace Due.Sys
 
             public bool IsAtLeastSqlServer2008R2()
             {
-                Version ver = new Version(GetVersion());
+                string version = GetVersion();
+                Version ver = version == null ? null : new Version(version);
 
                 if (ver == null)
                     throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
@@ -233,7 +237,8 @@ namespace Due.Sys
 
             public bool IsSqlServer2005()
             {
-                Version ver = new Version(GetVersion());
+                string version = GetVersion();
+                Version ver = version == null ? null : new Version(version);
 
                 if (ver == null)
                     throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
@@ -251,7 +256,8 @@ namespace Due.Sys
 
             public bool IsSqlServer2008R2()
             {
-                Version ver = new Version(GetVersion());
+                string version = GetVersion();
+                Version ver = version == null ? null : new Version(version);
 
                 if (ver == null)
                     throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");

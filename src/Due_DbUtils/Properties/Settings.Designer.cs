@@ -138,22 +138,24 @@ ELSE BEGIN
 		SET @BackupPath = @lastBackupPath + '\' + @BackupPath
 	END
 
-	DECLARE @Table2005 TABLE (LogicalName varchar(max),[PhysicalName] varchar(max), [Type] varchar, [FileGroupName] varchar(128), [Size] varchar(128),
+	CREATE TABLE #Table2005 (LogicalName varchar(max),[PhysicalName] varchar(max), [Type] varchar, [FileGroupName] varchar(128), [Size] varchar(128),
 	[MaxSize] varchar(128), [FileId]varchar(128), [CreateLSN]varchar(128), [DropLSN]varchar(128), [UniqueId]varchar(128), [ReadOnlyLSN]varchar(128), [ReadWriteLSN]varchar(128),
 	[BackupSizeInBytes]varchar(128), [SourceBlockSize]varchar(128), [FileGroupId]varchar(128), [LogGroupGUID]varchar(128), [DifferentialBaseLSN]varchar(128), [DifferentialBaseGUID]varchar(128), [IsReadOnly]varchar(128), [IsPresent]varchar(128) )
+	IF CAST(PARSENAME(@server_version, 4) AS INT) >= 10 ALTER TABLE #Table2005 ADD [TDEThumbprint] varchar(128)
+	IF CAST(PARSENAME(@server_version, 4) AS INT) >= 13 ALTER TABLE #Table2005 ADD [SnapshotUrl] varchar(360)
 
 	DECLARE @restoreFileListOnlyStatement NVARCHAR(MAX)
 	SET @restoreFileListOnlyStatement = 'RESTORE FILELISTONLY FROM DISK=''{{ BACKUP_FILE_PATH }}'''
 
 	SET @restoreFileListOnlyStatement = REPLACE(@restoreFileListOnlyStatement, '{{ BACKUP_FILE_PATH }}', REPLACE(@BackupPath, '''', ''''''))
 
-	INSERT INTO @Table2005
+	INSERT INTO #Table2005
 	EXEC(@restoreFileListOnlyStatement)
 
-	SET @LogicalNameData = (SELECT LogicalName FROM @Table2005 WHERE Type = 'D')
-	SET @LogicalNameLog = (SELECT LogicalName FROM @Table2005 WHERE Type = 'L')
-	SET @PhysicalNameData = (SELECT PhysicalName FROM @Table2005 WHERE Type = 'D')
-	SET @PhysicalNameLog = (SELECT PhysicalName FROM @Table2005 WHERE Type = 'L')
+	SET @LogicalNameData = (SELECT LogicalName FROM #Table2005 WHERE Type = 'D')
+	SET @LogicalNameLog = (SELECT LogicalName FROM #Table2005 WHERE Type = 'L')
+	SET @PhysicalNameData = (SELECT PhysicalName FROM #Table2005 WHERE Type = 'D')
+	SET @PhysicalNameLog = (SELECT PhysicalName FROM #Table2005 WHERE Type = 'L')
 
 	IF (@PhysicalNameData NOT LIKE '%.mdf') BEGIN
 		SET @PhysicalNameData = @PhysicalNameData + '.mdf'
@@ -300,7 +302,7 @@ ELSE BEGIN
 		DECLARE @lastBackupPath VARCHAR(MAX)
 		SET @lastBackupPath = NULL
 
-		SELECT @lastBackupPath = physical_device_name
+		SELECT TOP 1 @lastBackupPath = physical_device_name
 		FROM msdb.dbo.backupset AS a
 		INNER JOIN msdb.dbo.backupmediafamily AS b
 				ON a.media_set_id = b.media_set_id
@@ -313,22 +315,24 @@ ELSE BEGIN
 		SET @BackupPath = @lastBackupPath + '\' + @BackupPath
 	END
 
-	DECLARE @Table2005 TABLE (LogicalName varchar(max),[PhysicalName] varchar(max), [Type] varchar, [FileGroupName] varchar(128), [Size] varchar(128), 
+	CREATE TABLE #Table2005 (LogicalName varchar(max),[PhysicalName] varchar(max), [Type] varchar, [FileGroupName] varchar(128), [Size] varchar(128), 
 	[MaxSize] varchar(128), [FileId] varchar(128), [CreateLSN] varchar(128), [DropLSN] varchar(128), [UniqueId] varchar(128), [ReadOnlyLSN] varchar(128), [ReadWriteLSN] varchar(128), 
 	[BackupSizeInBytes] varchar(128), [SourceBlockSize] varchar(128), [FileGroupId] varchar(128), [LogGroupGUID] varchar(128), [DifferentialBaseLSN] varchar(128), [DifferentialBaseGUID] varchar(128), [IsReadOnly] varchar(128), [IsPresent] varchar(128))
+	IF CAST(PARSENAME(@@server_version, 4) AS INT) >= 10 ALTER TABLE #Table2005 ADD [TDEThumbprint] varchar(128)
+	IF CAST(PARSENAME(@@server_version, 4) AS INT) >= 13 ALTER TABLE #Table2005 ADD [SnapshotUrl] varchar(360)
 
 	DECLARE @restoreFileListOnlyStatement NVARCHAR(MAX)
 	SET @restoreFileListOnlyStatement = 'RESTORE FILELISTONLY FROM DISK=''{{ BACKUP_FILE_PATH }}'''
 
 	SET @restoreFileListOnlyStatement = REPLACE(@restoreFileListOnlyStatement, '{{ BACKUP_FILE_PATH }}', REPLACE(@BackupPath, '''', ''''''))
 
-	INSERT INTO @Table2005
+	INSERT INTO #Table2005
 	EXEC(@restoreFileListOnlyStatement)
 
-	SET @LogicalNameData = (SELECT LogicalName FROM @Table2005 WHERE Type = 'D')
-	SET @LogicalNameLog = (SELECT LogicalName FROM @Table2005 WHERE Type = 'L')
-	SET @PhysicalNameData = (SELECT PhysicalName FROM @Table2005 WHERE Type = 'D')
-	SET @PhysicalNameLog = (SELECT PhysicalName FROM @Table2005 WHERE Type = 'L')
+	SET @LogicalNameData = (SELECT LogicalName FROM #Table2005 WHERE Type = 'D')
+	SET @LogicalNameLog = (SELECT LogicalName FROM #Table2005 WHERE Type = 'L')
+	SET @PhysicalNameData = (SELECT PhysicalName FROM #Table2005 WHERE Type = 'D')
+	SET @PhysicalNameLog = (SELECT PhysicalName FROM #Table2005 WHERE Type = 'L')
 
 	IF (@PhysicalNameData NOT LIKE '%.mdf') BEGIN
 		SET @PhysicalNameData = @PhysicalNameData + '.mdf'

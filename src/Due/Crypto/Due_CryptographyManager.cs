@@ -119,6 +119,8 @@ namespace Due.Crypto
 
         public void Dispose()
         {
+            if (_lazyProvider != null)
+                _lazyProvider.Dispose();
         }
 
         #endregion

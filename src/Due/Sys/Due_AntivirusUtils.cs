@@ -37,9 +37,11 @@ namespace Due.Sys
 
             try
             {
-                System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(wmipathstr, "SELECT * FROM AntivirusProduct");
-                System.Management.ManagementObjectCollection instances = searcher.Get();
-                return instances.Count > 0;
+                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(wmipathstr, "SELECT * FROM AntivirusProduct"))
+                using (System.Management.ManagementObjectCollection instances = searcher.Get())
+                {
+                    return instances.Count > 0;
+                }
             }
             catch (Exception ex)
             {

@@ -164,7 +164,7 @@ namespace Due.Utils
             //configurationData="category_api=Photos;...."
 
             //Split the couples
-            String[] vCouple = configurationData.Trim().Split(';');
+            String[] vCouple = configurationData.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (String couple in vCouple)
             {

@@ -51,9 +51,10 @@ namespace Due.Utils
 
         protected virtual void OnChanged<K>(string propertyName, K propertyOldValue, K propertyNewValue)
         {
-            if ((_changed != null) )
+            Due_PropertyChangedEvent changed = _changed;
+            if ((changed != null) )
             {
-                _changed(this, new Due_PropertyChangedEventArgs(propertyName, propertyOldValue, propertyNewValue));
+                changed(this, new Due_PropertyChangedEventArgs(propertyName, propertyOldValue, propertyNewValue));
             }
         }
     }

@@ -45,14 +45,16 @@ namespace Due.ApplicationInstaller.Steps
                         {
                             _context.ConnectToCompanyDbServer();
                             _log.Info("Getting new connection...");
-                            var sqlConnection =_context.ConnectionManager.GetNewConnection() as SqlConnection;
-                            // One connection serves every drop; an exception on any database skips
-                            // the remaining ones and is caught below.
-                            foreach (var dbToClone in _context.ClonedDatabases)
+                            using (var sqlConnection =_context.ConnectionManager.GetNewConnection() as SqlConnection)
                             {
-                                _log.Info($"Deleting {dbToClone} database");
-                                _context.BackupRestoreManager.Drop(sqlConnection, dbToClone);
-                                _log.Info($"{dbToClone} database has been deleted");
+                                // One connection serves every drop; an exception on any database skips
+                                // the remaining ones and is caught below.
+                                foreach (var dbToClone in _context.ClonedDatabases)
+                                {
+                                    _log.Info($"Deleting {dbToClone} database");
+                                    _context.BackupRestoreManager.Drop(sqlConnection, dbToClone);
+                                    _log.Info($"{dbToClone} database has been deleted");
+                                }
                             }
                         }
                     }

@@ -75,7 +75,7 @@ namespace Due.ApplicationInstaller.Steps
                     _context.InserisciNomeFramework48(nomeFileDownload);
 
                     DirectoryInfo _dirInfoAddOn = new DirectoryInfo(Due.Utils.Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-                    FullPathFile = _dirInfoAddOn.FullName + "\\" + nomeFileDownload;
+                    FullPathFile = string.IsNullOrEmpty(nomeFileDownload) ? "" : _dirInfoAddOn.FullName + "\\" + nomeFileDownload;
 
                 }
                 catch (NoConnectionException ex)

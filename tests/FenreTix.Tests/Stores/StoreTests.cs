@@ -95,6 +95,10 @@ namespace FenreTix.Tests.Stores
             dal.SaveData(Xml("<b n='2'/>"), key, MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup, Admin);
             dal.SaveResource(key, new MITEBEX_StringCode("doc.txt"), new MemoryStream(new byte[] { 9 }));
             Assert.Equal("doc.txt", Assert.Single(dal.GetAllResourcesCodes(key)).Value);
+            // The first resource of an item not saved yet makes the item's folder
+            var unsaved = new MITEBEX_StringCode("item3");
+            dal.SaveResource(unsaved, new MITEBEX_StringCode("first.txt"), new MemoryStream(new byte[] { 7 }));
+            Assert.Equal("first.txt", Assert.Single(dal.GetAllResourcesCodes(unsaved)).Value);
             Assert.Throws<MITEBEX_ArgumentException>(() => dal.LoadData(new MITEBEX_StringCode("../outside"), Admin));
         }
 

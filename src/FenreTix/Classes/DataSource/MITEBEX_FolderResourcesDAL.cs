@@ -199,6 +199,8 @@ namespace FenreTix.Classes.DataSource
 
 			// ToArray copies the whole stream regardless of its current Position.
 			byte[] buffer = resourceContent.ToArray();
+			// The item folder is made for the first resource of an item that has none yet.
+			fsCode.FilePath.Directory.Create();
 			// An existing file with the same name is overwritten.
 			File.WriteAllBytes(fsCode.FilePath.FullName, buffer);
 

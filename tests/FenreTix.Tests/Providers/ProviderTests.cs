@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using FenreTix.Classes.Codes;
 using FenreTix.Classes.DataSource;
@@ -98,10 +99,13 @@ namespace FenreTix.Tests.Providers
             Assert.Equal(2, provider.SaveAllCachedItems(Admin));
             Assert.Single(dal.GetAllBackupCodes(n1));
 
-            // A deleted item leaves the cache at the next clean-up
+            // A deleted item leaves the cache at the next clean-up, which waits for a search
+            // going through the cache on another thread
             handler.DynamicReference.Delete(Admin);
             Assert.True(provider.IsItemInCache(n1));
-            provider.ExecuteRules(null);
+            var cleanUp = new Thread(() => provider.ExecuteRules(null));
+            Assert.Null(provider.Find(h => { if (cleanUp.ThreadState == ThreadState.Unstarted) { cleanUp.Start(); cleanUp.Join(1000); } return false; }, Admin));
+            cleanUp.Join();
             Assert.False(provider.IsItemInCache(n1));
             Assert.False(provider.Exists(n1, Admin));
         }

@@ -334,9 +334,12 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 
             // A cached entry is returned as is, whatever cacheBehaviour or evaluator are passed
             // in.
-            if (IsItemInCache(key))
+            lock (_cache)
             {
-                return _cache[key];
+                if (IsItemInCache(key))
+                {
+                    return _cache[key];
+                }
             }
 
             MITEBEX_IFactoryGeneratedObject itemIstance = GetNewItemInstanceFromKey(key, identity);
@@ -382,12 +385,15 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             }
 
             //1st: search in the cached items
-            foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
+            lock (_cache)
             {
-                MITEBEX_IItemHandler current = pair.Value;
-                if (MITEBEX_ItemHandler.SafeCheck(current) && match(current))
+                foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
                 {
-                    return current;
+                    MITEBEX_IItemHandler current = pair.Value;
+                    if (MITEBEX_ItemHandler.SafeCheck(current) && match(current))
+                    {
+                        return current;
+                    }
                 }
             }
 
@@ -434,12 +440,15 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             List<MITEBEX_IItemHandler> outValues = new List<MITEBEX_IItemHandler>();
 
             //1st: search in the cached items
-            foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
+            lock (_cache)
             {
-                MITEBEX_IItemHandler current = pair.Value;
-                if (MITEBEX_ItemHandler.SafeCheck(current) && match(current))
+                foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
                 {
-                    outValues.Add(current);
+                    MITEBEX_IItemHandler current = pair.Value;
+                    if (MITEBEX_ItemHandler.SafeCheck(current) && match(current))
+                    {
+                        outValues.Add(current);
+                    }
                 }
             }
 
@@ -487,12 +496,15 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             List<MITEBEX_IItemHandler> outValues = new List<MITEBEX_IItemHandler>();
 
             //1st: search in the cached items
-            foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
-            {                
-                MITEBEX_IItemHandler current = pair.Value;
-                if (MITEBEX_ItemHandler.SafeCheck(current))
-                {
-                    outValues.Add(pair.Value);
+            lock (_cache)
+            {
+                foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> pair in _cache)
+                {                
+                    MITEBEX_IItemHandler current = pair.Value;
+                    if (MITEBEX_ItemHandler.SafeCheck(current))
+                    {
+                        outValues.Add(pair.Value);
+                    }
                 }
             }
 
@@ -633,9 +645,12 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             // The count is taken before the clear, so the return value is the number of entries
             // discarded.
-            int outValue = _cache.Count;
-            _cache.Clear();
-            return outValue;
+            lock (_cache)
+            {
+                int outValue = _cache.Count;
+                _cache.Clear();
+                return outValue;
+            }
         }
 
         /// <summary>
@@ -653,7 +668,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             bool outValue;
             try
             {
-                outValue = _cache.ContainsKey(key);
+                lock (_cache)
+                {
+                    outValue = _cache.ContainsKey(key);
+                }
             }
             catch (Exception ex)
             {
@@ -696,13 +714,16 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             }
             // Adds a new code or replaces the handler for an existing code, so a later handler for
             // the same code always wins.
-            if (!_cache.ContainsKey(itemHandler.Code))
+            lock (_cache)
             {
-                _cache.Add(itemHandler.Code, itemHandler);
-            }
-            else
-            {
-                _cache[itemHandler.Code] = itemHandler;
+                if (!_cache.ContainsKey(itemHandler.Code))
+                {
+                    _cache.Add(itemHandler.Code, itemHandler);
+                }
+                else
+                {
+                    _cache[itemHandler.Code] = itemHandler;
+                }
             }
         }
 
@@ -770,8 +791,8 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             {
                 _log.Debug("CleanUpCache: START");
             }
-            // This locks on _cache, while ExecuteRules already holds the lock on this. No other
-            // member shown here takes either lock around its own cache access.
+            // This locks on _cache, while ExecuteRules already holds the lock on this. Every
+            // member that reads, changes or enumerates the cache takes the same lock on _cache.
             lock (_cache)
             {
                 try
@@ -828,17 +849,20 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         public int SaveAllCachedItems(MITEBEX_IIdentityProfile identity)
         {
             int outValue = 0;
-            // This enumerates the live cache. Anything that adds to or removes from _cache during
-            // a SaveData call makes the enumeration throw.
-            foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> item in _cache)
+            // This enumerates the live cache under its lock. Anything that adds to or removes
+            // from _cache on this thread during a SaveData call makes the enumeration throw.
+            lock (_cache)
             {
-                MITEBEX_IItemHandler handler = item.Value;                
-                
-                if (handler.DynamicReference != null )
+                foreach (KeyValuePair<MITEBEX_ICode, MITEBEX_IItemHandler> item in _cache)
                 {
-                    // Handlers without a loaded instance are skipped and not counted.
-                    handler.DynamicReference.SaveData(MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup, identity);
-                    outValue++;
+                    MITEBEX_IItemHandler handler = item.Value;                
+                
+                    if (handler.DynamicReference != null )
+                    {
+                        // Handlers without a loaded instance are skipped and not counted.
+                        handler.DynamicReference.SaveData(MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup, identity);
+                        outValue++;
+                    }
                 }
             }
             return outValue;

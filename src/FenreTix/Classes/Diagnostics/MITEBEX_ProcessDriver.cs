@@ -230,12 +230,23 @@ namespace FenreTix.Classes.Diagnostics
             { 
                 // If Process.Start throws, _currentProcess keeps whatever it held before, so the
                 // runtime properties keep answering for the previous process.
-                _currentProcess=Process.Start(_pSInfo);
+                Process started=Process.Start(_pSInfo);
+                // The previous process no longer reports its exit as this driver's.
+                if(_currentProcess!=null)
+                {
+                    _currentProcess.Exited -= _currentProcess_Exited;
+                }
+                // Process.Start returns null when the shell hands the item to a program that is
+                // already running; the launch succeeded but there is no process to follow.
+                _currentProcess=started;
                 // Exited is raised only once EnableRaisingEvents is set to true on the running
                 // process, and Start leaves that flag as it is, so callers set it through the
                 // EnableRaisingEvents property after Start returns. The handler is attached after
                 // the process is created, so an exit before this line is never reported.
-                _currentProcess.Exited += _currentProcess_Exited;
+                if(_currentProcess!=null)
+                {
+                    _currentProcess.Exited += _currentProcess_Exited;
+                }
                 return _currentProcess;
             }catch(Exception ex)
             {

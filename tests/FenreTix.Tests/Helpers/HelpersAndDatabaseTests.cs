@@ -60,6 +60,9 @@ namespace FenreTix.Tests.Helpers
             [MITEBEX_DataInterfaceField(MITEBEX_Direction.Output, MITEBEX_KeyType.DataField)]
             public int Size { get; set; }
 
+            [MITEBEX_DataInterfaceField(MITEBEX_Direction.InputOutput, MITEBEX_KeyType.DataField)]
+            public DateTime? Due { get; set; }
+
             public string NotAField { get; set; }
         }
 
@@ -67,16 +70,22 @@ namespace FenreTix.Tests.Helpers
         public void DataAdapter_TurnsObjectsIntoDataSets()
         {
             var adapter = new MITEBEX_DataAdapter();
-            DataTable t = adapter.GetDataSet(new[] { new Row { Key = "a", Size = 1 }, new Row { Key = "b", Size = 2 } }).Tables[0];
-            Assert.Equal(2, t.Columns.Count);
+            DataTable t = adapter.GetDataSet(new[] { new Row { Key = "a", Size = 1 }, new Row { Key = "b", Size = 2, Due = new DateTime(2020, 1, 2) } }).Tables[0];
+            Assert.Equal(3, t.Columns.Count);
             Assert.True(t.Columns["Size"].ReadOnly);
             Assert.Equal("b", t.Rows[1]["Key"]);
+            // A nullable property gives a column of its value type, empty where the value is null
+            Assert.Equal(DBNull.Value, t.Rows[0]["Due"]);
+            Assert.Equal(new DateTime(2020, 1, 2), t.Rows[1]["Due"]);
 
             DataTable doubles = adapter.GetDataTable(new[] { 1.5, 2.5 });
             Assert.Equal(2.5, doubles.Rows[1][0]);
 
             DataTable map = adapter.GetDataTable(new Dictionary<string, string> { { "k", "v" } });
             Assert.Equal("v", map.Rows[0]["value"]);
+            // Keys and values of one type other than string get columns of different names
+            DataTable sameType = adapter.GetDataTable(new Dictionary<int, int> { { 1, 10 } });
+            Assert.Equal(new object[] { 1, 10 }, sameType.Rows[0].ItemArray);
         }
 
         private class ListBuilder : MITEBEX_BaseBuilder<List<string>>

@@ -133,7 +133,10 @@ namespace FenreTix.Classes.DesignPatterns.Adapter
                 /* Copy the values table columns */
                 foreach (DataColumn col in valueTable.Columns)
                 {
-                    mergeTable.Columns.Add(GetFullColumnName(valueTable, col), col.DataType);
+                    // Values of the key type would take the key columns' names, so their names
+                    // get a "Value_" prefix, e.g. "Value_Int32_DT_Int32".
+                    string columnName = GetFullColumnName(valueTable, col);
+                    mergeTable.Columns.Add(typeof(TKey) == typeof(TValue) ? "Value_" + columnName : columnName, col.DataType);
                 }
             }
 
@@ -267,7 +270,9 @@ namespace FenreTix.Classes.DesignPatterns.Adapter
                 // Columns.Add throw.
                 if (!table.Columns.Contains(pi.Name))
                 {
-                    DataColumn column = table.Columns.Add(pi.Name, pi.PropertyType);
+                    // DataColumn takes no Nullable<T>, so a nullable property gives a column of
+                    // its value type, and its null values are stored as DBNull.
+                    DataColumn column = table.Columns.Add(pi.Name, Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType);
 
                     object[] attributes = pi.GetCustomAttributes(typeof(MITEBEX_DataInterfaceField), true);
                     if (attributes != null && attributes.Length > 0)
@@ -300,7 +305,7 @@ namespace FenreTix.Classes.DesignPatterns.Adapter
 
                 foreach (PropertyInfo pi in props)
                 {
-                    newRow[pi.Name] = pi.GetValue(item, null);
+                    newRow[pi.Name] = pi.GetValue(item, null) ?? DBNull.Value;
                 }
 
                 if (hasExtendedProperties)

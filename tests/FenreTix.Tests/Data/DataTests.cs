@@ -80,6 +80,10 @@ namespace FenreTix.Tests.Data
             File.WriteAllText(file, xsl);
             Assert.Equal("Ciao Mario", MITEBEX_UtilsXSL.GetXslTransformation("<p n='Mario'/>", file));
             Assert.Equal(string.Empty, MITEBEX_UtilsXSL.GetXslTransformation("<p n='Mario'/>", file + ".missing"));
+            // The output is read in the encoding the stylesheet declares
+            string latin1 = Path.Combine(NewFolder(), "l.xsl");
+            File.WriteAllText(latin1, xsl.Replace("method='text'", "method='text' encoding='ISO-8859-1'"));
+            Assert.Equal("Ciao Niccolò", MITEBEX_UtilsXSL.GetXslTransformation("<p n='Niccolò'/>", latin1));
 
             var doc = new XmlDocument();
             doc.LoadXml(xsl);

@@ -44,8 +44,9 @@ namespace FenreTix.Classes.Xml
                 xslDoc.Transform(rootElement.CreateNavigator(), null, stmOut);
 
                 //--Restituisce l'output del documento XSL filtrato
-                // The stream starts with the UTF-8 byte order mark, which is not part of the text.
-                return System.Text.Encoding.UTF8.GetString(stmOut.ToArray()).TrimStart('\uFEFF');
+                // The stream holds the text in the encoding the stylesheet declares (UTF-8 when it
+                // declares none) and may start with a byte order mark, which is not part of the text.
+                return xslDoc.OutputSettings.Encoding.GetString(stmOut.ToArray()).TrimStart('\uFEFF');
             }
             catch (Exception ex)
             {

@@ -113,6 +113,17 @@ namespace FenreTix.Tests.SystemCore
             // added while the timer fires
             timers.AddCallback("tick", s => second.Set());
             Assert.True(second.WaitOne(5000));
+            // a callback that adds another while it runs does not stop its tick: the ticks wait
+            // for the service's lock, so both callbacks are there for the first one
+            int adderRuns = 0, adderRunsSeen = 0;
+            var counted = new ManualResetEvent(false);
+            lock (timers)
+            {
+                timers.AddTimer("nest", TimeSpan.FromMilliseconds(10), TimeSpan.FromMilliseconds(20), s => { if (++adderRuns == 1) { timers.AddCallback("nest", x => { }); } });
+                timers.AddCallback("nest", s => { if (adderRunsSeen == 0) { adderRunsSeen = adderRuns; counted.Set(); } });
+            }
+            Assert.True(counted.WaitOne(5000));
+            Assert.Equal(1, adderRunsSeen);
             Assert.True(timers.ExistsTimer("tick"));
             Assert.Throws<MITEBEX_ArgumentException>(() => timers.AddCallback("none", s => { }));
         }

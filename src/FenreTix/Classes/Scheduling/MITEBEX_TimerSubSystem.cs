@@ -93,7 +93,9 @@ namespace FenreTix.Classes.Scheduling
                 if (_log.IsDebugEnabled)
                     _log.Debug("OnTimer for key '" + key);
                 #endregion
-                foreach (MITEBEX_CallbackItem ci in this._callbacks)
+                // A copy is enumerated: a callback may add another one (the lock lets its own
+                // thread in), and that one runs from the next tick.
+                foreach (MITEBEX_CallbackItem ci in this._callbacks.ToArray())
                 {
                     if (ci.CodeString == key)
                     {

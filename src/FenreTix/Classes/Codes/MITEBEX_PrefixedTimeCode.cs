@@ -188,13 +188,12 @@ namespace FenreTix.Classes.Codes
         }
 
         long dateTicks;
-        if (!long.TryParse(token, out dateTicks))
+        // Ticks outside the DateTime range would make the constructor throw; they map to defaultValue.
+        if (!long.TryParse(token, out dateTicks) || dateTicks < DateTime.MinValue.Ticks || dateTicks > DateTime.MaxValue.Ticks)
         {
             return defaultValue;
         }
 
-        // The DateTime constructor throws when the parsed ticks are negative or out of range; that
-        // case is not mapped to defaultValue.
         return new DateTime(dateTicks);
     }
 

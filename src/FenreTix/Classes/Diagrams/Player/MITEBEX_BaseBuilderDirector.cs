@@ -57,7 +57,7 @@ namespace FenreTix.Classes.Diagrams.Player
 
 			
 			// Only the build this call started is ended on failure, and the original error is
-			// rethrown with its stack trace.
+			// rethrown with its stack trace, even when that End fails too.
 			Builder.Start(null);
 			try
 			{
@@ -67,7 +67,13 @@ namespace FenreTix.Classes.Diagrams.Player
 			}
 			catch (Exception)
 			{
-				Builder.End();
+				try
+				{
+					Builder.End();
+				}
+				catch (Exception)
+				{
+				}
 				throw;
 			}	
 		}

@@ -107,11 +107,12 @@ namespace FenreTix.Classes.Xml
             _filePath = filePath;
         }
         /// <summary>
-        /// This overload does not call Reset, so FilePath keeps any earlier value, and a null node
-        /// throws on OwnerDocument.
+        /// Reset runs first, so FilePath is empty after this overload, and a null node throws on
+        /// OwnerDocument.
         /// </summary>
         public void Initialize(XmlNode value, MITEBEX_IIdentityProfile identity)
         {
+            Reset();
             _compiledTransform = new XslCompiledTransform();
 
             if (value is XmlDocument)

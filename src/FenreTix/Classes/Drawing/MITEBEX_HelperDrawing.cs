@@ -53,6 +53,7 @@ namespace FenreTix.Classes.Drawing
                               (int)(Math.Abs(newSize.Height - realSourceSize.Height) / 2),
                               realSourceSize.Width,
                               realSourceSize.Height);
+            gr_dest.Dispose();
 
             return destImg;
         }

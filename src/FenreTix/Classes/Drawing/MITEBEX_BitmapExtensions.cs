@@ -36,33 +36,43 @@ namespace FenreTix.Classes.Drawing
 
     public static void SaveJPG100(Bitmap bmp, string filename)
     {
-      EncoderParameters encoderParameters = GetJPEG100EncodeParameters();
-      // GetEncoder returns null when no encoder matches the format, and the save call then fails.
-      bmp.Save(filename, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      using (EncoderParameters encoderParameters = GetJPEG100EncodeParameters())
+      {
+        // GetEncoder returns null when no encoder matches the format, and the save call then fails.
+        bmp.Save(filename, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      }
     }
 
     public static void SaveJPG100(Bitmap bmp, Stream stream)
     {
-      EncoderParameters encoderParameters = GetJPEG100EncodeParameters();
-      bmp.Save(stream, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      using (EncoderParameters encoderParameters = GetJPEG100EncodeParameters())
+      {
+        bmp.Save(stream, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      }
     }
 
     public static void SaveJPG(Bitmap bmp, Stream stream, int quality)
     {
-      EncoderParameters encoderParameters = GetJPEGEncodeParameters(quality);
-      bmp.Save(stream, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      using (EncoderParameters encoderParameters = GetJPEGEncodeParameters(quality))
+      {
+        bmp.Save(stream, GetEncoder(ImageFormat.Jpeg), encoderParameters);
+      }
     }
 
     public static void SavePNG(Bitmap bmp, string filename)
     {
-      EncoderParameters encoderParameters = GetPNGEncodeParameters();
-      bmp.Save(filename, GetEncoder(ImageFormat.Png), encoderParameters);
+      using (EncoderParameters encoderParameters = GetPNGEncodeParameters())
+      {
+        bmp.Save(filename, GetEncoder(ImageFormat.Png), encoderParameters);
+      }
     }
 
     public static void SavePNG(Bitmap bmp, Stream stream)
     {
-      EncoderParameters encoderParameters = GetPNGEncodeParameters();
-      bmp.Save(stream, GetEncoder(ImageFormat.Png), encoderParameters);
+      using (EncoderParameters encoderParameters = GetPNGEncodeParameters())
+      {
+        bmp.Save(stream, GetEncoder(ImageFormat.Png), encoderParameters);
+      }
     }
 
 

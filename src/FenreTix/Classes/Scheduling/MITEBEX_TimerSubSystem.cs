@@ -130,8 +130,10 @@ namespace FenreTix.Classes.Scheduling
 
         public void AddTimer(string key, TimeSpan dueTime, TimeSpan periodTime, System.Threading.TimerCallback callback)
         {
-            // The callback is stored before the timer exists; a duplicate key then fails in
-            // Dictionary.Add while the callback stays registered.
+            // The callback is stored before the timer exists, so a key that already has a timer
+            // is refused first; else the callback would stay registered on that timer.
+            if (!String.IsNullOrEmpty(key) && this.ExistsTimer(key))
+                throw new MITEBEX_ArgumentException(736, "Cannot generate a new timer using the key '" + key + "' because a timer with that key already exists", "key");
             this.AddCallback(key, callback, true);
             this.AddTimer(key, dueTime, periodTime);
         }

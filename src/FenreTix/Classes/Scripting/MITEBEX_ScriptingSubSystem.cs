@@ -55,12 +55,15 @@ namespace FenreTix.Classes.Scripting
                 {
                     foreach (KeyValuePair<string, MITEBEX_ScriptNodeCommandHandler> binding in outputBindings)
                     {
-                        // A duplicate key throws partway through the loop. Bindings that were
-                        // added before the duplicate stay registered.
+                        // Every binding is checked before any is added, so a duplicate key
+                        // leaves none of this provider's bindings registered.
                         if (this._scriptCommandsBinding.ContainsKey(binding.Key))
                         {
                             throw new MITEBEX_InvalidOperationException(731,"Cannot subscribe to the scripting capabilities of '" + scriptingProvider +  "' because the given command binding '" + binding.Key + "' already exists");
                         }
+                    }
+                    foreach (KeyValuePair<string, MITEBEX_ScriptNodeCommandHandler> binding in outputBindings)
+                    {
                         this._scriptCommandsBinding.Add(binding.Key, binding.Value);
                     }
                 }

@@ -28,7 +28,7 @@ namespace FenreTix.Classes.Web
         public static bool checkIP(string ip)
         {
             if (string.IsNullOrEmpty(ip)) return false;
-            var ipStrRegEx = new Regex(@"\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\b");
+            var ipStrRegEx = new Regex(@"^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$");
             Match m = ipStrRegEx.Match(ip);
             return m.Success;
         }
@@ -75,7 +75,7 @@ namespace FenreTix.Classes.Web
         {
             if (email == null)
                 return false;
-            var validChars = new Regex("\\w+([-+.]\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*");
+            var validChars = new Regex("^\\w+([-+.]\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*$");
             Match m = validChars.Match(email);
             return m.Success;
         }

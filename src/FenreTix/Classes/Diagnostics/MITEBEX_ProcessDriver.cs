@@ -317,9 +317,11 @@ namespace FenreTix.Classes.Diagnostics
         /// </summary>
         void _currentProcess_Exited(object sender, EventArgs e)
         {
-            if(Exited!=null)
+            // Read once, so a subscriber leaving on another thread cannot null it after the check.
+            EventHandler exited = Exited;
+            if(exited!=null)
             {
-                Exited(this,e);
+                exited(this,e);
             }
         }
         #endregion

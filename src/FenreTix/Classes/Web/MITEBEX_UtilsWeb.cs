@@ -200,32 +200,34 @@ namespace FenreTix.Classes.Web
             // response headers.
             req.MaximumResponseHeadersLength = 4;
             req.Credentials = CredentialCache.DefaultCredentials;
-            HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-            Stream stream = resp.GetResponseStream();
-            var read = new BinaryReader(stream);
-            //Now is time to stuff the returning object
-            //read all bytes in the Stream
-            var ms = new MemoryStream();
-            try
+            using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
             {
-                while (true)
+                Stream stream = resp.GetResponseStream();
+                var read = new BinaryReader(stream);
+                //Now is time to stuff the returning object
+                //read all bytes in the Stream
+                var ms = new MemoryStream();
+                try
                 {
-                    // The loop copies one byte at a time and stops only on EndOfStreamException.
-                    // That exception is the normal way this loop ends.
-                    byte bytez = read.ReadByte();
-                    ms.WriteByte(bytez);
+                    while (true)
+                    {
+                        // The loop copies one byte at a time and stops only on EndOfStreamException.
+                        // That exception is the normal way this loop ends.
+                        byte bytez = read.ReadByte();
+                        ms.WriteByte(bytez);
+                    }
                 }
-            }
-            catch (EndOfStreamException)
-            {
-                // The stream is rewound so the caller reads from the start. The caller owns the
-                // returned MemoryStream.
-                ms.Position = 0;
-            }
-            contentType = resp.ContentType;
-            resp.Close();
+                catch (EndOfStreamException)
+                {
+                    // The stream is rewound so the caller reads from the start. The caller owns the
+                    // returned MemoryStream.
+                    ms.Position = 0;
+                }
+                contentType = resp.ContentType;
+                resp.Close();
 
-            return ms;
+                return ms;
+            }
         }
 
         public static byte[] GetContentBytes(string uriOrPath)

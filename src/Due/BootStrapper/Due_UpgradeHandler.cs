@@ -989,18 +989,18 @@ namespace Due.BootStrapper
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
-                string valianzaTesto = reHTML.ReadToEnd();
+                string risultatoTesto = reHTML.ReadToEnd();
 
-                MatchCollection valianzaResult = reDataFile.Matches(valianzaTesto);
-                Match[] valianza = new Match[valianzaResult.Count];
-                valianzaResult.CopyTo(valianza, 0);
-                if (valianza.Length > 0)
+                MatchCollection risultato = reDataFile.Matches(risultatoTesto);
+                Match[] matches = new Match[risultato.Count];
+                risultato.CopyTo(matches, 0);
+                if (matches.Length > 0)
                 {
-                    Array.Sort(valianza, delegate(Match match, Match match1)
+                    Array.Sort(matches, delegate(Match match, Match match1)
                     {
                         return match.Groups[0].Value.CompareTo(match1.Groups[0].Value);
                     });
-                    resultURl = valianza[valianza.Length - 1].Groups[0].Value;
+                    resultURl = matches[matches.Length - 1].Groups[0].Value;
                 }
             }
 
@@ -1055,18 +1055,18 @@ namespace Due.BootStrapper
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
-                string valianzaTesto = reHTML.ReadToEnd();
+                string risultatoTesto = reHTML.ReadToEnd();
 
-                MatchCollection valianzaResult = reDataFile.Matches(valianzaTesto);
-                Match[] valianza = new Match[valianzaResult.Count];
-                valianzaResult.CopyTo(valianza, 0);
-                if (valianza.Length > 0)
+                MatchCollection risultato = reDataFile.Matches(risultatoTesto);
+                Match[] matches = new Match[risultato.Count];
+                risultato.CopyTo(matches, 0);
+                if (matches.Length > 0)
                 {
-                    Array.Sort(valianza, delegate (Match match, Match match1)
+                    Array.Sort(matches, delegate (Match match, Match match1)
                     {
                         return match.Groups[0].Value.CompareTo(match1.Groups[0].Value);
                     });
-                    resultURl = valianza[valianza.Length - 1].Groups[0].Value;
+                    resultURl = matches[matches.Length - 1].Groups[0].Value;
                 }
             }
 
@@ -1120,18 +1120,18 @@ namespace Due.BootStrapper
             string resultURl = string.Empty;
             using (StreamReader reHTML = new StreamReader(myWebResponse.GetResponseStream()))
             {
-                string valianzaTesto = reHTML.ReadToEnd();
+                string risultatoTesto = reHTML.ReadToEnd();
 
-                MatchCollection valianzaResult = reDataFile.Matches(valianzaTesto);
-                Match[] valianza = new Match[valianzaResult.Count];
-                valianzaResult.CopyTo(valianza, 0);
-                if (valianza.Length > 0)
+                MatchCollection risultato = reDataFile.Matches(risultatoTesto);
+                Match[] matches = new Match[risultato.Count];
+                risultato.CopyTo(matches, 0);
+                if (matches.Length > 0)
                 {
-                    Array.Sort(valianza, delegate (Match match, Match match1)
+                    Array.Sort(matches, delegate (Match match, Match match1)
                     {
                         return match.Groups[0].Value.CompareTo(match1.Groups[0].Value);
                     });
-                    resultURl = valianza[valianza.Length - 1].Groups[0].Value;
+                    resultURl = matches[matches.Length - 1].Groups[0].Value;
                 }
             }
 
@@ -1186,15 +1186,15 @@ namespace Due.BootStrapper
                 string risultatoTesto = reHTML.ReadToEnd();
 
                 MatchCollection risultato = reDataFile.Matches(risultatoTesto);
-                Match[] valianza = new Match[risultato.Count];
-                risultato.CopyTo(valianza, 0);
-                if (valianza.Length > 0)
+                Match[] matches = new Match[risultato.Count];
+                risultato.CopyTo(matches, 0);
+                if (matches.Length > 0)
                 {
-                    Array.Sort(valianza, delegate (Match match, Match match1)
+                    Array.Sort(matches, delegate (Match match, Match match1)
                     {
                         return match.Groups[0].Value.CompareTo(match1.Groups[0].Value);
                     });
-                    resultURl = valianza[valianza.Length - 1].Groups[0].Value;
+                    resultURl = matches[matches.Length - 1].Groups[0].Value;
                 }
             }
             var result = new Due_SoftwarePrerequisites();
@@ -1245,15 +1245,15 @@ namespace Due.BootStrapper
                 string risultatoTesto = reHTML.ReadToEnd();
 
                 MatchCollection risultato = reDataFile.Matches(risultatoTesto);
-                Match[] valianza = new Match[risultato.Count];
-                risultato.CopyTo(valianza, 0);
-                if (valianza.Length > 0)
+                Match[] matches = new Match[risultato.Count];
+                risultato.CopyTo(matches, 0);
+                if (matches.Length > 0)
                 {
-                    Array.Sort(valianza, delegate (Match match, Match match1)
+                    Array.Sort(matches, delegate (Match match, Match match1)
                     {
                         return match.Groups[0].Value.CompareTo(match1.Groups[0].Value);
                     });
-                    resultURl = valianza[valianza.Length - 1].Groups[0].Value;
+                    resultURl = matches[matches.Length - 1].Groups[0].Value;
                 }
             }
             var result = new Due_SoftwarePrerequisites();

@@ -1037,10 +1037,10 @@ namespace Due.BootStrapper
         public string Download2bitNewsFiles(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler, string nomeFileAttuale)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-            var percFE = directoryInfo.FullName + @".\..\selvarioNews";
-            if (!Directory.Exists(percFE))
+            var percDestinazione = directoryInfo.FullName + @".\..\selvarioNews";
+            if (!Directory.Exists(percDestinazione))
             {
-                Directory.CreateDirectory(percFE);
+                Directory.CreateDirectory(percDestinazione);
             }
             // Create a new 'WebRequest' object with the specified url. 
             string url = Proxy.RepositoryUrl + "selvarioNews/";
@@ -1081,31 +1081,31 @@ namespace Due.BootStrapper
             }
 
 
-            if (File.Exists(Path.Combine(percFE, resultURl)))
+            if (File.Exists(Path.Combine(percDestinazione, resultURl)))
             {
                 _log.InfoFormat("Files selvarioNews were already downloaded. File: '{0}'", result.FileName);
-                throw new PackageAlreadyDownloadedException(percFE, new FileInfo(percFE).CreationTime);
+                throw new PackageAlreadyDownloadedException(percDestinazione, new FileInfo(percDestinazione).CreationTime);
             }
 
             var downLoader = new Due_Downloader();
             if (downloadProgressChangedEventHandler != null) downLoader.DownloadProgressChanged += downloadProgressChangedEventHandler;
-            downLoader.Download(result.DownloadUri, Path.Combine(percFE, resultURl));
+            downLoader.Download(result.DownloadUri, Path.Combine(percDestinazione, resultURl));
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
             }
             var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
-            cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
+            cm.Deflate(new FileInfo(percDestinazione + "\\" + resultURl), new DirectoryInfo(percDestinazione));
 
             return result.FileName;
         }
         public string DownloadRustDeskFiles(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler, string nomeFileAttuale)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-            var percFE = directoryInfo.FullName + @".\..\RustDesk";
-            if (!Directory.Exists(percFE))
+            var percDestinazione = directoryInfo.FullName + @".\..\RustDesk";
+            if (!Directory.Exists(percDestinazione))
             {
-                Directory.CreateDirectory(percFE);
+                Directory.CreateDirectory(percDestinazione);
             }
             // Create a new 'WebRequest' object with the specified url. 
             string url = Proxy.RepositoryUrl + "RustDesk/";
@@ -1146,32 +1146,32 @@ namespace Due.BootStrapper
             }
 
 
-            if (File.Exists(Path.Combine(percFE, resultURl)))
+            if (File.Exists(Path.Combine(percDestinazione, resultURl)))
             {
                 _log.InfoFormat("Files RustDesk were already downloaded. File: '{0}'", result.FileName);
-                throw new PackageAlreadyDownloadedException(percFE, new FileInfo(percFE).CreationTime);
+                throw new PackageAlreadyDownloadedException(percDestinazione, new FileInfo(percDestinazione).CreationTime);
             }
 
             var downLoader = new Due_Downloader();
             if (downloadProgressChangedEventHandler != null) downLoader.DownloadProgressChanged += downloadProgressChangedEventHandler;
-            downLoader.Download(result.DownloadUri, Path.Combine(percFE, resultURl));
+            downLoader.Download(result.DownloadUri, Path.Combine(percDestinazione, resultURl));
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
             }
             var cm = Due_ManagersPool.GetManager<Due_CompressionManager>();
-            cm.Deflate(new FileInfo(percFE + "\\" + resultURl), new DirectoryInfo(percFE));
-            Process.Start(Path.Combine(percFE, "rustdesk_portable.exe"), "--silent-install --install-service");
+            cm.Deflate(new FileInfo(percDestinazione + "\\" + resultURl), new DirectoryInfo(percDestinazione));
+            Process.Start(Path.Combine(percDestinazione, "rustdesk_portable.exe"), "--silent-install --install-service");
             return result.FileName;
         }
 
         public string DownloadSoftwareAssistenza(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler, string nomeFileAttuale)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-            var percFE = directoryInfo.FullName;
-            if (!Directory.Exists(percFE))
+            var percDestinazione = directoryInfo.FullName;
+            if (!Directory.Exists(percDestinazione))
             {
-                Directory.CreateDirectory(percFE);
+                Directory.CreateDirectory(percDestinazione);
             }
 
             WebRequest myWebRequest = WebRequest.Create(Proxy.RepositoryUrl + "Support/");
@@ -1207,15 +1207,15 @@ namespace Due.BootStrapper
                 return null;
             }
 
-            if ((!string.IsNullOrEmpty(nomeFileAttuale)) && (nomeFileAttuale == result.FileName) && (File.Exists(Path.Combine(percFE, "assistenza.exe"))))
+            if ((!string.IsNullOrEmpty(nomeFileAttuale)) && (nomeFileAttuale == result.FileName) && (File.Exists(Path.Combine(percDestinazione, "assistenza.exe"))))
             {
                 _log.InfoFormat("Software assistenza file was already downloaded. File: '{0}'", result.FileName);
-                throw new PackageAlreadyDownloadedException(percFE, new FileInfo(percFE).CreationTime);
+                throw new PackageAlreadyDownloadedException(percDestinazione, new FileInfo(percDestinazione).CreationTime);
             }
 
             var downLoader = new Due_Downloader();
             if (downloadProgressChangedEventHandler != null) downLoader.DownloadProgressChanged += downloadProgressChangedEventHandler;
-            downLoader.Download(result.DownloadUri, Path.Combine(percFE, "assistenza.exe"));
+            downLoader.Download(result.DownloadUri, Path.Combine(percDestinazione, "assistenza.exe"));
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;
@@ -1227,10 +1227,10 @@ namespace Due.BootStrapper
         public string DownloadSoftwareFramework48(DownloadProgressChangedEventHandler downloadProgressChangedEventHandler, string nomeFileAttuale)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-            var percFE = directoryInfo.FullName;
-            if (!Directory.Exists(percFE))
+            var percDestinazione = directoryInfo.FullName;
+            if (!Directory.Exists(percDestinazione))
             {
-                Directory.CreateDirectory(percFE);
+                Directory.CreateDirectory(percDestinazione);
             }
 
             WebRequest myWebRequest = WebRequest.Create(Proxy.RepositoryUrl + "requisites/framework/");
@@ -1266,15 +1266,15 @@ namespace Due.BootStrapper
                 return null;
             }
 
-            if ((!string.IsNullOrEmpty(nomeFileAttuale)) && (nomeFileAttuale == result.FileName) && (File.Exists(Path.Combine(percFE, "ndp48-web.exe"))))
+            if ((!string.IsNullOrEmpty(nomeFileAttuale)) && (nomeFileAttuale == result.FileName) && (File.Exists(Path.Combine(percDestinazione, "ndp48-web.exe"))))
             {
                 _log.InfoFormat("Software .NET 4.8 file was already downloaded. File: '{0}'", result.FileName);
-                throw new PackageAlreadyDownloadedException(Path.Combine(percFE, "ndp48-web.exe"), new FileInfo(percFE).CreationTime);
+                throw new PackageAlreadyDownloadedException(Path.Combine(percDestinazione, "ndp48-web.exe"), new FileInfo(percDestinazione).CreationTime);
             }
 
             var downLoader = new Due_Downloader();
             if (downloadProgressChangedEventHandler != null) downLoader.DownloadProgressChanged += downloadProgressChangedEventHandler;
-            downLoader.Download(result.DownloadUri, Path.Combine(percFE, "ndp48-web.exe"));
+            downLoader.Download(result.DownloadUri, Path.Combine(percDestinazione, "ndp48-web.exe"));
             if (downloadProgressChangedEventHandler != null)
             {
                 downLoader.DownloadProgressChanged -= downloadProgressChangedEventHandler;

@@ -1764,8 +1764,8 @@ namespace Due.BootStrapper
                 Due_AI_Framework48DownloadInstallWorkflow f48 = new Due_AI_Framework48DownloadInstallWorkflow(Context);
                 f48.Execute();
 
-                Due_AI_FEDownloadInstallWorkflow fed1 = new Due_AI_FEDownloadInstallWorkflow(Context);
-                fed1.Execute();
+                Due_AI_FEDownloadInstallWorkflow wfFE = new Due_AI_FEDownloadInstallWorkflow(Context);
+                wfFE.Execute();
                 Due_AI_selvarioNewsDownloadInstallWorkflow wfNews = new Due_AI_selvarioNewsDownloadInstallWorkflow(Context);
                 wfNews.Execute();
                 Due_AI_RustDeskDownloadInstallWorkflow wfRustDesk = new Due_AI_RustDeskDownloadInstallWorkflow(Context);

@@ -1388,9 +1388,8 @@ namespace Due.BootStrapper
                     new Due_SqlRegistryCurrentApplicationInstanceConnectionProvider("DUE");
                 SqlConnection conn = connectionProvider.GetNewConnection() as SqlConnection;
                 _log.InfoFormat("Created connection to server '{0}'", conn.DataSource);
-                string tmpPath = null;
                 this.SqlServerBackupRestoreManager.ExecuteFullBackupDatabases(
-                    conn, this.BackupDatabasesPattern, tmpPath);
+                    conn, this.BackupDatabasesPattern, null);
                 _log.Info("DBs backup completed");
             }
             catch (Exception ex)
@@ -1579,7 +1578,7 @@ namespace Due.BootStrapper
                 {
                     bool isSensitive = k.Equals("password", StringComparison.OrdinalIgnoreCase) ||
                                        k.Equals("dbCnnStr", StringComparison.OrdinalIgnoreCase);
-                    _log.InfoFormat("{0}: {1}", k, isSensitive ? (object)"****" : this.Parameters[k]);
+                    _log.InfoFormat("{0}: {1}", k, isSensitive ? "****" : this.Parameters[k]);
                 }
             }
             catch (Exception logEx)

@@ -37,9 +37,9 @@ namespace Due.Utils
             {
                 string[] prop = s.Split(new char[] { ':' }, 2);
                 if (prop.Length < 2) continue;
-                string value = prop[0].Trim();
-                string key = prop[1].Trim();
-                cssStyleCollection[value] = key;
+                string name = prop[0].Trim();
+                string value = prop[1].Trim();
+                cssStyleCollection[name] = value;
             }
         }
 

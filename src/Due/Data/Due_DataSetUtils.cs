@@ -99,27 +99,27 @@ namespace Due.Data
             return fillMethod;
         }
 
-        private static DataTable GetDataTable(DataSet dataSet, Assembly cubeDataSetAssembly, Type t)
+        private static DataTable GetDataTable(DataSet dataSet, Assembly dataSetAssembly, Type t)
         {
-            // Find the data table adapter name
-            var namespaceLength = t.Name.Length - taTail.Length;
-            var tableAdapterName = t.Name.Substring(0, namespaceLength);
+            // Find the data table name
+            var tableNameLength = t.Name.Length - taTail.Length;
+            var tableName = t.Name.Substring(0, tableNameLength);
 
             // Find the data table type
-            var dataTypeName = dataSet.GetType().FullName + "+" + tableAdapterName + dataTableTail;
-            var dataTableType = cubeDataSetAssembly.GetType(dataTypeName, true, false);
+            var dataTypeName = dataSet.GetType().FullName + "+" + tableName + dataTableTail;
+            var dataTableType = dataSetAssembly.GetType(dataTypeName, true, false);
             if (dataTableType == null)
             {
                 var msg =
                     string.Format("Cannot find the data table type {0} inside {1}", dataTypeName,
-                                  cubeDataSetAssembly.FullName);
+                                  dataSetAssembly.FullName);
                 if (_logger.IsErrorEnabled)
                     _logger.Error(msg);
                 throw new InvalidOperationException(msg);
             }
 
             // Get the data table actual instance
-            var dataTableProperty = dataSet.GetType().GetProperty(tableAdapterName, dataTableType);
+            var dataTableProperty = dataSet.GetType().GetProperty(tableName, dataTableType);
             var result = (DataTable) dataTableProperty.GetValue(dataSet, null);
             return result;
         }

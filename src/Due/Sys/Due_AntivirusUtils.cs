@@ -20,12 +20,12 @@ namespace Due.Sys
         public static bool? IsAntivirusInstalled()
         {
             bool? result = IsAntivirusInstalled("\\\\" + Environment.MachineName + "\\root\\SecurityCenter");
-            bool? isWindows7 = IsAntivirusInstalled("\\\\" + Environment.MachineName + "\\root\\SecurityCenter2");
+            bool? resultSecurityCenter2 = IsAntivirusInstalled("\\\\" + Environment.MachineName + "\\root\\SecurityCenter2");
 
-            if (result == null && isWindows7 == null)
+            if (result == null && resultSecurityCenter2 == null)
                 return null;
 
-            if ((result.HasValue && result.Value) || (isWindows7.HasValue && isWindows7.Value))
+            if ((result.HasValue && result.Value) || (resultSecurityCenter2.HasValue && resultSecurityCenter2.Value))
                 return true;
 
             return false;

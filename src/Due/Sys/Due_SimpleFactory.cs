@@ -79,10 +79,10 @@ namespace Due.Sys
             return null;
         }
 
-        private void OnNewInstanceCreated(T template)
+        private void OnNewInstanceCreated(T item)
         {
             if (InstanceAllocated != null)
-                InstanceAllocated(template);
+                InstanceAllocated(item);
         }
 
         /// <summary>

@@ -170,13 +170,13 @@ namespace Due.Utils
             {
                 //Split the couple category key and category Id
                 //ex. area_api=60, area_flikr=65 ...
-                var vCouples = couple.Split('=');
-                if (vCouples == null || vCouples.Length != 2)
+                var tokens = couple.Split('=');
+                if (tokens == null || tokens.Length != 2)
                     throw new InvalidOperationException("Cannot get the correct number of tokens from the mapping '" + couple + "'");
 
                 //Convert from string to the desired type
-                var key = (TKey)Convert.ChangeType(vCouples[0].Trim(), typeof(TKey), null);
-                var value = (TValue)Convert.ChangeType(vCouples[1].Trim(), typeof(TValue), null);
+                var key = (TKey)Convert.ChangeType(tokens[0].Trim(), typeof(TKey), null);
+                var value = (TValue)Convert.ChangeType(tokens[1].Trim(), typeof(TValue), null);
 
                 //Add them to the list 
                 list.Add(key, value);

@@ -24,28 +24,28 @@ namespace Due.Utils
             // holds the value read, otherwise the loop retries with the newer value.
             add
             {
-                Due_PropertyChangedEvent _left;
-                Due_PropertyChangedEvent _middle = _changed;
+                Due_PropertyChangedEvent expected;
+                Due_PropertyChangedEvent current = _changed;
                 do
                 {
-                    _left = _middle;
-                    Due_PropertyChangedEvent _right = (Due_PropertyChangedEvent)Delegate.Combine(_left, value);
-                    _middle = Interlocked.CompareExchange(ref _changed, _right, _left);
+                    expected = current;
+                    Due_PropertyChangedEvent updated = (Due_PropertyChangedEvent)Delegate.Combine(expected, value);
+                    current = Interlocked.CompareExchange(ref _changed, updated, expected);
                 }
-                while (_middle != _left);
+                while (current != expected);
             }
             // Same compare-and-swap retry as add, so concurrent removals are not lost.
             remove
             {
-                Due_PropertyChangedEvent _left;
-                Due_PropertyChangedEvent _middle = _changed;
+                Due_PropertyChangedEvent expected;
+                Due_PropertyChangedEvent current = _changed;
                 do
                 {
-                    _left = _middle;
-                    Due_PropertyChangedEvent _right = (Due_PropertyChangedEvent)Delegate.Remove(_left, value);
-                    _middle = Interlocked.CompareExchange(ref _changed, _right, _left);
+                    expected = current;
+                    Due_PropertyChangedEvent updated = (Due_PropertyChangedEvent)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange(ref _changed, updated, expected);
                 }
-                while (_middle != _left);
+                while (current != expected);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Due.Data
             /// <returns>A brand-new Db connection object</returns>
             public IDbConnection GetNewConnection()
             {
-                Due_CryptographyManager _cryptographyManager =
+                Due_CryptographyManager cryptographyManager =
                     Due_ManagersPool.GetManager<Due_CryptographyManager>();
 
                 string serverName = Due_SettingsUtils.GetConfigurationValueFromRegistry(ApplicationName, "server");

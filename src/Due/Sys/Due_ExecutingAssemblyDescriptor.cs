@@ -34,11 +34,11 @@ namespace Due.Sys
 		/// <summary>
 		/// Initializes a new instance of the <see cref="Due_ExecutingAssemblyDescriptor"/> class.
 		/// </summary>
-		/// <param name="a">The assembly to describe.</param>
-		public Due_ExecutingAssemblyDescriptor(Assembly a)
+		/// <param name="assembly">The assembly to describe.</param>
+		public Due_ExecutingAssemblyDescriptor(Assembly assembly)
 		{
 			// A null argument gives the same fallback as the parameterless constructor.
-			this._applicationAssembly = a;
+			this._applicationAssembly = assembly;
 		}
 
 		#endregion

@@ -35,8 +35,7 @@ namespace Due.Crypto
         {
             using (MD5 md5Hasher = GetNewMD5())
             {
-                byte[] data = md5Hasher.ComputeHash(input);
-                return data;
+                return md5Hasher.ComputeHash(input);
             }
         }
 
@@ -63,8 +62,7 @@ namespace Due.Crypto
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     byte[] data = md5Hasher.ComputeHash(fs);
-                    string hash = HashToString(data);
-                    return hash;
+                    return HashToString(data);
                 }
             }
         }

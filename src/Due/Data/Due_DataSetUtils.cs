@@ -120,8 +120,7 @@ namespace Due.Data
 
             // Get the data table actual instance
             var dataTableProperty = dataSet.GetType().GetProperty(tableName, dataTableType);
-            var result = (DataTable) dataTableProperty.GetValue(dataSet, null);
-            return result;
+            return (DataTable) dataTableProperty.GetValue(dataSet, null);
         }
 
         public static DataTable ToDataTable(System.Data.Common.DbDataReader reader)

@@ -44,8 +44,7 @@ namespace Due.Data
                 }
 
                 string sqlConnectionString = Due_DbUtils.GetNewSqlConnectionString(serverName, username, pwd);
-                var connection = new SqlConnection(sqlConnectionString);
-                return connection;
+                return new SqlConnection(sqlConnectionString);
             }
 
         #endregion

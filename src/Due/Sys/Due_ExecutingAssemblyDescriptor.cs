@@ -224,7 +224,7 @@ namespace Due.Sys
 			get {
 				// Serializes the whole descriptor, including the long diagnostic description, on
 				// every read.
-				return this.ToXml().ToString();
+				return this.ToXml();
 			}
 		}
 

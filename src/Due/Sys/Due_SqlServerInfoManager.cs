@@ -141,9 +141,7 @@ namespace Due.Sys
                             command.CommandType = CommandType.Text;
                             command.CommandText = "SELECT SERVERPROPERTY('productversion') AS Version";
 
-                            string version = command.ExecuteScalar() as string;
-
-                            result = version;
+                            result = command.ExecuteScalar() as string;
                         }
                     }
                 }

@@ -137,8 +137,7 @@ namespace Due.Utils
             var sb = new StringBuilder();
             foreach (Object obj in list)
             {
-                String tmpStr = Due_StringUtils.ToString(obj, string.Empty);
-                sb.Append(tmpStr);
+                sb.Append(Due_StringUtils.ToString(obj, string.Empty));
 
                 //add the splitter last
                 sb.Append(splitter);

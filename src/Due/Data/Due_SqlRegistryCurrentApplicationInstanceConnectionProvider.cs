@@ -31,7 +31,7 @@ namespace Due.Data
             /// <returns>A brand-new Db connection object</returns>
             public IDbConnection GetNewConnection()
             {
-                Due_CryptographyManager _cryptographyManager =
+                Due_CryptographyManager cryptographyManager =
                     Due_ManagersPool.GetManager<Due_CryptographyManager>();
 
                 string serverName = Due_SettingsUtils.GetConfigurationValueFromRegistry(ApplicationName, "server");
@@ -44,8 +44,7 @@ namespace Due.Data
                 }
 
                 string sqlConnectionString = Due_DbUtils.GetNewSqlConnectionString(serverName, username, pwd);
-                var connection = new SqlConnection(sqlConnectionString);
-                return connection;
+                return new SqlConnection(sqlConnectionString);
             }
 
         #endregion

@@ -422,8 +422,8 @@ namespace FenreTix.Classes.DesignPatterns.Factory {
 				}
 				// The deserialized result replaces the field, so the stored code wins over any
 				// code set before loading.
-				_code = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode_IXmlDeserializable<MITEBEX_ICode>(nodo, _codeTagName, _code);
-				_extendedProperties = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode_IXmlDeserializable<MITEBEX_XmlSerializablePropertyBag>(nodo, _extendedPropertiesTagName, _extendedProperties);
+				_code = SerializationProcessor.FromParentXmlNode_IXmlDeserializable<MITEBEX_ICode>(nodo, _codeTagName, _code);
+				_extendedProperties = SerializationProcessor.FromParentXmlNode_IXmlDeserializable<MITEBEX_XmlSerializablePropertyBag>(nodo, _extendedPropertiesTagName, _extendedProperties);
                 _extendedMetadata = SerializationProcessor.FromParentXmlNode_EmbeddedXmlDocumentRoot(nodo, _extendedMetadataTagName, _extendedMetadata);
             } catch (Exception e) {
 				String msg = "Unable to deserialize " + GetType().Name;

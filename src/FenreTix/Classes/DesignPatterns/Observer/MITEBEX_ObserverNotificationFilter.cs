@@ -52,7 +52,7 @@ namespace FenreTix.Classes.DesignPatterns.Observer
       try
       {
         String val = string.Empty;
-        val = ((MITEBEX_IXmlDeserializer)this.SerializationProcessor).FromParentXmlNode( nodo, val, _regeexFilterTagName);
+        val = this.SerializationProcessor.FromParentXmlNode( nodo, val, _regeexFilterTagName);
 
         // An invalid pattern in the XML throws here and is wrapped as a deserialization error,
         // leaving the previous filter in place.

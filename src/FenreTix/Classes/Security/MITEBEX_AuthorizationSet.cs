@@ -412,9 +412,7 @@ namespace FenreTix.Classes.Security
             Dictionary<MITEBEX_IIdentityProfile, MITEBEX_AuthorizationAction> authorizations = EvaluateAuthorizations(identityProfiles);
 
             MITEBEX_DataAdapter a = new MITEBEX_DataAdapter();
-            DataSet ds = a.GetDataSet(authorizations);
-
-            return ds;
+            return a.GetDataSet(authorizations);
         }
 
         /// <summary>

@@ -426,9 +426,7 @@ namespace FenreTix.Classes.DesignPatterns.Factory {
 				_extendedProperties = SerializationProcessor.FromParentXmlNode_IXmlDeserializable<MITEBEX_XmlSerializablePropertyBag>(nodo, _extendedPropertiesTagName, _extendedProperties);
                 _extendedMetadata = SerializationProcessor.FromParentXmlNode_EmbeddedXmlDocumentRoot(nodo, _extendedMetadataTagName, _extendedMetadata);
             } catch (Exception e) {
-				String msg = "Unable to deserialize " + GetType().Name;
-                long id = 1139L;
-                throw new MITEBEX_DeserializationException(id, msg, e);
+				throw new MITEBEX_DeserializationException(1139L, "Unable to deserialize " + GetType().Name, e);
 			}
 		}
 

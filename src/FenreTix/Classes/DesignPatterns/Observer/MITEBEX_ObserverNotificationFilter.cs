@@ -103,8 +103,7 @@ namespace FenreTix.Classes.DesignPatterns.Observer
 
     public static bool operator !=(MITEBEX_ObserverNotificationFilter l1, MITEBEX_ObserverNotificationFilter l2)
     {
-      bool b = !(l1 == l2);
-      return b;
+      return !(l1 == l2);
     }
 
     /// <summary>

@@ -22,25 +22,25 @@ namespace FenreTix.Classes.Membership
 	public class MITEBEX_MembershipAuthorizationEvaluator
 	{
 		#region Private Variables
-		private readonly MITEBEX_IMembershipSubSystem _msss;
-		private readonly MITEBEX_IRoleSubSystem _rsss;
-		private readonly MITEBEX_IAuthorizationMapping _authMapp;
+		private readonly MITEBEX_IMembershipSubSystem _membershipSubSystem;
+		private readonly MITEBEX_IRoleSubSystem _roleSubSystem;
+		private readonly MITEBEX_IAuthorizationMapping _authorizationMapping;
 		#endregion
 
 		#region Public Properties
 		public MITEBEX_IMembershipSubSystem MembershipSubSystem
 		{
-			get { return this._msss; }
+			get { return this._membershipSubSystem; }
 		}
 
 		public MITEBEX_IRoleSubSystem RoleSubSystem
 		{
-			get { return this._rsss; }
+			get { return this._roleSubSystem; }
 		}
 
 		public MITEBEX_IAuthorizationMapping AuthorizationMappings
 		{
-			get { return this._authMapp; }
+			get { return this._authorizationMapping; }
 		}
 
 		private readonly string _mappingKey = string.Empty;
@@ -91,9 +91,9 @@ namespace FenreTix.Classes.Membership
 			}
 			#endregion
 
-			this._msss = m;
-			this._rsss = r;
-			this._authMapp = a;
+			this._membershipSubSystem = m;
+			this._roleSubSystem = r;
+			this._authorizationMapping = a;
 			this._mappingKey = mk;
 			this._searchString = searchString;
 		}
@@ -105,22 +105,22 @@ namespace FenreTix.Classes.Membership
 		/// </summary>
 		public DataSet FindAuthorizedMappingDataSetBySearchString()
 		{
-			MembershipUserCollection musrs = this._msss.GetAllUsers();
-			List<MITEBEX_IIdentityProfile> lst = new List<MITEBEX_IIdentityProfile>();
-			foreach (MembershipUser msu in musrs)
+			MembershipUserCollection users = this._membershipSubSystem.GetAllUsers();
+			List<MITEBEX_IIdentityProfile> identityProfiles = new List<MITEBEX_IIdentityProfile>();
+			foreach (MembershipUser user in users)
 			{
 				// Case-insensitive substring match; for example "ann" matches "Joanne" and "ANNA".
-				if (!MITEBEX_Utils.HasReadableContent(this._searchString) || msu.UserName.IndexOf(this._searchString,
+				if (!MITEBEX_Utils.HasReadableContent(this._searchString) || user.UserName.IndexOf(this._searchString,
 					System.StringComparison.InvariantCultureIgnoreCase) >= 0) 
 				{
 					// Each matching user becomes an identity bound to the role provider so the
 					// mapping can evaluate role-based rules.
 					MITEBEX_IdentityProfile identity = new MITEBEX_IdentityProfile(
-						msu.UserName, this._rsss.Provider);
-					lst.Add(identity);
+						user.UserName, this._roleSubSystem.Provider);
+					identityProfiles.Add(identity);
 				}
 			}
-			return this._authMapp.EvaluateAuthorizationsAsDataSet(this._mappingKey, lst);
+			return this._authorizationMapping.EvaluateAuthorizationsAsDataSet(this._mappingKey, identityProfiles);
 		}
 		#endregion
 	}

@@ -10,8 +10,8 @@ namespace FenreTix.Classes.Membership
     [ComVisible(true)]
     public class MITEBEX_MembershipSubSystem : MITEBEX_ProviderBaseSubSystem<MembershipProvider>, MITEBEX_IMembershipSubSystem
     {
-        public MITEBEX_MembershipSubSystem(MITEBEX_IService o, MembershipProvider p)
-            : base(o, p)
+        public MITEBEX_MembershipSubSystem(MITEBEX_IService parent, MembershipProvider provider)
+            : base(parent, provider)
         {
         }
 

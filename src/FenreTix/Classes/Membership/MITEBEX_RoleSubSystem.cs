@@ -11,8 +11,8 @@ namespace FenreTix.Classes.Membership
 	[ComVisible ( true )]
 	public class MITEBEX_RoleSubSystem : MITEBEX_ProviderBaseSubSystem<RoleProvider>, MITEBEX_IRoleSubSystem
 	{
-		public MITEBEX_RoleSubSystem ( MITEBEX_IService o, RoleProvider p )
-			: base ( o, p )
+		public MITEBEX_RoleSubSystem ( MITEBEX_IService parent, RoleProvider provider )
+			: base ( parent, provider )
 		{
 			;
 		}
@@ -69,13 +69,13 @@ namespace FenreTix.Classes.Membership
 		public bool UpdateUserRoles ( string username, string [] roles )
 		{
 			string [] usernames = new string [] { username };
-			string [] rls = Provider.GetAllRoles ();
+			string [] allRoles = Provider.GetAllRoles ();
 			// All current roles are removed first, so the user ends with exactly the requested
 			// roles that exist.
-			foreach ( string rl in rls )
+			foreach ( string existingRole in allRoles )
 			{
-				if ( Provider.IsUserInRole ( username, rl ) )
-					Provider.RemoveUsersFromRoles ( usernames, new string [] { rl } );
+				if ( Provider.IsUserInRole ( username, existingRole ) )
+					Provider.RemoveUsersFromRoles ( usernames, new string [] { existingRole } );
 			}
 			foreach ( string role in roles )
 			{

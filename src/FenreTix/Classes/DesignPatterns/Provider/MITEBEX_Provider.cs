@@ -309,10 +309,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         /// Get an item from a provider (with full thread safety built in)
         /// </summary>
         /// <param name="key">The key of the object</param>
-        /// <param name="nib">How much the item must be cached</param>
-        public MITEBEX_IItemHandler GetItem(MITEBEX_ICode key, MITEBEX_CacheBehaviour nib, MITEBEX_IIdentityProfile identity)
+        /// <param name="cacheBehaviour">How much the item must be cached</param>
+        public MITEBEX_IItemHandler GetItem(MITEBEX_ICode key, MITEBEX_CacheBehaviour cacheBehaviour, MITEBEX_IIdentityProfile identity)
         {
-            return GetItem(key, nib, DefaultItemEvaluator, identity);
+            return GetItem(key, cacheBehaviour, DefaultItemEvaluator, identity);
         }
 
         /// <summary>
@@ -944,10 +944,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             
             // An empty or null codeXPath falls back to the path //code/codeValue, so callers may
             // pass nothing for documents that follow that layout.
-            string codeTmp = MITEBEX_Utils.GetFirstNotEmptyAndNotNullString(new string[] {codeXPath, @"//code/codeValue"});            
+            string keyXPath = MITEBEX_Utils.GetFirstNotEmptyAndNotNullString(new string[] {codeXPath, @"//code/codeValue"});            
             // The text at the selected node becomes the item key. If the node is missing, the
             // method returns null further down rather than throwing.
-            string strKey = MITEBEX_Utils.SafeCastToString(xmlDocument.SelectSingleNode(codeTmp));
+            string strKey = MITEBEX_Utils.SafeCastToString(xmlDocument.SelectSingleNode(keyXPath));
             if (!MITEBEX_Utils.HasReadableContent(strKey))
             {
                 return null;

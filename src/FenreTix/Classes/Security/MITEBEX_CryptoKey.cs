@@ -20,7 +20,7 @@ namespace FenreTix.Classes.Security
         /// <summary>
         /// Both arguments go straight to the property bag base constructor.
         /// </summary>
-        public MITEBEX_CryptoKey( Boolean sM, String dV) : base( sM, dV ) {
+        public MITEBEX_CryptoKey( Boolean safeMode, String defaultValue) : base( safeMode, defaultValue ) {
              
         }        
 

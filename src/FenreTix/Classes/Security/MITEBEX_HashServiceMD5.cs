@@ -71,13 +71,13 @@ namespace FenreTix.Classes.Security
         {
             // Text is hashed as UTF-8 bytes, so the same string gives the same hash on any
             // machine. A null source throws.
-            byte[] myStream = System.Text.Encoding.UTF8.GetBytes(sourceString);
-            myStream = Provider.ComputeHash(myStream);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(sourceString);
+            bytes = Provider.ComputeHash(bytes);
 
             StringBuilder sb = new StringBuilder();
             // "x2" gives two hex digits per byte, so the result is always 32 characters. For
             // example, byte 10 becomes "0a".
-            foreach (byte b in myStream)
+            foreach (byte b in bytes)
                 sb.Append(b.ToString("x2").ToLower());
 
             return sb.ToString();

@@ -26,11 +26,11 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (owner == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x3a0L, "owner", "Cannot create an item handler without its provider");
+                throw new MITEBEX_ArgumentNullException(928L, "owner", "Cannot create an item handler without its provider");
             }
             if (item == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x3a1L, "item", "Cannot create an item handler for a null item");
+                throw new MITEBEX_ArgumentNullException(929L, "item", "Cannot create an item handler for a null item");
             }
             _owner = owner;
             _instance = item;

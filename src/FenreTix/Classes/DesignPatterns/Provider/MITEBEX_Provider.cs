@@ -85,7 +85,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             // adds each element as given, keeping its order.
             if (f == null)
             { 
-                throw new MITEBEX_ArgumentNullException(0x390L, "f", "Cannot add a null factory to this provider !");              
+                throw new MITEBEX_ArgumentNullException(912L, "f", "Cannot add a null factory to this provider !");              
             }
             _factories.Add(f);
         }
@@ -98,7 +98,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (fs == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x391L, "fs", "Cannot add a null set if factories to this provider !");
+                throw new MITEBEX_ArgumentNullException(913L, "fs", "Cannot add a null set if factories to this provider !");
             }
             foreach (MITEBEX_IAbstractFactory f in fs)
             { 
@@ -208,13 +208,13 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (itemType == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x392L, "itemType", "Cannot generate an instance with a null type.");
+                throw new MITEBEX_ArgumentNullException(914L, "itemType", "Cannot generate an instance with a null type.");
             }
 
             MITEBEX_IAbstractFactory factory = FindFactoryAbleToGenerateInstancesOfType(itemType);
             if (factory == null)
             {
-                throw new MITEBEX_ArgumentException(0x393L, string.Format("Unable to find a factory able to generate an item with the given type '{0}'", itemType), "itemType");
+                throw new MITEBEX_ArgumentException(915L, string.Format("Unable to find a factory able to generate an item with the given type '{0}'", itemType), "itemType");
             }
 
             return factory.GetNewItemInstanceFromType(itemType, identity);
@@ -325,11 +325,11 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (key == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x397L, "key", "The given key is null !");
+                throw new MITEBEX_ArgumentNullException(919L, "key", "The given key is null !");
             }
             if (evaluator == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x399L, "evaluator", "The given life rule is null !");
+                throw new MITEBEX_ArgumentNullException(921L, "evaluator", "The given life rule is null !");
             }
 
             // A cached entry is returned as is, whatever cacheBehaviour or evaluator are passed
@@ -366,7 +366,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             MITEBEX_IAbstractFactory factory = FindFactoryAbleToGenerateInstancesOfKey(key);
             if (factory == null)
             {
-                throw new MITEBEX_ArgumentException(0x39aL, string.Format("Unable to find a factory able to generate an item with the given key '{0}'", key), "key");
+                throw new MITEBEX_ArgumentException(922L, string.Format("Unable to find a factory able to generate an item with the given key '{0}'", key), "key");
             }
             return factory.GetItem(key, identity);
         }
@@ -381,7 +381,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (match == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x4b6L, "match", "Cannot execute a search inside '" + this + "' with a null predicate");
+                throw new MITEBEX_ArgumentNullException(1206L, "match", "Cannot execute a search inside '" + this + "' with a null predicate");
             }
 
             //1st: search in the cached items
@@ -662,7 +662,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {            
             if (key == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x39bL, "key", "The given key is empty or null !");
+                throw new MITEBEX_ArgumentNullException(923L, "key", "The given key is empty or null !");
             }
 
             bool outValue;
@@ -706,11 +706,11 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (itemHandler == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x39cL, "itemHandler", "The given itemContainer is null !");
+                throw new MITEBEX_ArgumentNullException(924L, "itemHandler", "The given itemContainer is null !");
             }
             if (!IsItemSupportedByCache(itemHandler))
             {
-                throw new MITEBEX_ArgumentException(0x39dL, "The given item is not supported by the cache !", "itemHandler");
+                throw new MITEBEX_ArgumentException(925L, "The given item is not supported by the cache !", "itemHandler");
             }
             // Adds a new code or replaces the handler for an existing code, so a later handler for
             // the same code always wins.

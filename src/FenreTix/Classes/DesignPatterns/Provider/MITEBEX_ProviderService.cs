@@ -21,7 +21,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (provider == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x3a2L, "provider", "Cannot publish a null provider");
+                throw new MITEBEX_ArgumentNullException(930L, "provider", "Cannot publish a null provider");
             }
             Provider = provider;
         }

@@ -422,13 +422,11 @@ namespace FenreTix.Classes.DesignPatterns.Factory {
 				}
 				// The deserialized result replaces the field, so the stored code wins over any
 				// code set before loading.
-				_code = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode_IXmlDeserializable<MITEBEX_ICode>(nodo, _codeTagName, _code);
-				_extendedProperties = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode_IXmlDeserializable<MITEBEX_XmlSerializablePropertyBag>(nodo, _extendedPropertiesTagName, _extendedProperties);
+				_code = SerializationProcessor.FromParentXmlNode_IXmlDeserializable<MITEBEX_ICode>(nodo, _codeTagName, _code);
+				_extendedProperties = SerializationProcessor.FromParentXmlNode_IXmlDeserializable<MITEBEX_XmlSerializablePropertyBag>(nodo, _extendedPropertiesTagName, _extendedProperties);
                 _extendedMetadata = SerializationProcessor.FromParentXmlNode_EmbeddedXmlDocumentRoot(nodo, _extendedMetadataTagName, _extendedMetadata);
             } catch (Exception e) {
-				String msg = "Unable to deserialize " + GetType().Name;
-                long id = 1139L;
-                throw new MITEBEX_DeserializationException(id, msg, e);
+				throw new MITEBEX_DeserializationException(1139L, "Unable to deserialize " + GetType().Name, e);
 			}
 		}
 

@@ -85,7 +85,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             // adds each element as given, keeping its order.
             if (f == null)
             { 
-                throw new MITEBEX_ArgumentNullException(0x390L, "f", "Cannot add a null factory to this provider !");              
+                throw new MITEBEX_ArgumentNullException(912L, "f", "Cannot add a null factory to this provider !");              
             }
             _factories.Add(f);
         }
@@ -98,7 +98,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (fs == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x391L, "fs", "Cannot add a null set if factories to this provider !");
+                throw new MITEBEX_ArgumentNullException(913L, "fs", "Cannot add a null set if factories to this provider !");
             }
             foreach (MITEBEX_IAbstractFactory f in fs)
             { 
@@ -208,13 +208,13 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (itemType == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x392L, "itemType", "Cannot generate an instance with a null type.");
+                throw new MITEBEX_ArgumentNullException(914L, "itemType", "Cannot generate an instance with a null type.");
             }
 
             MITEBEX_IAbstractFactory factory = FindFactoryAbleToGenerateInstancesOfType(itemType);
             if (factory == null)
             {
-                throw new MITEBEX_ArgumentException(0x393L, string.Format("Unable to find a factory able to generate an item with the given type '{0}'", itemType), "itemType");
+                throw new MITEBEX_ArgumentException(915L, string.Format("Unable to find a factory able to generate an item with the given type '{0}'", itemType), "itemType");
             }
 
             return factory.GetNewItemInstanceFromType(itemType, identity);
@@ -309,10 +309,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         /// Get an item from a provider (with full thread safety built in)
         /// </summary>
         /// <param name="key">The key of the object</param>
-        /// <param name="nib">How much the item must be cached</param>
-        public MITEBEX_IItemHandler GetItem(MITEBEX_ICode key, MITEBEX_CacheBehaviour nib, MITEBEX_IIdentityProfile identity)
+        /// <param name="cacheBehaviour">How much the item must be cached</param>
+        public MITEBEX_IItemHandler GetItem(MITEBEX_ICode key, MITEBEX_CacheBehaviour cacheBehaviour, MITEBEX_IIdentityProfile identity)
         {
-            return GetItem(key, nib, DefaultItemEvaluator, identity);
+            return GetItem(key, cacheBehaviour, DefaultItemEvaluator, identity);
         }
 
         /// <summary>
@@ -325,11 +325,11 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (key == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x397L, "key", "The given key is null !");
+                throw new MITEBEX_ArgumentNullException(919L, "key", "The given key is null !");
             }
             if (evaluator == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x399L, "evaluator", "The given life rule is null !");
+                throw new MITEBEX_ArgumentNullException(921L, "evaluator", "The given life rule is null !");
             }
 
             // A cached entry is returned as is, whatever cacheBehaviour or evaluator are passed
@@ -366,7 +366,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             MITEBEX_IAbstractFactory factory = FindFactoryAbleToGenerateInstancesOfKey(key);
             if (factory == null)
             {
-                throw new MITEBEX_ArgumentException(0x39aL, string.Format("Unable to find a factory able to generate an item with the given key '{0}'", key), "key");
+                throw new MITEBEX_ArgumentException(922L, string.Format("Unable to find a factory able to generate an item with the given key '{0}'", key), "key");
             }
             return factory.GetItem(key, identity);
         }
@@ -381,7 +381,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (match == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x4b6L, "match", "Cannot execute a search inside '" + this + "' with a null predicate");
+                throw new MITEBEX_ArgumentNullException(1206L, "match", "Cannot execute a search inside '" + this + "' with a null predicate");
             }
 
             //1st: search in the cached items
@@ -662,7 +662,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {            
             if (key == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x39bL, "key", "The given key is empty or null !");
+                throw new MITEBEX_ArgumentNullException(923L, "key", "The given key is empty or null !");
             }
 
             bool outValue;
@@ -706,11 +706,11 @@ namespace FenreTix.Classes.DesignPatterns.Provider
         {
             if (itemHandler == null)
             {
-                throw new MITEBEX_ArgumentNullException(0x39cL, "itemHandler", "The given itemContainer is null !");
+                throw new MITEBEX_ArgumentNullException(924L, "itemHandler", "The given itemContainer is null !");
             }
             if (!IsItemSupportedByCache(itemHandler))
             {
-                throw new MITEBEX_ArgumentException(0x39dL, "The given item is not supported by the cache !", "itemHandler");
+                throw new MITEBEX_ArgumentException(925L, "The given item is not supported by the cache !", "itemHandler");
             }
             // Adds a new code or replaces the handler for an existing code, so a later handler for
             // the same code always wins.
@@ -944,10 +944,10 @@ namespace FenreTix.Classes.DesignPatterns.Provider
             
             // An empty or null codeXPath falls back to the path //code/codeValue, so callers may
             // pass nothing for documents that follow that layout.
-            string codeTmp = MITEBEX_Utils.GetFirstNotEmptyAndNotNullString(new string[] {codeXPath, @"//code/codeValue"});            
+            string keyXPath = MITEBEX_Utils.GetFirstNotEmptyAndNotNullString(new string[] {codeXPath, @"//code/codeValue"});            
             // The text at the selected node becomes the item key. If the node is missing, the
             // method returns null further down rather than throwing.
-            string strKey = MITEBEX_Utils.SafeCastToString(xmlDocument.SelectSingleNode(codeTmp));
+            string strKey = MITEBEX_Utils.SafeCastToString(xmlDocument.SelectSingleNode(keyXPath));
             if (!MITEBEX_Utils.HasReadableContent(strKey))
             {
                 return null;

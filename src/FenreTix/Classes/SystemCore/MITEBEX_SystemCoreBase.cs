@@ -76,7 +76,7 @@ namespace FenreTix.Classes.SystemCore
                 {
                     return _lazyProductDeveloperHandler.DynamicReference as MITEBEX_IContact;
                 }
-                MITEBEX_IProvider contactsService = FindService((string)_contactsServiceKey) as MITEBEX_IProvider;
+                MITEBEX_IProvider contactsService = FindService(_contactsServiceKey) as MITEBEX_IProvider;
                 if (contactsService == null)
                 {
                     throw new MITEBEX_InvalidOperationException((long)ErrorCodes.SystemCoreProductDeveloperContactsServiceNotFound,
@@ -108,7 +108,7 @@ namespace FenreTix.Classes.SystemCore
                 {
                     return _lazyProductTechSupportHandler.DynamicReference as MITEBEX_IContact;
                 }
-                MITEBEX_IProvider contactsService = FindService((string)_contactsServiceKey) as MITEBEX_IProvider;
+                MITEBEX_IProvider contactsService = FindService(_contactsServiceKey) as MITEBEX_IProvider;
                 if (contactsService == null)
                 {
                     throw new MITEBEX_InvalidOperationException((long)ErrorCodes.SystemCoreProductTechSupportContactsServiceNotFound,
@@ -135,7 +135,7 @@ namespace FenreTix.Classes.SystemCore
                 {
                     return _lazyProductResellerHandler.DynamicReference as MITEBEX_IContact;
                 }
-                MITEBEX_IProvider contactsService = FindService((string)_contactsServiceKey) as MITEBEX_IProvider;
+                MITEBEX_IProvider contactsService = FindService(_contactsServiceKey) as MITEBEX_IProvider;
                 if (contactsService == null)
                 {
                     throw new MITEBEX_InvalidOperationException((long)ErrorCodes.SystemCoreProductResellerContactsServiceNotFound,
@@ -162,7 +162,7 @@ namespace FenreTix.Classes.SystemCore
                 {
                     return _lazyProductCustomerHandler.DynamicReference as MITEBEX_IContact;
                 }
-                MITEBEX_IProvider contactsService = FindService((string)_contactsServiceKey) as MITEBEX_IProvider;
+                MITEBEX_IProvider contactsService = FindService(_contactsServiceKey) as MITEBEX_IProvider;
                 if (contactsService == null)
                 {
                     throw new MITEBEX_InvalidOperationException((long)ErrorCodes.SystemCoreProductCustomerContactsServiceNotFound,
@@ -321,12 +321,12 @@ namespace FenreTix.Classes.SystemCore
             // become empty strings.
             base.FromXmlNode(nodo);
 
-            Description = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _descriptionTagName, string.Empty);
-            ProductCopyright = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _productCopyrightTagName, string.Empty);
-            ProductCredits = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _productCreditsTagName, string.Empty);
-            ProductDevelopers = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _productDevelopersTagName, string.Empty);
-            ProductName = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _productNameTagName, string.Empty);
-            ProductTrademark = (string)SerializationProcessor.FromParentXmlNode_String(nodo, _productTrademarkTagName, string.Empty);
+            Description = SerializationProcessor.FromParentXmlNode_String(nodo, _descriptionTagName, string.Empty);
+            ProductCopyright = SerializationProcessor.FromParentXmlNode_String(nodo, _productCopyrightTagName, string.Empty);
+            ProductCredits = SerializationProcessor.FromParentXmlNode_String(nodo, _productCreditsTagName, string.Empty);
+            ProductDevelopers = SerializationProcessor.FromParentXmlNode_String(nodo, _productDevelopersTagName, string.Empty);
+            ProductName = SerializationProcessor.FromParentXmlNode_String(nodo, _productNameTagName, string.Empty);
+            ProductTrademark = SerializationProcessor.FromParentXmlNode_String(nodo, _productTrademarkTagName, string.Empty);
             // A missing version tag gives Version 0.0 rather than null, so GetProductCredits can
             // format it after a load.
             ProductVersion = SerializationProcessor.FromParentXmlNode<Version>(nodo, new Version(), _productVersionTagName, new Version());
@@ -357,7 +357,7 @@ namespace FenreTix.Classes.SystemCore
                 // a single service exception that carries the key and the data source in its
                 // message and keeps the original exception as the inner one.
                 throw new MITEBEX_ServiceException((long)ErrorCodes.SystemCoreInitializationException,
-                    (MITEBEX_IService)this, String.Format("Initialization error for key '{0}' using datasource {1}",
+                    this, String.Format("Initialization error for key '{0}' using datasource {1}",
                     k, ds), e);
             }
         }

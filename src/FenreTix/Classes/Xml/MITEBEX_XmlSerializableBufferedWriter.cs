@@ -127,7 +127,7 @@ namespace FenreTix.Classes.Xml {
 
             // Replaces the list with the one read from the items child; this.Items is passed as
             // the target or template.
-            _items = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode<MITEBEX_XmlSerializableDeserializableList<T>>(nodo, this.Items, _itemsTagName);
+            _items = SerializationProcessor.FromParentXmlNode<MITEBEX_XmlSerializableDeserializableList<T>>(nodo, this.Items, _itemsTagName);
         }
 
         #endregion

@@ -37,12 +37,8 @@ namespace FenreTix.Classes.Xml
 
         }
 
-        /// <summary>
-        /// The cast makes the base call bind to the constructor overload that takes the weak-typed
-        /// interface rather than one taking the concrete list type.
-        /// </summary>
         protected MITEBEX_XmlSerializableDeserializableList(MITEBEX_XmlWeakTypedSerializableDeserializableList<T> srcList)
-            : base((MITEBEX_IXmlWeakTypedSerializableDeserializableList<T>)srcList)
+            : base(srcList)
         {
 
         }

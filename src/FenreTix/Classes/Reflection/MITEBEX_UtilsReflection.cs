@@ -176,8 +176,7 @@ namespace FenreTix.Classes.Reflection
             }
             else
             {
-                PropertyInfo[] q = tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
-                return q;
+                return tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
             }
         }
 
@@ -225,8 +224,7 @@ namespace FenreTix.Classes.Reflection
             {
                 DirectoryInfo di = new DirectoryInfo(folderName);
                 FileInfo[] files = di.GetFiles("*.dll");
-                Type immaginePluginTipoTrovato = FindImplementorClassInFilesList(files, baseClassType);
-                return immaginePluginTipoTrovato;
+                return FindImplementorClassInFilesList(files, baseClassType);
             }
             catch (Exception exc)
             {
@@ -268,8 +266,7 @@ namespace FenreTix.Classes.Reflection
                 // LoadFrom loads the assembly into the current AppDomain even when no implementor
                 // is found, and it is never unloaded.
                 Assembly asm = Assembly.LoadFrom(fileName);
-                Type immaginePluginTipoTrovato = FindImplementorClassInAssembly(asm, baseClassType);
-                return immaginePluginTipoTrovato;
+                return FindImplementorClassInAssembly(asm, baseClassType);
             }
             catch (Exception exc)
             {
@@ -411,8 +408,7 @@ namespace FenreTix.Classes.Reflection
         public static String GetDescription(Enum value)
         {
             FieldInfo fi = GetEnumField(value);
-            String allStr = GetDescription(fi);
-            return allStr;
+            return GetDescription(fi);
         }
 
         /// <summary>
@@ -424,8 +420,7 @@ namespace FenreTix.Classes.Reflection
         {
             Type type = value.GetType();
             String name = value.ToString();
-            FieldInfo fi = type.GetField(name);
-            return fi;
+            return type.GetField(name);
         }
 
         public static String GetResourcesRoot(Assembly asm)
@@ -484,8 +479,7 @@ namespace FenreTix.Classes.Reflection
             T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
             if (ss.Length <= 0)
             {
-                T t = default(T);
-                return t;
+                return default(T);
             }
             return ss[0];
         }
@@ -495,16 +489,14 @@ namespace FenreTix.Classes.Reflection
             T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
             if (ss.Length <= 0)
             {
-                T t = default(T);
-                return t;
+                return default(T);
             }
             return ss[0];
         }
 
         public static T[] GetAttributes<T>(MemberInfo fi) where T : System.Attribute
         {
-            T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
-            return ss;
+            return (T[])fi.GetCustomAttributes(typeof(T), false);
         }
 
         public static void CopyPropertiesTo(object src, object dst)

@@ -99,17 +99,17 @@ namespace FenreTix.Classes.Reflection
             return false;
         }
 
-        public static bool typeInheritsFromInterface(Type t, Type interfaceFullName)
+        public static bool typeInheritsFromInterface(Type t, Type interfaceType)
         {
             if (t == null)
             {
                 return false;
             }
-            if (interfaceFullName == null)
+            if (interfaceType == null)
             {
                 return false;
             }
-            return typeInheritsFromInterface(t, interfaceFullName.FullName);
+            return typeInheritsFromInterface(t, interfaceType.FullName);
         }
 
         public static bool typeInheritsFromInterface(Type t, String interfaceFullName)
@@ -194,9 +194,9 @@ namespace FenreTix.Classes.Reflection
                 foreach (PropertyInfo item in q)
                 {
                     bool found = false;
-                    foreach (PropertyInfo tt2 in props)
+                    foreach (PropertyInfo collected in props)
                     {
-                        if (tt2.PropertyType == item.PropertyType && tt2.Name == item.Name && tt2.CanRead == item.CanRead && tt2.CanWrite == item.CanWrite)
+                        if (collected.PropertyType == item.PropertyType && collected.Name == item.Name && collected.CanRead == item.CanRead && collected.CanWrite == item.CanWrite)
                         {
                             found = true;
                             break;
@@ -441,10 +441,10 @@ namespace FenreTix.Classes.Reflection
                 // key, or a failed resource lookup, falls back to the DescriptionAttribute below.
                 Assembly asm = fi.DeclaringType.Assembly;
                 ResourceManager rm = new ResourceManager(GetResourcesRoot(asm), asm);
-                string s1 = String.Format("{0}_{1}", fi.DeclaringType.Name, fi.Name);
-                string s2 = rm.GetString(s1);
-                if (s2 != null)
-                    return s2;
+                string resourceKey = String.Format("{0}_{1}", fi.DeclaringType.Name, fi.Name);
+                string resourceText = rm.GetString(resourceKey);
+                if (resourceText != null)
+                    return resourceText;
             }
             catch (Exception exc)
             {
@@ -515,13 +515,13 @@ namespace FenreTix.Classes.Reflection
             PropertyInfo[] srcProperties = GetProperties(src.GetType());
             PropertyInfo[] dstProperties = GetProperties(dst.GetType());
 
-            foreach (PropertyInfo src2 in srcProperties)
+            foreach (PropertyInfo srcProperty in srcProperties)
             {
-                foreach (PropertyInfo dst2 in dstProperties)
+                foreach (PropertyInfo dstProperty in dstProperties)
                 {
-                    if (src2.Name == dst2.Name && src2.PropertyType == dst2.PropertyType && src2.CanRead == true && dst2.CanWrite == true)
+                    if (srcProperty.Name == dstProperty.Name && srcProperty.PropertyType == dstProperty.PropertyType && srcProperty.CanRead == true && dstProperty.CanWrite == true)
                     {
-                        dst2.SetValue(dst, src2.GetValue(src, null), null);
+                        dstProperty.SetValue(dst, srcProperty.GetValue(src, null), null);
                     }
                 }
             }

@@ -38,8 +38,8 @@ namespace FenreTix.Classes.MetaData
                 /// Arguments are passed unchanged to the base constructor; their meaning is defined
                 /// there.
                 /// </summary>
-                public MITEBEX_XmlSerializablePropertyBag(bool sM, string dV)
-                    : base(sM, dV)
+                public MITEBEX_XmlSerializablePropertyBag(bool safeMode, string defaultValue)
+                    : base(safeMode, defaultValue)
                 {
 
                 }

@@ -68,7 +68,7 @@ namespace FenreTix.Classes.SystemCore {
         /// Returns the data source of the sub-services belonging to the given service and the
         /// plugin product order code.
         /// </summary>
-        MITEBEX_IDAL GetSubServicesDataSource(MITEBEX_IService sss, string pluginProductOrderCodeString);
+        MITEBEX_IDAL GetSubServicesDataSource(MITEBEX_IService service, string pluginProductOrderCodeString);
     }
     /// <summary>
     /// This interface must be implemented by all the WebPlugins and WebSystemCores.

@@ -255,8 +255,8 @@ namespace FenreTix.Classes.Xml {
                         // The extracted bytes are always decoded as UTF-8, whatever encoding the
                         // XML declaration names.
                         string xml = System.Text.Encoding.UTF8.GetString(bytes);
-                        XmlNode nodoY1 = MITEBEX_UtilsXml.GetDocumentElementFromXmlString(xml);
-                        this.FromXmlNode(nodoY1);
+                        XmlNode rootNode = MITEBEX_UtilsXml.GetDocumentElementFromXmlString(xml);
+                        this.FromXmlNode(rootNode);
                     }
                     break;
                 case MITEBEX_XmlDataFileType.Encrypted:
@@ -267,8 +267,8 @@ namespace FenreTix.Classes.Xml {
                         ze.ExtractWithPassword(ms, arguments[0]);
                         byte[] bytes = ms.ToArray();
                         string xml = System.Text.Encoding.UTF8.GetString(bytes);
-                        XmlNode nodoY1 = MITEBEX_UtilsXml.GetDocumentElementFromXmlString(xml);
-                        this.FromXmlNode(nodoY1);
+                        XmlNode rootNode = MITEBEX_UtilsXml.GetDocumentElementFromXmlString(xml);
+                        this.FromXmlNode(rootNode);
                     }
                     break;
                 default:

@@ -19,9 +19,9 @@ namespace FenreTix.Classes.Xml {
 		/// Value is fixed at construction, while NamespaceUri stays settable; both keep whatever
 		/// the constructor receives, null included.
 		/// </summary>
-		public MITEBEX_XslExtensionObject (string nu, object val) {
-			_namespaceUri = nu;
-			_value = val;
+		public MITEBEX_XslExtensionObject (string namespaceUri, object value) {
+			_namespaceUri = namespaceUri;
+			_value = value;
 		}
 	}
 }

@@ -27,23 +27,23 @@ namespace Due.ApplicationInstaller.Workflows
             OnInfo(20001, "Download software assistenza", "Verifica della disponibilità della connessione ad internet in corso...");
   
             //Verifico la disponibilità della connessione internet
-            Due_AI_InternetConnectionCheck _step = new Due_AI_InternetConnectionCheck(_context);
-            _step.Execute();
+            Due_AI_InternetConnectionCheck connectionCheck = new Due_AI_InternetConnectionCheck(_context);
+            connectionCheck.Execute();
 
             //Stato connessione internet
             OnInfo(20001, "Download software assistenza", "Verifica della disponibilità della connessione ad internet completata.");
 
             // The download step runs only when the check reports online; offline the workflow
             // shows a message and ends without an error.
-            if (_step.OnLine)
+            if (connectionCheck.OnLine)
             {
                 // ONLINE
                 OnInfo(20001, string.Format("Download software di assistenza", new object[0]), "Download in corso...");
 
                 // Runs after the connection check, so a missing connection never reaches the
                 // download.
-                Due_AI_DownloadSoftwareAssistenza _step2 = new Due_AI_DownloadSoftwareAssistenza(_context);
-                _step2.Execute();
+                Due_AI_DownloadSoftwareAssistenza downloadStep = new Due_AI_DownloadSoftwareAssistenza(_context);
+                downloadStep.Execute();
 
                 // Reported after the download step returns, whether or not that step recorded an
                 // error of its own.

@@ -35,13 +35,13 @@ namespace Due.ApplicationInstaller.Workflows
 
             OnInfo(0, "Verifica del database POS", "Verifica in corso...");
 
-            Due_AI_CreateDbIfNotExists stp = new Due_AI_CreateDbIfNotExists(_context);
-            stp.Execute();
-            if (!stp.Outcome)
+            Due_AI_CreateDbIfNotExists createDbStep = new Due_AI_CreateDbIfNotExists(_context);
+            createDbStep.Execute();
+            if (!createDbStep.Outcome)
             {
                 // Error descriptor may be null, in which case null message and error are passed
                 // on.
-                OnError(40009, "Verifica del database POS", stp.ErrorDescriptor == null ? null : stp.ErrorDescriptor.Message, stp.ErrorDescriptor == null ? null : stp.ErrorDescriptor.Error);
+                OnError(40009, "Verifica del database POS", createDbStep.ErrorDescriptor == null ? null : createDbStep.ErrorDescriptor.Message, createDbStep.ErrorDescriptor == null ? null : createDbStep.ErrorDescriptor.Error);
                 return;
             }
 
@@ -58,25 +58,25 @@ namespace Due.ApplicationInstaller.Workflows
 
             OnInfo(0, "Aggiornamento del database POS", "Aggiornamento in corso...");
 
-            Due_AI_UpdateSpecifiedDatabase stp2 = new Due_AI_UpdateSpecifiedDatabase(_context);
+            Due_AI_UpdateSpecifiedDatabase updateStep = new Due_AI_UpdateSpecifiedDatabase(_context);
             // Handlers are attached before Execute so every script raises progress, including the
             // first.
-            stp2.ScriptExecuting += new EventHandler<ScriptExecutingEventArgs>(stp2_ScriptExecuting);
-            stp2.ScriptExecuted += new EventHandler<ScriptExecutedEventArgs>(stp2_ScriptExecuted);
-            stp2.ScriptExecutionError += new EventHandler<ScriptExecutionErrorEventArgs>(stp2_ScriptExecutionError);
+            updateStep.ScriptExecuting += new EventHandler<ScriptExecutingEventArgs>(updateStep_ScriptExecuting);
+            updateStep.ScriptExecuted += new EventHandler<ScriptExecutedEventArgs>(updateStep_ScriptExecuted);
+            updateStep.ScriptExecutionError += new EventHandler<ScriptExecutionErrorEventArgs>(updateStep_ScriptExecutionError);
 
             // The multi-step bracket wraps only the script run; the completion call is made even
             // when the update fails, before the error is raised.
             OnNewMultiStepAction();
 
-            stp2.Execute();
+            updateStep.Execute();
 
             OnMultiStepActionCompletion();
 
-            if (!stp2.Outcome)
+            if (!updateStep.Outcome)
             {
-                OnError(40009, "Aggiornamento del database POS", stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Message, stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Error);
-                var scriptInError = stp2.ErrorDescriptor == null ? null : stp2.ErrorDescriptor.Context["ScriptInError"] as Due_AI_SimulateDatabaseUpdateErrorDescriptor;
+                OnError(40009, "Aggiornamento del database POS", updateStep.ErrorDescriptor == null ? null : updateStep.ErrorDescriptor.Message, updateStep.ErrorDescriptor == null ? null : updateStep.ErrorDescriptor.Error);
+                var scriptInError = updateStep.ErrorDescriptor == null ? null : updateStep.ErrorDescriptor.Context["ScriptInError"] as Due_AI_SimulateDatabaseUpdateErrorDescriptor;
                 if (scriptInError != null) NotifyScriptError(scriptInError);
                 return;
             }
@@ -155,7 +155,7 @@ namespace Due.ApplicationInstaller.Workflows
 
         }
 
-        void stp2_ScriptExecuting(object sender, ScriptExecutingEventArgs e)
+        void updateStep_ScriptExecuting(object sender, ScriptExecutingEventArgs e)
         {
             OnReportProgress(
                 "Aggiornamento in corso...",
@@ -164,7 +164,7 @@ namespace Due.ApplicationInstaller.Workflows
                 );
         }
 
-        void stp2_ScriptExecuted(object sender, ScriptExecutedEventArgs e)
+        void updateStep_ScriptExecuted(object sender, ScriptExecutedEventArgs e)
         {
             OnReportProgress(
                 "Aggiornamento in corso...",
@@ -173,7 +173,7 @@ namespace Due.ApplicationInstaller.Workflows
                 );
         }
 
-        void stp2_ScriptExecutionError(object sender, ScriptExecutionErrorEventArgs e)
+        void updateStep_ScriptExecutionError(object sender, ScriptExecutionErrorEventArgs e)
         {
             OnReportProgress(
                 "Aggiornamento in corso...",

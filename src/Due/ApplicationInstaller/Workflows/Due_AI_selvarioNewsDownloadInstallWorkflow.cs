@@ -27,22 +27,22 @@ namespace Due.ApplicationInstaller.Workflows
             OnInfo(20001, "Download Aggiornamento Files selvarioNews", "Verifica della disponibilità della connessione ad internet in corso...");
   
             //Verifico la disponibilità della connessione internet
-            Due_AI_InternetConnectionCheck _step = new Due_AI_InternetConnectionCheck(_context);
-            _step.Execute();
+            Due_AI_InternetConnectionCheck connectionCheck = new Due_AI_InternetConnectionCheck(_context);
+            connectionCheck.Execute();
 
             //Stato connessione internet
             OnInfo(20001, "Download Aggiornamento Files selvarioNews", "Verifica della disponibilità della connessione ad internet completata.");
 
             // Online leads to the download step; offline shows only an informational message and
             // raises no error.
-            if (_step.OnLine)
+            if (connectionCheck.OnLine)
             {
                 // ONLINE
                 OnInfo(20001, string.Format("Download Aggiornamento Files selvarioNews", new object[0]), "Download in corso...");
 
                 // Runs only after the connection check has reported online.
-                Due_AI_Download2bitNews _step2 = new Due_AI_Download2bitNews(_context);
-                _step2.Execute();
+                Due_AI_Download2bitNews downloadStep = new Due_AI_Download2bitNews(_context);
+                downloadStep.Execute();
 
                 OnInfo(20003, "Download Aggiornamento Files selvarioNews", "Download completato.");
             }

@@ -49,11 +49,11 @@ namespace Due.ApplicationInstaller.Steps
                             {
                                 // One connection serves every drop; an exception on any database skips
                                 // the remaining ones and is caught below.
-                                foreach (var dbToClone in _context.ClonedDatabases)
+                                foreach (var clonedDb in _context.ClonedDatabases)
                                 {
-                                    _log.Info($"Deleting {dbToClone} database");
-                                    _context.BackupRestoreManager.Drop(sqlConnection, dbToClone);
-                                    _log.Info($"{dbToClone} database has been deleted");
+                                    _log.Info($"Deleting {clonedDb} database");
+                                    _context.BackupRestoreManager.Drop(sqlConnection, clonedDb);
+                                    _log.Info($"{clonedDb} database has been deleted");
                                 }
                             }
                         }

@@ -47,21 +47,21 @@ namespace Due.ApplicationInstaller.Steps
                             this.OnProgressChanged(new Due_AI_ProgressChangedEventArgs(this, eventArgs.ProgressPercentage));
                         };
 
-                    string s = _context.GetNomeFiles2bitNews();
-                    string ns = _context.UpgradeHandler.Download2bitNewsFiles(downloadEventHandler, s);
+                    string currentFileName = _context.GetNomeFiles2bitNews();
+                    string downloadedFileName = _context.UpgradeHandler.Download2bitNewsFiles(downloadEventHandler, currentFileName);
 
                     // Null and empty results are both logged as an empty version and still passed
                     // on to the context.
-                    if (ns != null && !string.IsNullOrEmpty(ns))
+                    if (downloadedFileName != null && !string.IsNullOrEmpty(downloadedFileName))
                     {
-                        _log.Info(String.Format("Versione scaricata: {0}", ns));
+                        _log.Info(String.Format("Versione scaricata: {0}", downloadedFileName));
                     }
                     else
                     {
                         _log.Info(String.Format("Versione scaricata: {0}", ""));
                     }
 
-                    _context.InserisciFile2bitNews(ns);
+                    _context.InserisciFile2bitNews(downloadedFileName);
                     
                 }
                 catch (NoConnectionException e)

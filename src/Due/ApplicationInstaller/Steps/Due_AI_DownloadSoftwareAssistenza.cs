@@ -48,21 +48,21 @@ namespace Due.ApplicationInstaller.Steps
                             this.OnProgressChanged(new Due_AI_ProgressChangedEventArgs(this, eventArgs.ProgressPercentage));
                         };
 
-                    string s = _context.GetNomeSoftwareAssistenza();
-                    string ns = _context.UpgradeHandler.DownloadSoftwareAssistenza(downloadEventHandler, s);
+                    string currentFileName = _context.GetNomeSoftwareAssistenza();
+                    string downloadedFileName = _context.UpgradeHandler.DownloadSoftwareAssistenza(downloadEventHandler, currentFileName);
 
                     // A null or empty result is logged as an empty version, but it is still passed
                     // on to the context below.
-                    if (ns != null && !string.IsNullOrEmpty(ns))
+                    if (downloadedFileName != null && !string.IsNullOrEmpty(downloadedFileName))
                     {
-                        _log.Info(String.Format("Versione scaricata: {0}", ns));
+                        _log.Info(String.Format("Versione scaricata: {0}", downloadedFileName));
                     }
                     else
                     {
                         _log.Info(String.Format("Versione scaricata: {0}", ""));
                     }
 
-                    _context.InserisciNomeSoftwareAssistenza(ns);
+                    _context.InserisciNomeSoftwareAssistenza(downloadedFileName);
                     
                 }
                 catch (NoConnectionException e)

@@ -31,9 +31,9 @@ namespace Due.ApplicationInstaller.Workflows
                 backStep.Execute();
                 if (!backStep.Outcome)
                 {
-                    string classicMessage = backStep.ErrorDescriptor?.Message;
+                    string errorMessage = backStep.ErrorDescriptor?.Message;
                     var ex = backStep.ErrorDescriptor?.Error;
-                    OnError(40009, "Aggiornamento del database", classicMessage, ex);
+                    OnError(40009, "Aggiornamento del database", errorMessage, ex);
                     return;
                 }
                 else
@@ -49,9 +49,9 @@ namespace Due.ApplicationInstaller.Workflows
                 backStep.Execute();
                 if (!backStep.Outcome)
                 {
-                    string classicMessage = backStep.ErrorDescriptor?.Message;
+                    string errorMessage = backStep.ErrorDescriptor?.Message;
                     var ex = backStep.ErrorDescriptor?.Error;
-                    OnError(40009, "Aggiornamento del database", classicMessage, ex);
+                    OnError(40009, "Aggiornamento del database", errorMessage, ex);
                     return;
                 }
                 else
@@ -86,11 +86,11 @@ namespace Due.ApplicationInstaller.Workflows
 
             if (!updateStep.Outcome)
             {
-                string classicMessage = updateStep.ErrorDescriptor?.Message;
+                string errorMessage = updateStep.ErrorDescriptor?.Message;
                 var ex = updateStep.ErrorDescriptor?.Error;
                 // Two errors are raised: the step's own message and exception, then a fixed
                 // summary with no exception.
-                OnError(40012, "Aggiornamento del database", classicMessage, ex);
+                OnError(40012, "Aggiornamento del database", errorMessage, ex);
                 OnError(40013, "Aggiornamento del database", "L'aggiornamento del database è fallito.", null);
 
                 // Support is told only of a failing script: a failure before any script ran (e.g. the

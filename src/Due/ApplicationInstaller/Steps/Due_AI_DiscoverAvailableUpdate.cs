@@ -42,7 +42,7 @@ namespace Due.ApplicationInstaller.Steps
                     base.ErrorDescriptor = new Due_ErrorDescriptor(
                         "Verifica della disponibilità di aggiornamenti fallita",
                         "Il server degli aggiornamenti non è disponibile",
-                        null, (Exception)null, _log);
+                        null, null, _log);
                 }
                 else
                 {

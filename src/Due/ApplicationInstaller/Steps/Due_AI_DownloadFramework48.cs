@@ -59,11 +59,9 @@ namespace Due.ApplicationInstaller.Steps
                         downloadProgressHandler =
                             new DownloadProgressChangedEventHandler((sender, eventArgs) => OnProgressChanged(new Due_AI_ProgressChangedEventArgs(this, eventArgs.ProgressPercentage)));
 
-                    DownloadProgressChangedEventHandler temp = downloadProgressHandler;
-
                     string nomeFramework = _context.GetNomeFramework48();
 
-                    string nomeFileDownload = _context.UpgradeHandler.DownloadSoftwareFramework48(temp, nomeFramework);
+                    string nomeFileDownload = _context.UpgradeHandler.DownloadSoftwareFramework48(downloadProgressHandler, nomeFramework);
 
                     if (!string.IsNullOrEmpty(nomeFileDownload))
                         _log.Info(string.Format("Versione scaricata: {0}", nomeFileDownload));

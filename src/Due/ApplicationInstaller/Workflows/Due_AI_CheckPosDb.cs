@@ -144,7 +144,7 @@ namespace Due.ApplicationInstaller.Workflows
 
                 Due_ErrorsManager man = Due_ManagersPool.GetManager<Due_ErrorsManager>();
                 // Sent asynchronously with no callback, so no solution is awaited or handled.
-                man.ReportErrorAsync(report, (EventHandler<Due_ErrorSolution>)null);
+                man.ReportErrorAsync(report, null);
                 
 
             }

@@ -71,12 +71,10 @@ namespace Due.ApplicationInstaller.Steps
                     // the connection hint is logged.
                     throw e;
                 }
-                catch (Due.BootStrapper.PackageAlreadyDownloadedException e)
+                catch (Due.BootStrapper.PackageAlreadyDownloadedException)
                 {
                     // An already downloaded package counts as success and execution continues to
                     // the final log line.
-                    string path = e.PackagePath;
-                    DateTime? packageCreationDate = e.PackageCreationDate;
                 }
                 _log.Info(String.Format("Software assistenza downloaded: {0}", "c:\\selvario\\"));
             }

@@ -88,10 +88,8 @@ namespace Due.ApplicationInstaller.Steps
                         "Software di assistenza remoto non scaricato o aggiornato. Chiudere il DUE e riprovare.");
                     throw ex;
                 }
-                catch (Due.BootStrapper.PackageAlreadyDownloadedException ex)
+                catch (Due.BootStrapper.PackageAlreadyDownloadedException)
                 {
-                    var pkgPath = ex.PackagePath;
-                    var pkgDate = ex.PackageCreationDate;
                 }
 
                 _log.Info(string.Format("Software assistenza downloaded: {0}", "c:\\selvario\\"));

@@ -70,10 +70,8 @@ namespace Due.ApplicationInstaller.Steps
                     // Rethrown to the outer catch, which turns it into the step's ErrorDescriptor.
                     throw ex;
                 }
-                catch (PackageAlreadyDownloadedException ex)
+                catch (PackageAlreadyDownloadedException)
                 {
-                    var packagePath = ex.PackagePath;
-                    var packageDate = ex.PackageCreationDate;
                 }
 
                 _log.Info($"Software assistenza downloaded: {@"c:\selvario\"}");

@@ -72,12 +72,10 @@ namespace Due.ApplicationInstaller.Steps
                     // log line above only adds the connection hint.
                     throw e;
                 }
-                catch (Due.BootStrapper.PackageAlreadyDownloadedException e)
+                catch (Due.BootStrapper.PackageAlreadyDownloadedException)
                 {
                     // An already downloaded package is not an error: the step carries on and logs
                     // success as if it had downloaded it.
-                    string path = e.PackagePath;
-                    DateTime? packageCreationDate = e.PackageCreationDate;
                 }
                 _log.Info(String.Format("Software assistenza downloaded: {0}", "c:\\selvario\\"));
             }

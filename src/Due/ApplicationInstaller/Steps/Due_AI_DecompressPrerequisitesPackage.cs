@@ -41,11 +41,11 @@ namespace Due.ApplicationInstaller.Steps
 		{
 			try
 			{
-				_log.Info(string.Format("Decompressing prerequisites package..."));
+				_log.Info("Decompressing prerequisites package...");
 				
 				_context.UpgradeHandler.DecompressPrerequisites();
 				
-				_log.Info(string.Format("The prerequisites package has been decompressed."));
+				_log.Info("The prerequisites package has been decompressed.");
 			}
 			catch (Exception e)
 			{

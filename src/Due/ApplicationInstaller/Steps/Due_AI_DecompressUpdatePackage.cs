@@ -36,7 +36,7 @@ namespace Due.ApplicationInstaller.Steps
 			{
 				_log.Info("Decompressing update package...");
 				_context.UpgradeHandler.Decompress();
-				_log.Info(string.Format("The update package has been decompressed."));
+				_log.Info("The update package has been decompressed.");
 			}
 			catch (Exception ex)
 			{

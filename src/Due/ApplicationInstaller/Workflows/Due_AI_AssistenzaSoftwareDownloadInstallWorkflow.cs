@@ -38,7 +38,7 @@ namespace Due.ApplicationInstaller.Workflows
             if (connectionCheck.OnLine)
             {
                 // ONLINE
-                OnInfo(20001, string.Format("Download software di assistenza", new object[0]), "Download in corso...");
+                OnInfo(20001, "Download software di assistenza", "Download in corso...");
 
                 // Runs after the connection check, so a missing connection never reaches the
                 // download.

@@ -25,7 +25,7 @@ namespace Due.ApplicationInstaller.Workflows {
 			OnInfo(20001, "Download software assistenza", "Verifica della disponibilità della connessione ad internet completata.");
 
 			if (checkNetStep.OnLine) {
-				OnInfo(20001, string.Format("Download software .NET 4.8"), "Download in corso...");
+				OnInfo(20001, "Download software .NET 4.8", "Download in corso...");
 				Due_AI_DownloadFramework48 downloadStep = new Due_AI_DownloadFramework48(_context);
 				downloadStep.Execute();
 

@@ -35,7 +35,7 @@ namespace Due.ApplicationInstaller.Workflows
             if (connectionCheck.OnLine == true)
             {
                 // SCARICO...
-                OnInfo(20001, String.Format("Download Aggiornamento Files RustDesk"), "Download in corso...");
+                OnInfo(20001, "Download Aggiornamento Files RustDesk", "Download in corso...");
 
                 Due_AI_DownloadRustDesk downloadFilesFromFtp = new Due_AI_DownloadRustDesk(_context);
                 // The "Download completato." message follows only after Execute returns without

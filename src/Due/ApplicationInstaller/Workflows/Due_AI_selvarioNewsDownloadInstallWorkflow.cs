@@ -38,7 +38,7 @@ namespace Due.ApplicationInstaller.Workflows
             if (connectionCheck.OnLine)
             {
                 // ONLINE
-                OnInfo(20001, string.Format("Download Aggiornamento Files selvarioNews", new object[0]), "Download in corso...");
+                OnInfo(20001, "Download Aggiornamento Files selvarioNews", "Download in corso...");
 
                 // Runs only after the connection check has reported online.
                 Due_AI_Download2bitNews downloadStep = new Due_AI_Download2bitNews(_context);

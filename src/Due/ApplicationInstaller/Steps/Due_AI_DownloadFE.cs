@@ -15,7 +15,7 @@ namespace Due.ApplicationInstaller.Steps
         private static readonly ILog _log = LogManager.GetLogger(typeof(Due_AI_DownloadFE));
 
         /// <summary>
-        /// <see cref="IDue_AI_WorkflowStep.Name"/>
+        /// <see cref="Due_AI_AWorkflowStep.Name"/>
         /// </summary>
         public override string Name
         {

@@ -34,8 +34,8 @@ namespace Due.ApplicationInstaller.Steps
 
                 using (RemoteDemoRepository _rep = new RemoteDemoRepository())
                 {
-                    // The repository is disposed as soon as the list is read; -1 is passed as the
-                    // code has it.
+                    // The repository is disposed as soon as the list is read; -1 asks for the demos
+                    // of every product.
                     _context.AvailableDemos = _rep.GetAvailableDemos(-1, _context.DueInfoManager.Reseller);
                 }
 

@@ -30,7 +30,7 @@ namespace FenreTix.Classes.Application {
 		public void SetDescription (string n) {
 			// Constructor and property both route through SafeCastToString, so the field holds its
 			// result rather than the raw argument.
-			description = MITEBEX_Utils.SafeCastToString ((object)n);
+			description = MITEBEX_Utils.SafeCastToString (n);
 		}
 		#endregion
 	}

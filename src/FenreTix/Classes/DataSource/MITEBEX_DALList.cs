@@ -146,7 +146,7 @@ namespace FenreTix.Classes.DataSource
         {
             foreach (MITEBEX_IDAL iDAL in this)
             {
-                if (((MITEBEX_IDAL)iDAL).Code.Value == key.Value)
+                if (iDAL.Code.Value == key.Value)
                 {
                     return iDAL;
                 }

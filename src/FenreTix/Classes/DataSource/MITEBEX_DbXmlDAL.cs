@@ -654,11 +654,11 @@ namespace FenreTix.Classes.DataSource
                     // case-sensitive.
                     switch (scriptMode)
                     {
-                        case "ExecuteNonQuery": result = (object)(cmd.ExecuteNonQuery()); break;
+                        case "ExecuteNonQuery": result = cmd.ExecuteNonQuery(); break;
                         // The reader is returned to the caller and closes the connection when
                         // it is closed.
-                        case "ExecuteReader": result = (object)(cmd.ExecuteReader(CommandBehavior.CloseConnection)); break;
-                        case "ExecuteScalar": result = (object)(cmd.ExecuteScalar()); break;
+                        case "ExecuteReader": result = cmd.ExecuteReader(CommandBehavior.CloseConnection); break;
+                        case "ExecuteScalar": result = cmd.ExecuteScalar(); break;
                         default: throw new MITEBEX_ArgumentException(5902345562, "Unsupported script mode: " + scriptMode, "scriptMode");
                     }
                 }

@@ -69,9 +69,9 @@ namespace FenreTix.Classes.DataSource
             string repositoryRelativeBaseFolderPath = "";
             // A missing tag yields an empty string, which later resolves to the base folder itself
             // rather than failing.
-            repositoryRelativeBaseFolderPath = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, repositoryRelativeBaseFolderPath, _repositoryBaseFolderPathTagName, string.Empty);
+            repositoryRelativeBaseFolderPath = SerializationProcessor.FromParentXmlNode(nodo, repositoryRelativeBaseFolderPath, _repositoryBaseFolderPathTagName, string.Empty);
             MITEBEX_FSDALAutoConfigMode repositoryAutoConfigMode = MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath;
-            repositoryAutoConfigMode = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, repositoryAutoConfigMode, _repositoryAutoConfigModeTagName, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
+            repositoryAutoConfigMode = SerializationProcessor.FromParentXmlNode(nodo, repositoryAutoConfigMode, _repositoryAutoConfigModeTagName, MITEBEX_FSDALAutoConfigMode.RelativePathMustBeResolvedAgainstBinPath);
             ItemFileExtension = SerializationProcessor.FromParentXmlNode_String(nodo, _itemFileExtensionTagName, string.Empty);
             if (!MITEBEX_Utils.HasReadableContent(ItemFileExtension))
             {

@@ -66,7 +66,7 @@ namespace FenreTix.Classes.DataSource
             base.FromXmlNode(nodo);
             // The current path is passed in and may be returned when the tag gives nothing to
             // read.
-            _filePath = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode<FileInfo>(nodo, _filePath, _filePathTagName);
+            _filePath = SerializationProcessor.FromParentXmlNode<FileInfo>(nodo, _filePath, _filePathTagName);
         }
     }
 }

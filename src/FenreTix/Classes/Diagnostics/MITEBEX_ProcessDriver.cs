@@ -1275,26 +1275,26 @@ namespace FenreTix.Classes.Diagnostics
                 throw new MITEBEX_ArgumentNullException(887L, "nodo", "Unable to deserialize because the given xml node is null");
             }
 
-            _name =  ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo,_name,nameTagName);
-            _description = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _description, descriptionTagName);
+            _name =  SerializationProcessor.FromParentXmlNode(nodo,_name,nameTagName);
+            _description = SerializationProcessor.FromParentXmlNode(nodo, _description, descriptionTagName);
 
-            _pSInfo.Arguments = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.Arguments, argumentsTagName);
-            _pSInfo.CreateNoWindow = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.CreateNoWindow, createNoWindowTagName);
-            _pSInfo.Domain= ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.Domain, domainTagName);
-            _pSInfo.ErrorDialog = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.ErrorDialog, errorDialogTagName);
-            _pSInfo.FileName = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.FileName, fileNameTagName);
-            _pSInfo.LoadUserProfile = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.LoadUserProfile, loadUserProfileTagName);
-            _pSInfo.RedirectStandardError = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.RedirectStandardError, redirectStandardErrorTagName);
-            _pSInfo.RedirectStandardInput = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.RedirectStandardInput, redirectStandardInputTagName);
-            _pSInfo.RedirectStandardOutput = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.RedirectStandardOutput, redirectStandardOutputTagName);
-            _pSInfo.StandardErrorEncoding = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.StandardErrorEncoding, standardErrorEncodingTagName);
-            _pSInfo.StandardOutputEncoding = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.StandardOutputEncoding, standardOutputEncodingTagName);
-            _pSInfo.UserName = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.UserName, userNameTagName);
-            _pSInfo.Password = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.Password, passwordTagName);
-            _pSInfo.UseShellExecute = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.UseShellExecute, useShellExecuteTagName);
-            _pSInfo.Verb = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.Verb, verbTagName);
-            _pSInfo.WindowStyle = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.WindowStyle, windowStyleTagName);
-            _pSInfo.WorkingDirectory = ((MITEBEX_IXmlDeserializer)SerializationProcessor).FromParentXmlNode(nodo, _pSInfo.WorkingDirectory, workingDirectoryTagName);
+            _pSInfo.Arguments = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.Arguments, argumentsTagName);
+            _pSInfo.CreateNoWindow = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.CreateNoWindow, createNoWindowTagName);
+            _pSInfo.Domain= SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.Domain, domainTagName);
+            _pSInfo.ErrorDialog = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.ErrorDialog, errorDialogTagName);
+            _pSInfo.FileName = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.FileName, fileNameTagName);
+            _pSInfo.LoadUserProfile = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.LoadUserProfile, loadUserProfileTagName);
+            _pSInfo.RedirectStandardError = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.RedirectStandardError, redirectStandardErrorTagName);
+            _pSInfo.RedirectStandardInput = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.RedirectStandardInput, redirectStandardInputTagName);
+            _pSInfo.RedirectStandardOutput = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.RedirectStandardOutput, redirectStandardOutputTagName);
+            _pSInfo.StandardErrorEncoding = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.StandardErrorEncoding, standardErrorEncodingTagName);
+            _pSInfo.StandardOutputEncoding = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.StandardOutputEncoding, standardOutputEncodingTagName);
+            _pSInfo.UserName = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.UserName, userNameTagName);
+            _pSInfo.Password = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.Password, passwordTagName);
+            _pSInfo.UseShellExecute = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.UseShellExecute, useShellExecuteTagName);
+            _pSInfo.Verb = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.Verb, verbTagName);
+            _pSInfo.WindowStyle = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.WindowStyle, windowStyleTagName);
+            _pSInfo.WorkingDirectory = SerializationProcessor.FromParentXmlNode(nodo, _pSInfo.WorkingDirectory, workingDirectoryTagName);
         }
         #endregion
 

@@ -51,7 +51,7 @@ namespace FenreTix.Classes.DataSource
             // a partly filled node when this throws.
             if (!IsValid)
             {
-                throw new MITEBEX_InvalidOperationException(1246, "Cannot serialize an invalid " + GetType() + "(" + this + ")");
+                throw new MITEBEX_InvalidOperationException(MITEBEX_DebugTokens.Token1246, "Cannot serialize an invalid " + GetType() + "(" + this + ")");
             }
             
             // The relative path is stored, not the resolved one, so the repository follows the

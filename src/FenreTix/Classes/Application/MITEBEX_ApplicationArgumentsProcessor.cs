@@ -11,7 +11,7 @@ namespace FenreTix.Classes.Application
     [ComVisible(true)]
     public class MITEBEX_ApplicationArgumentsProcessor: MITEBEX_Initialize<string[]>
     {
-        private readonly SortedList<string, string> ht = new SortedList<string,string>();
+        private readonly SortedList<string, string> _arguments = new SortedList<string,string>();
         /// <summary>
         /// Every processor parses arguments under a super-administrator profile. The identity
         /// passed to Initialize is not used.
@@ -30,7 +30,7 @@ namespace FenreTix.Classes.Application
 
         public SortedList<string,string> Arguments
         {
-            get { return this.ht; }
+            get { return this._arguments; }
         }
 
         public string GetArgumentValue_String(string argName, string defVal)
@@ -67,7 +67,7 @@ namespace FenreTix.Classes.Application
         {
             // Clearing the list first means each call replaces the previous arguments rather than
             // adding to them.
-            this.ht.Clear();
+            this._arguments.Clear();
 
             if (args == null || args.Length == 0) { return; }
 
@@ -87,7 +87,7 @@ namespace FenreTix.Classes.Application
 
                 // Add throws on a repeated name, and the failure aborts the rest of parsing. Names
                 // are compared with the default ordinal-sensitive string ordering.
-                this.ht.Add(variableName, variableValue);
+                this._arguments.Add(variableName, variableValue);
                 Console.WriteLine(variableName + " = " + variableValue);
             }
             

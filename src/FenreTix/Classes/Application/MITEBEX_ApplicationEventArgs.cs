@@ -12,8 +12,8 @@ namespace FenreTix.Classes.Application {
 		string description = string.Empty;
 
 		public MITEBEX_ApplicationEventArgs () { }
-		public MITEBEX_ApplicationEventArgs (string d) {
-			Description = d;
+		public MITEBEX_ApplicationEventArgs (string description) {
+			Description = description;
 		}
 
 		#region MITEBEX_IHasDescription Members
@@ -27,10 +27,10 @@ namespace FenreTix.Classes.Application {
 			return description;
 		}
 
-		public void SetDescription (string n) {
+		public void SetDescription (string newDescription) {
 			// Constructor and property both route through SafeCastToString, so the field holds its
 			// result rather than the raw argument.
-			description = MITEBEX_Utils.SafeCastToString (n);
+			description = MITEBEX_Utils.SafeCastToString (newDescription);
 		}
 		#endregion
 	}

@@ -144,7 +144,7 @@ namespace FenreTix.Classes.Diagnostics
 
         #region Methods
 #region Setup overloads
-        public void Setup(string n,string d, ProcessStartInfo p,SetupBehaviour b,bool throwExceptionOnNullReference)
+        public void Setup(string name,string description, ProcessStartInfo p,SetupBehaviour behaviour,bool throwExceptionOnNullReference)
         {
             // Reset runs before the null check, so a null p always leaves the driver emptied:
             // name, description, start info and process reference are all cleared even when no
@@ -161,9 +161,9 @@ namespace FenreTix.Classes.Diagnostics
                 // driver keeps fresh default start info with an empty name.
                 return;
             }
-            Name = n;
-            SetDescription(d);
-            switch(b)
+            Name = name;
+            SetDescription(description);
+            switch(behaviour)
             {
                 case SetupBehaviour.ReplaceInnerReference:
                     // The caller's ProcessStartInfo object itself becomes the inner start info, so
@@ -178,7 +178,7 @@ namespace FenreTix.Classes.Diagnostics
             }
         }
 
-        public void Setup(string n, string d,string fN)
+        public void Setup(string name, string description,string fN)
         {
             // Reset runs before the file name check, so an empty fN throws only after the previous
             // settings and process reference are already cleared.
@@ -187,12 +187,12 @@ namespace FenreTix.Classes.Diagnostics
             {
                  throw new MITEBEX_ArgumentException(828L, "Can't use an empty file name !", "fN");
             }
-            Name=n;
-            SetDescription(d);
+            Name=name;
+            SetDescription(description);
             _pSInfo.FileName=fN;
         }
 
-        public void Setup(string n,string d, string fN,string args)
+        public void Setup(string name,string description, string fN,string args)
         {
             // As in the other overloads, the reset happens first, so a rejected fN still clears
             // the driver.
@@ -201,13 +201,13 @@ namespace FenreTix.Classes.Diagnostics
             {
                 throw new MITEBEX_ArgumentException(829L, "Can't use an empty file name !", "fN");
             }
-            Name = n;
-            SetDescription(d);
+            Name = name;
+            SetDescription(description);
             _pSInfo.FileName = fN;
             _pSInfo.Arguments = Utils.MITEBEX_Utils.SafeCastToString(args);
         }
 
-        public void Setup(string n, string d,string fN, string args, bool use)
+        public void Setup(string name, string description,string fN, string args, bool useShellExecute)
         {
             // Reset comes first here too; UseShellExecute is set last, so it replaces the default
             // value from the new ProcessStartInfo.
@@ -216,11 +216,11 @@ namespace FenreTix.Classes.Diagnostics
             {
                 throw new MITEBEX_ArgumentException(830L, "Can't use an empty file name !", "fN");
             }
-            Name = n;
-            SetDescription(d);
+            Name = name;
+            SetDescription(description);
             _pSInfo.FileName = fN;
             _pSInfo.Arguments = Utils.MITEBEX_Utils.SafeCastToString(args);
-            _pSInfo.UseShellExecute = use;
+            _pSInfo.UseShellExecute = useShellExecute;
         }
         #endregion
 
@@ -252,9 +252,9 @@ namespace FenreTix.Classes.Diagnostics
             {
                 // Every launch failure is logged and rethrown wrapped in a plain Exception, so
                 // callers catch Exception and read InnerException for the cause.
-                Exception n = new Exception("An error occourred while launching the process with the current parameters. Look at the inner exception for more details", ex);
-                _log.Error("Start", n);
-                   throw n;
+                Exception wrapped = new Exception("An error occourred while launching the process with the current parameters. Look at the inner exception for more details", ex);
+                _log.Error("Start", wrapped);
+                   throw wrapped;
             }
         }
 
@@ -266,16 +266,16 @@ namespace FenreTix.Classes.Diagnostics
         {
             try
             {
-               // When no process has been started, CurrenProcess is null and the resulting
+               // When no process has been started, CurrentProcess is null and the resulting
                // NullReferenceException is wrapped like any other failure, not reported with a
                // driver error code.
-               return CurrenProcess.CloseMainWindow();
+               return CurrentProcess.CloseMainWindow();
             }
             catch (Exception ex)
             {
-                Exception n = new Exception("An error occourred while closing the main window. Look at the inner exception for more details", ex);
-                _log.Error("CloseMainWindow", n);
-                throw n;
+                Exception wrapped = new Exception("An error occourred while closing the main window. Look at the inner exception for more details", ex);
+                _log.Error("CloseMainWindow", wrapped);
+                throw wrapped;
             }
         }
 
@@ -285,13 +285,13 @@ namespace FenreTix.Classes.Diagnostics
             {
                 // With no started process this fails with NullReferenceException, which is wrapped
                 // and logged like any other failure.
-                CurrenProcess.Kill();
+                CurrentProcess.Kill();
             }
             catch (Exception ex)
             {
-                Exception n = new Exception("An error occourred while killing the process. Look at the inner exception for more details", ex);
-                _log.Error("Kill", n);
-                throw n;
+                Exception wrapped = new Exception("An error occourred while killing the process. Look at the inner exception for more details", ex);
+                _log.Error("Kill", wrapped);
+                throw wrapped;
             }
         }
 
@@ -305,7 +305,7 @@ namespace FenreTix.Classes.Diagnostics
             }
         }
 
-        private Process CurrenProcess
+        private Process CurrentProcess
         {
             get
             {
@@ -1333,9 +1333,9 @@ namespace FenreTix.Classes.Diagnostics
         /// The description is stored through SafeCastToString, the same conversion the Name setter
         /// uses.
         /// </summary>
-        public void SetDescription(string n)
+        public void SetDescription(string description)
         {
-            _description = Utils.MITEBEX_Utils.SafeCastToString(n);
+            _description = Utils.MITEBEX_Utils.SafeCastToString(description);
         }
         #endregion
 

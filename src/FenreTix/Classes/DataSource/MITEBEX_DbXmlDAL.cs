@@ -88,11 +88,11 @@ namespace FenreTix.Classes.DataSource
                         // be XML.
                         if (dr.Read())
                         {
-                            XmlDocument o = new XmlDocument();
+                            XmlDocument doc = new XmlDocument();
                             // Loading through the SqlXml reader keeps the content as XML without
                             // going through a string.
-                            o.Load(dr.GetSqlXml(0).CreateReader());
-                            result = o.DocumentElement;
+                            doc.Load(dr.GetSqlXml(0).CreateReader());
+                            result = doc.DocumentElement;
                         }
                         else throw new MITEBEX_InvalidOperationException(8882002, string.Format("Unable to load item with key '{0}' using command '{1}'", key, LoadCommand));
                     }
@@ -105,7 +105,7 @@ namespace FenreTix.Classes.DataSource
 
             return result;
         }//END ExecuteLoadData
-        protected override MITEBEX_IBackupCode[] ExecuteSaveData(XmlNode o, MITEBEX_ICode key, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
+        protected override MITEBEX_IBackupCode[] ExecuteSaveData(XmlNode data, MITEBEX_ICode key, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
         {
             List<MITEBEX_IBackupCode> backupInfoList = new List<MITEBEX_IBackupCode>();
 
@@ -114,10 +114,10 @@ namespace FenreTix.Classes.DataSource
             switch (saveMode)
             {
                 case MITEBEX_DataSourceSaveMode.DontAllowOverwrite:
-                    ExecuteSaveData_DontAllowOverwrite(o, key, identity);
+                    ExecuteSaveData_DontAllowOverwrite(data, key, identity);
                     break;
                 case MITEBEX_DataSourceSaveMode.AllowOverwrite:
-                    ExecuteSaveData_AllowOverwrite(o, key, identity);
+                    ExecuteSaveData_AllowOverwrite(data, key, identity);
                     break;
                 case MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup:
                     // Backup mode needs a backupable key because the returned backup code is built
@@ -126,10 +126,10 @@ namespace FenreTix.Classes.DataSource
                     if (!(key is MITEBEX_IBackupableCode)) throw new MITEBEX_ArgumentException(2004, "Cannot save in backup mode, because a " + typeof(MITEBEX_IBackupableCode) + " code is requested, but a " + key.GetType() + " was given: " + key, "key");
 
                     //THIS METHODS CAN RETURN NULL
-                    var tmp = ExecuteSaveData_AllowOverwriteWithBackup(o, (MITEBEX_IBackupableCode)key, identity);
+                    var backupCodeCreated = ExecuteSaveData_AllowOverwriteWithBackup(data, (MITEBEX_IBackupableCode)key, identity);
                     // The returned array holds at most one backup code. It is empty for the
                     // non-backup modes and when no token came back.
-                    if (tmp != null) backupInfoList.Add(tmp);
+                    if (backupCodeCreated != null) backupInfoList.Add(backupCodeCreated);
 
                     break;
             }
@@ -137,7 +137,7 @@ namespace FenreTix.Classes.DataSource
             // The result is never null; callers get an empty array when nothing was backed up.
             return backupInfoList.ToArray();
         }//END ExecuteSaveData
-        protected virtual MITEBEX_IBackupCode ExecuteSaveData_AllowOverwriteWithBackup(XmlNode o, MITEBEX_IBackupableCode key, MITEBEX_IIdentityProfile identity)
+        protected virtual MITEBEX_IBackupCode ExecuteSaveData_AllowOverwriteWithBackup(XmlNode data, MITEBEX_IBackupableCode key, MITEBEX_IIdentityProfile identity)
         {
             MITEBEX_IBackupCode result = null;
 
@@ -150,7 +150,7 @@ namespace FenreTix.Classes.DataSource
 
                 // The node is re-read from its OuterXml as an element fragment, so only this node
                 // and its descendants are sent as @Content, not the whole owning document.
-                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(o.OuterXml, XmlNodeType.Element, null));
+                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(data.OuterXml, XmlNodeType.Element, null));
                 MITEBEX_UtilsDB.AddParameter(cmd, "@Content", DbType.Xml, ParameterDirection.Input, xml);
 
                 // The output token is declared with size 19, so the command's @BackupToken value
@@ -189,7 +189,7 @@ namespace FenreTix.Classes.DataSource
 
             return result;
         }//END ExecuteSaveData_AllowOverwriteWithBackup
-        protected virtual void ExecuteSaveData_AllowOverwrite(XmlNode o, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
+        protected virtual void ExecuteSaveData_AllowOverwrite(XmlNode data, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
         {
             IDbConnection cnn = GetNewConnection();
             try
@@ -198,7 +198,7 @@ namespace FenreTix.Classes.DataSource
 
                 MITEBEX_UtilsDB.AddParameter(cmd, "@PK", DbType.String, ParameterDirection.Input, key.Value);
 
-                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(o.OuterXml, XmlNodeType.Element, null));
+                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(data.OuterXml, XmlNodeType.Element, null));
                 MITEBEX_UtilsDB.AddParameter(cmd, "@Content", DbType.Xml, ParameterDirection.Input, xml);
 
                 cnn.Open();
@@ -213,7 +213,7 @@ namespace FenreTix.Classes.DataSource
                 if (cnn.State != ConnectionState.Closed) cnn.Close();
             }
         }//END ExecuteSaveData_AllowOverwrite
-        private void ExecuteSaveData_DontAllowOverwrite(XmlNode o, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
+        private void ExecuteSaveData_DontAllowOverwrite(XmlNode data, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
         {
             IDbConnection cnn = GetNewConnection();
             try
@@ -222,7 +222,7 @@ namespace FenreTix.Classes.DataSource
 
                 MITEBEX_UtilsDB.AddParameter(cmd, "@PK", DbType.String, ParameterDirection.Input, key.Value);
 
-                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(o.OuterXml, XmlNodeType.Element, null));
+                var xml = new System.Data.SqlTypes.SqlXml(new XmlTextReader(data.OuterXml, XmlNodeType.Element, null));
                 MITEBEX_UtilsDB.AddParameter(cmd, "@Content", DbType.Xml, ParameterDirection.Input, xml);
 
                 cnn.Open();
@@ -352,9 +352,9 @@ namespace FenreTix.Classes.DataSource
                         // raised instead of returning null.
                         if (dr.Read())
                         {
-                            XmlDocument o = new XmlDocument();
-                            o.Load(dr.GetSqlXml(0).CreateReader());
-                            result = o.DocumentElement;
+                            XmlDocument doc = new XmlDocument();
+                            doc.Load(dr.GetSqlXml(0).CreateReader());
+                            result = doc.DocumentElement;
                         }
                         else throw new MITEBEX_InvalidOperationException(99992002, "Unable to load backup item with code " + backupKey);
                     }

@@ -237,19 +237,19 @@ namespace FenreTix.Classes.DataSource
             }
         }
 
-        protected override MITEBEX_IBackupCode[] ExecuteSaveData(System.Xml.XmlNode o, MITEBEX_ICode key, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
+        protected override MITEBEX_IBackupCode[] ExecuteSaveData(System.Xml.XmlNode data, MITEBEX_ICode key, MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
         {
             List<MITEBEX_IBackupCode> result = new List<MITEBEX_IBackupCode>();
             switch (saveMode)
             {
                 case MITEBEX_DataSourceSaveMode.DontAllowOverwrite:
                     {
-                        ExecuteSaveData_DontAllowOverwrite(o, key, identity);
+                        ExecuteSaveData_DontAllowOverwrite(data, key, identity);
                         break;
                     }
                 case MITEBEX_DataSourceSaveMode.AllowOverwrite:
                     {
-                        ExecuteSaveData_AllowOverwrite(o, key, identity);
+                        ExecuteSaveData_AllowOverwrite(data, key, identity);
                         break;
                     }
                 case MITEBEX_DataSourceSaveMode.AllowOverwriteWithBackup:
@@ -260,7 +260,7 @@ namespace FenreTix.Classes.DataSource
                         {
                             throw new MITEBEX_ArgumentException(1277, "Cannot save in backup mode, because a " + typeof(MITEBEX_IBackupableCode) + " code is requested, but a " + key.GetType() + " was given: " + key, "key");
                         }
-                        MITEBEX_IBackupCode backupCodeCreated = ExecuteSaveData_AllowOverwriteWithBackup(o, (MITEBEX_IBackupableCode)key, identity);
+                        MITEBEX_IBackupCode backupCodeCreated = ExecuteSaveData_AllowOverwriteWithBackup(data, (MITEBEX_IBackupableCode)key, identity);
                         if (backupCodeCreated != null)
                         {
                             result.Add(backupCodeCreated);
@@ -272,7 +272,7 @@ namespace FenreTix.Classes.DataSource
             return result.ToArray();
         }
 
-        protected virtual MITEBEX_IBackupCode ExecuteSaveData_AllowOverwriteWithBackup(XmlNode o, MITEBEX_IBackupableCode key, MITEBEX_IIdentityProfile identity)
+        protected virtual MITEBEX_IBackupCode ExecuteSaveData_AllowOverwriteWithBackup(XmlNode data, MITEBEX_IBackupableCode key, MITEBEX_IIdentityProfile identity)
         {
             string filePath = GetFileFullPathForItemKey(key);
             MITEBEX_Utils.EnsureFolderForFile(filePath);
@@ -289,20 +289,20 @@ namespace FenreTix.Classes.DataSource
                 File.Copy(filePath, fileNameForBackup, false);
             }
             //que se sobreescriba lo que hubiera
-            File.WriteAllText(filePath, o.OuterXml);
+            File.WriteAllText(filePath, data.OuterXml);
             // Null when there was no previous file to back up; ExecuteSaveData then returns an
             // empty array.
             return backupCodeCreated;
         }
 
-        protected virtual void ExecuteSaveData_AllowOverwrite(XmlNode o, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
+        protected virtual void ExecuteSaveData_AllowOverwrite(XmlNode data, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
         {
             string filePath = GetFileFullPathForItemKey(key);
             MITEBEX_Utils.EnsureFolderForFile(filePath);
-            File.WriteAllText(filePath, o.OuterXml);
+            File.WriteAllText(filePath, data.OuterXml);
         }
 
-        protected virtual void ExecuteSaveData_DontAllowOverwrite(XmlNode o, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
+        protected virtual void ExecuteSaveData_DontAllowOverwrite(XmlNode data, MITEBEX_ICode key, MITEBEX_IIdentityProfile identity)
         {
             string filePath = GetFileFullPathForItemKey(key);
             // The existence check and the write are separate steps, so a file created in between
@@ -313,7 +313,7 @@ namespace FenreTix.Classes.DataSource
             }
 
             MITEBEX_Utils.EnsureFolderForFile(filePath);
-            File.WriteAllText(filePath, o.OuterXml);
+            File.WriteAllText(filePath, data.OuterXml);
         }
 
         #endregion

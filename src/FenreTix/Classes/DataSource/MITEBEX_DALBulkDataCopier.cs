@@ -66,18 +66,18 @@ namespace FenreTix.Classes.DataSource
         /// <summary>
         /// Copy the item
         /// <param name="sourceDAL"></param>
-        /// <param name="sc"></param>
+        /// <param name="code"></param>
         /// <param name="destinationDAL"></param>
         /// <param name="saveMode"></param>
         /// <param name="identity"></param>
         /// </summary>
-        protected virtual void CopyItem(MITEBEX_IDAL sourceDAL, MITEBEX_ICode sc, MITEBEX_IDAL destinationDAL,
+        protected virtual void CopyItem(MITEBEX_IDAL sourceDAL, MITEBEX_ICode code, MITEBEX_IDAL destinationDAL,
             MITEBEX_DataSourceSaveMode saveMode, MITEBEX_IIdentityProfile identity)
         {
             // Override this method to change how a single record is moved; BulkCopy handles the
             // error policy around it.
-            var node = sourceDAL.LoadData(sc, identity);
-            destinationDAL.SaveData(node, sc, saveMode, identity);
+            var node = sourceDAL.LoadData(code, identity);
+            destinationDAL.SaveData(node, code, saveMode, identity);
         }
     }
 }

@@ -42,13 +42,13 @@ namespace FenreTix.Classes.DataSource
 			#endregion
 
 			// Paths are tried in order; the first existing match wins and null means none matched.
-			foreach (string tmpPath in candidatePaths)
+			foreach (string candidatePath in candidatePaths)
 			{
-				string tmpFile = Path.Combine(tmpPath, fileToSearch);
-				if (File.Exists(tmpFile))
+				string candidateFile = Path.Combine(candidatePath, fileToSearch);
+				if (File.Exists(candidateFile))
 				{
 					// ok trovato
-					return tmpFile;
+					return candidateFile;
 				}
 			}
 

@@ -20,8 +20,8 @@ namespace FenreTix.Classes.DataSource
 
         #region Construction & Destruction ------------
 
-        public MITEBEX_DALProvider(MITEBEX_IService o)
-            : base(o)
+        public MITEBEX_DALProvider(MITEBEX_IService parent)
+            : base(parent)
         {
             // The list is given this provider as its owner. Deserialization also passes the
             // provider when it creates its fallback list.

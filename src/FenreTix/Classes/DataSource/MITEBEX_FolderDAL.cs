@@ -12,7 +12,7 @@ using FenreTix.Classes.Utils;
 namespace FenreTix.Classes.DataSource
 {
     /// <summary>
-    /// Description of MITEBEX_FolderBasedDAL.
+    /// Description of MITEBEX_FolderDAL.
     /// </summary>
     [ComVisible(true)]
     public class MITEBEX_FolderDAL : MITEBEX_FSDAL

@@ -33,12 +33,11 @@ namespace FenreTix.Classes.Globalization
     /// A null assembly is rejected before anything is stored. When the flag is false no manager
     /// exists yet, so the culture properties need at least one added assembly before use.
     /// </summary>
-    public MITEBEX_DynamicResourcesManager(MITEBEX_IService o, Assembly appAssembly, bool generateLocaleManagerForApplicationAssembly) : base(o)
+    public MITEBEX_DynamicResourcesManager(MITEBEX_IService parent, Assembly appAssembly, bool generateLocaleManagerForApplicationAssembly) : base(parent)
     {
       if (appAssembly == null)
       {
-        var ex = new MITEBEX_DynamicResourcesManagerException("Can't instanciate a Dynamic Resource Manager without a valid application assembly !");
-        throw ex;
+        throw new MITEBEX_DynamicResourcesManagerException("Can't instanciate a Dynamic Resource Manager without a valid application assembly !");
       }
       applicationAssembly = appAssembly;
 
@@ -233,14 +232,14 @@ namespace FenreTix.Classes.Globalization
     public bool IsAssemblyCached(AssemblyName an)
     {
       if (an == null) return false;
-      string fnm = an.FullName;
+      string fullName = an.FullName;
 
       try
       {
         for (int k = 0; k < localeManagersCollection.Count; k++)
         {
           MITEBEX_ILocaleManager lMgr = localeManagersCollection[k];
-          if (lMgr.SourceAssembly.FullName == fnm) return true;
+          if (lMgr.SourceAssembly.FullName == fullName) return true;
         }
 
         return false;
@@ -263,8 +262,7 @@ namespace FenreTix.Classes.Globalization
       // Throws if no locale manager exists yet, because CurrentCultureName dereferences the
       // application locale manager.
       CultureInfo cultureInfo = new CultureInfo(CurrentCultureName);
-      bool result = MITEBEX_LocaleManager.CanUseAssembly(asm, cultureInfo);
-      return result;
+      return MITEBEX_LocaleManager.CanUseAssembly(asm, cultureInfo);
     }
 
     /// <summary>
@@ -336,7 +334,7 @@ namespace FenreTix.Classes.Globalization
       {
         // A found object of another type makes the cast throw; that is logged and null is
         // returned, not the default.
-        o = (Icon)GetLocalizedObject(id, (object)def);
+        o = (Icon)GetLocalizedObject(id, def);
       }
       catch (System.Exception ex)
       {
@@ -348,27 +346,27 @@ namespace FenreTix.Classes.Globalization
 
     public Icon GetLocalizedIcon(string id)
     {
-      return GetLocalizedIcon(id, (Icon)null);
+      return GetLocalizedIcon(id, null);
     }
 
     public Image GetLocalizedImage(string id, Image def)
     {
-      Image image2;
+      Image image;
       try
       {
-        image2 = (Image)GetLocalizedObject(id, (object)def);
+        image = (Image)GetLocalizedObject(id, def);
       }
       catch (System.Exception ex)
       {
         _log.Error("GetLocalizedImage, error processing the search result collection", ex);
-        image2 = null;
+        image = null;
       }
-      return image2;
+      return image;
     }
 
     public Image GetLocalizedImage(string id)
     {
-      return GetLocalizedImage(id, (Image)null);
+      return GetLocalizedImage(id, null);
     }
 
     public object GetLocalizedObject(string id, object def)
@@ -380,7 +378,7 @@ namespace FenreTix.Classes.Globalization
       try
       {
         // When nothing is found the caller's default is returned; default values are never cached.
-        if (queryResults.Length > 0) o = (object)queryResults[0].ResourceObject;
+        if (queryResults.Length > 0) o = queryResults[0].ResourceObject;
         else
           o = def;
         return o;
@@ -395,7 +393,7 @@ namespace FenreTix.Classes.Globalization
 
     public object GetLocalizedObject(string id)
     {
-      return GetLocalizedObject(id, (object)null);
+      return GetLocalizedObject(id, null);
     }
 
     public string GetLocalizedString(string id, string def)
@@ -403,7 +401,7 @@ namespace FenreTix.Classes.Globalization
       string s;
       try
       {
-        s = (string)GetLocalizedObject(id, (object)def);
+        s = (string)GetLocalizedObject(id, def);
       }
       catch (System.Exception ex)
       {
@@ -415,7 +413,7 @@ namespace FenreTix.Classes.Globalization
 
     public string GetLocalizedString(string id)
     {
-      return GetLocalizedString(id, (string)null);
+      return GetLocalizedString(id, null);
     }
 
     public bool SetCurrentCulture(CultureInfo c)

@@ -63,8 +63,7 @@ namespace FenreTix.Classes.Text
         {
             // Only the title is set; the body is the empty string, so the paragraph renders with
             // no body text.
-            MITEBEX_TextParagraph tPar = new MITEBEX_TextParagraph(title, String.Empty);
-            this.Add(tPar);
+            this.Add(new MITEBEX_TextParagraph(title, String.Empty));
         }
 
         /// <summary>
@@ -74,8 +73,7 @@ namespace FenreTix.Classes.Text
         public void AddParagraphBody(string body)
         {
             // Only the body is set; the title is the empty string.
-            MITEBEX_TextParagraph tPar = new MITEBEX_TextParagraph(String.Empty, body);
-            this.Add(tPar);
+            this.Add(new MITEBEX_TextParagraph(String.Empty, body));
         }
 
         /// <summary>
@@ -85,8 +83,7 @@ namespace FenreTix.Classes.Text
         /// <param name="body">a <see cref="T:System.String"/> that represents the body</param>
         public void Add(string title, string body)
         {
-            MITEBEX_TextParagraph tPar = new MITEBEX_TextParagraph(title, body);
-            this.Add(tPar);
+            this.Add(new MITEBEX_TextParagraph(title, body));
         }
 
         /// <summary>

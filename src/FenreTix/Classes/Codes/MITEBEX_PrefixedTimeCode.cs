@@ -99,8 +99,7 @@ namespace FenreTix.Classes.Codes
 
     public MITEBEX_IBackupCode GetBackupCodeForToken(string token)
     {
-      MITEBEX_BackupCode ret = new MITEBEX_BackupCode(this, token);
-      return ret;
+      return new MITEBEX_BackupCode(this, token);
     }
 
     protected override string EnsureAndGetValue(bool forceRegeneration)

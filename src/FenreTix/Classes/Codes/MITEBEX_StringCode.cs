@@ -67,7 +67,7 @@ namespace FenreTix.Classes.Codes
             {
                 Type ct = this.GetType();
                 ConstructorInfo constructor = ct.GetConstructor(new Type[] { typeof(string) });
-                object instance = constructor.Invoke(new object[] { val });
+                constructor.Invoke(new object[] { val });
 
                 return true;
             }
@@ -125,7 +125,7 @@ namespace FenreTix.Classes.Codes
         /// </summary>
         public static implicit operator string(MITEBEX_StringCode code)
         {
-            if (object.ReferenceEquals(code, (MITEBEX_StringCode)null)) { return null; }
+            if (object.ReferenceEquals(code, null)) { return null; }
 
             return code.Value;
         }
@@ -203,8 +203,7 @@ namespace FenreTix.Classes.Codes
 
         public MITEBEX_IBackupCode GetBackupCodeForToken(string token)
         {
-            MITEBEX_BackupCode result = new MITEBEX_BackupCode(this, token);
-            return result;
+            return new MITEBEX_BackupCode(this, token);
         }
     }
 }

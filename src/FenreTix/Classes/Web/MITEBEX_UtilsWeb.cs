@@ -100,8 +100,7 @@ namespace FenreTix.Classes.Web
             string virtualMoudlesDirName = moduleName.Replace(sep, "/");
 
             //build the right path 
-            string rightPath = baseUrl + virtualMoudlesDirName + fileInfo.Name;
-            return rightPath;
+            return baseUrl + virtualMoudlesDirName + fileInfo.Name;
         }
 
         /// <summary> 
@@ -171,9 +170,9 @@ namespace FenreTix.Classes.Web
             {
                 Stream stream = response.GetResponseStream();
                 var reader = new StreamReader(stream, Encoding.UTF8);
-                string resposeCache = reader.ReadToEnd();
+                string content = reader.ReadToEnd();
                 reader.Close();
-                return resposeCache;
+                return content;
             }
         }
 
@@ -203,7 +202,7 @@ namespace FenreTix.Classes.Web
             using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
             {
                 Stream stream = resp.GetResponseStream();
-                var read = new BinaryReader(stream);
+                var reader = new BinaryReader(stream);
                 //Now is time to stuff the returning object
                 //read all bytes in the Stream
                 var ms = new MemoryStream();
@@ -213,8 +212,7 @@ namespace FenreTix.Classes.Web
                     {
                         // The loop copies one byte at a time and stops only on EndOfStreamException.
                         // That exception is the normal way this loop ends.
-                        byte bytez = read.ReadByte();
-                        ms.WriteByte(bytez);
+                        ms.WriteByte(reader.ReadByte());
                     }
                 }
                 catch (EndOfStreamException)
@@ -299,14 +297,14 @@ namespace FenreTix.Classes.Web
             req.Timeout = 900000;
             if (addAuthenticationCookie)
             {
-                const string asp = "ASP.NET_SessionId";
-                HttpCookie sessionIdCookie = context.Request.Cookies[asp];
+                const string sessionCookieName = "ASP.NET_SessionId";
+                HttpCookie sessionIdCookie = context.Request.Cookies[sessionCookieName];
                 if (sessionIdCookie != null)
                 {
                     // Only the session cookie is forwarded, with the domain set to the current
                     // request's host (a cookie domain holds no port). The target server gets the
                     // same session only if it shares that host.
-                    var authCookie = new Cookie(asp, sessionIdCookie.Value, sessionIdCookie.Path, context.Request.Url.Host);
+                    var authCookie = new Cookie(sessionCookieName, sessionIdCookie.Value, sessionIdCookie.Path, context.Request.Url.Host);
                     req.CookieContainer = new CookieContainer();
                     req.CookieContainer.Add(authCookie);
                 }
@@ -315,9 +313,9 @@ namespace FenreTix.Classes.Web
             {
                 Stream stream = response.GetResponseStream();
                 var reader = new StreamReader(stream, Encoding.UTF8);
-                string resposeCache = reader.ReadToEnd();
+                string content = reader.ReadToEnd();
                 reader.Close();
-                return resposeCache;
+                return content;
             }
         }
     }

@@ -22,9 +22,9 @@ namespace FenreTix.Classes.Scheduling
         {
             private readonly System.Threading.TimerCallback _callback;
 
-            public MITEBEX_CallbackItem(System.Threading.TimerCallback cb, string key)
+            public MITEBEX_CallbackItem(System.Threading.TimerCallback callback, string key)
             {
-                this._callback = cb;
+                this._callback = callback;
                 this.CodeString = key;
             }
 
@@ -49,8 +49,8 @@ namespace FenreTix.Classes.Scheduling
         /// </summary>
         private readonly List<MITEBEX_CallbackItem> _callbacks = new List<MITEBEX_CallbackItem>();
 
-        public MITEBEX_TimerSubSystem(MITEBEX_IService o)
-            : base(o)
+        public MITEBEX_TimerSubSystem(MITEBEX_IService parent)
+            : base(parent)
         {
  
         }

@@ -13,7 +13,7 @@ namespace FenreTix.Classes.Scripting
     [ComVisible(true)]
     public class MITEBEX_ScriptingSubSystem : MITEBEX_Service , MITEBEX_IExecuteXmlScript
     {
-        public MITEBEX_ScriptingSubSystem(MITEBEX_IService o) : base(o)
+        public MITEBEX_ScriptingSubSystem(MITEBEX_IService parent) : base(parent)
         {
             // The built-in "commandsGroup" command is registered first. A provider that binds the
             // same name is rejected on subscribe.

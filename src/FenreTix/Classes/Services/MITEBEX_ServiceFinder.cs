@@ -55,21 +55,21 @@ namespace FenreTix.Classes.Services
         /// Find a service given its type assembly qualified name. Relationships can be searched both upwards and downwards.
         /// This method keep track of search time and number of iteration and stops when some limits are exceeds.
         /// </summary>
-        public MITEBEX_IService FindService(MITEBEX_IService current, string t)
+        public MITEBEX_IService FindService(MITEBEX_IService current, string codeValue)
         {
-            return FindService(current, (MITEBEX_ICode)new MITEBEX_StringCode(t));
+            return FindService(current, (MITEBEX_ICode)new MITEBEX_StringCode(codeValue));
         }
 
-        public MITEBEX_IService FindService(MITEBEX_IService current, MITEBEX_ICode t)
+        public MITEBEX_IService FindService(MITEBEX_IService current, MITEBEX_ICode code)
         {
             if (current == null)
                 return null;
 
-            if (t == null)
+            if (code == null)
                 return null;
 
             MITEBEX_ServiceSubSystemIdentifierDescriptor descriptor = new MITEBEX_ServiceSubSystemIdentifierDescriptor();
-            descriptor.ServiceIdentifier = t.Value;
+            descriptor.ServiceIdentifier = code.Value;
             descriptor.ServiceIdentifierType = MITEBEX_ServiceSubSystemIdentifierType.CodeValue;
             return FindService(current, descriptor.Match);
         }

@@ -74,15 +74,15 @@ namespace FenreTix.Classes.Events
             Description         = String.Empty;
         }
 
-        public MITEBEX_Event(MITEBEX_ICode c) : this() {
+        public MITEBEX_Event(MITEBEX_ICode code) : this() {
             // A null code gives an empty-string code instead of throwing, unlike the Code setter.
-            _code                = ( c is null ) ? new MITEBEX_StringCode( String.Empty ) 
-                                                 : new MITEBEX_StringCode( c.Value );
+            _code                = ( code is null ) ? new MITEBEX_StringCode( String.Empty ) 
+                                                    : new MITEBEX_StringCode( code.Value );
         }
 
-        public MITEBEX_Event( String sd, String d ) : this() {    
-            ShortDescription    = MITEBEX_Utils.SafeCastToString( sd );
-            Description         = MITEBEX_Utils.SafeCastToString( d );            
+        public MITEBEX_Event( String shortDescription, String description ) : this() {    
+            ShortDescription    = MITEBEX_Utils.SafeCastToString( shortDescription );
+            Description         = MITEBEX_Utils.SafeCastToString( description );            
         }
 
         /// <summary>
@@ -96,9 +96,9 @@ namespace FenreTix.Classes.Events
             MetaData            = new MITEBEX_XmlSerializableContainer();
             ActionDate          = MITEBEX_Utils.GetNewUniqueDateTime();
             Description         = String.Empty;
-            string _xml         = info.GetString("xmlNodeString");
+            string xml          = info.GetString("xmlNodeString");
 
-            FromXmlString( _xml, MITEBEX_EncodingXml.UTF8 );
+            FromXmlString( xml, MITEBEX_EncodingXml.UTF8 );
         }
 
         public String ToXmlString( MITEBEX_EncodingXml encoding ) {
@@ -175,25 +175,25 @@ namespace FenreTix.Classes.Events
         public override String ToString() {
             // The date uses the universal sortable "u" pattern. Empty descriptions and an empty
             // property bag are left out, and the remaining parts are joined with " | ".
-            List<string> _parts =new List<string>() { ActionDate.ToString("u") };
+            List<string> parts =new List<string>() { ActionDate.ToString("u") };
 
             if( Code is object ) {                
-                _parts.Add( ' ' + "(" + Code + ")" );
+                parts.Add( ' ' + "(" + Code + ")" );
             }            
 
             if( MITEBEX_Utils.HasReadableContent( ShortDescription ) ) {
-                _parts.Add( ShortDescription );
+                parts.Add( ShortDescription );
             }
 
             if( MITEBEX_Utils.HasReadableContent( Description ) ) {
-                _parts.Add( Description );
+                parts.Add( Description );
             }
             
             if( _extendedProperties is object && _extendedProperties.Count > 0 ) {
-                _parts.Add( "Extended properties = " + _extendedProperties.Count );
+                parts.Add( "Extended properties = " + _extendedProperties.Count );
             }
 
-            return MITEBEX_Utils.GetCSV<string>( _parts, _toStringSeparator );
+            return MITEBEX_Utils.GetCSV<string>( parts, _toStringSeparator );
         }
 
         public MITEBEX_IXmlSerializablePropertyBag ExtendedProperties {
@@ -236,8 +236,8 @@ namespace FenreTix.Classes.Events
         /// </summary>
         public void GetObjectData( SerializationInfo info, StreamingContext context ) {           
             XmlNode node        = ToXmlNode();       
-            string _xml         = node.OuterXml;
-            info.AddValue("xmlNodeString",_xml );
+            string xml          = node.OuterXml;
+            info.AddValue("xmlNodeString",xml );
         }
         #endregion
 
@@ -251,9 +251,9 @@ namespace FenreTix.Classes.Events
         public void ReadXml( XmlReader reader ) {
             // WriteXml writes the complete event element inside the wrapper element that
             // XmlSerializer supplies, so the inner XML read here is that single element.
-            string _xml = reader.ReadInnerXml();
+            string xml = reader.ReadInnerXml();
 
-            FromXmlString( _xml, MITEBEX_EncodingXml.UTF8 );
+            FromXmlString( xml, MITEBEX_EncodingXml.UTF8 );
         }
 
         public void WriteXml( XmlWriter writer ) {

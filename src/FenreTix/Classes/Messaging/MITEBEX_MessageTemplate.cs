@@ -66,24 +66,24 @@ namespace FenreTix.Classes.Messaging
 			this.SetMessageTemplateStylesDataSource(messageTemplateStylesSource);
 		}
 
-		public MITEBEX_MessageTemplate(string k, MITEBEX_IDAL messageTemplateStylesSource)
+		public MITEBEX_MessageTemplate(string key, MITEBEX_IDAL messageTemplateStylesSource)
 			: base()
 		{
-			this._key = k;
+			this._key = key;
 			this.SetMessageTemplateStylesDataSource(messageTemplateStylesSource);
 		}
 
-		public MITEBEX_MessageTemplate(string k, string tl, MITEBEX_IDAL messageTemplateStylesSource)
-			: base(tl)
+		public MITEBEX_MessageTemplate(string key, string title, MITEBEX_IDAL messageTemplateStylesSource)
+			: base(title)
 		{
-			this._key = k;
+			this._key = key;
 			this.SetMessageTemplateStylesDataSource(messageTemplateStylesSource);
 		}
 
-		public MITEBEX_MessageTemplate(string k, string tl, string tx, MITEBEX_IDAL messageTemplateStylesSource)
-			: base(tl, tx)
+		public MITEBEX_MessageTemplate(string key, string title, string body, MITEBEX_IDAL messageTemplateStylesSource)
+			: base(title, body)
 		{
-			this._key = k;
+			this._key = key;
 			this.SetMessageTemplateStylesDataSource(messageTemplateStylesSource);
 		}
 		#endregion

@@ -49,8 +49,8 @@ namespace FenreTix.Classes.Drawing
             // Centers the scaled image. Integer halving puts an odd leftover pixel on the right or
             // bottom. E.g. 800x600 into 1920x1080 draws 1440x1080 at x=240, y=0.
             gr_dest.DrawImage(sourceImg,
-                              (int)(Math.Abs(newSize.Width - realSourceSize.Width) / 2),
-                              (int)(Math.Abs(newSize.Height - realSourceSize.Height) / 2),
+                              Math.Abs(newSize.Width - realSourceSize.Width) / 2,
+                              Math.Abs(newSize.Height - realSourceSize.Height) / 2,
                               realSourceSize.Width,
                               realSourceSize.Height);
             gr_dest.Dispose();
@@ -90,8 +90,7 @@ namespace FenreTix.Classes.Drawing
             {
                 img.Save(ms, imageFormat);
                 // The bytes are copied out before the stream is disposed.
-                byte[] byteArray = ms.ToArray();
-                return byteArray;
+                return ms.ToArray();
             }
         }
     }

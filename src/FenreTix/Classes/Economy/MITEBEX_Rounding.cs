@@ -86,8 +86,7 @@ namespace FenreTix.Classes.Economy
         
         public double Apply(double input)
         {
-            MITEBEX_RoundingMethod method = Method;
-            switch (method)
+            switch (Method)
             {
                 case MITEBEX_RoundingMethod.None:
                     return input;

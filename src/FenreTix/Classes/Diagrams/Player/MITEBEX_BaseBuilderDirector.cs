@@ -62,8 +62,7 @@ namespace FenreTix.Classes.Diagrams.Player
 			try
 			{
 				DriveBuilder(item, identity);
-				OutputType image = Builder.End();
-				return image;
+				return Builder.End();
 			}
 			catch (Exception)
 			{

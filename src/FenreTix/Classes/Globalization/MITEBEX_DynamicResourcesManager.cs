@@ -275,7 +275,7 @@ namespace FenreTix.Classes.Globalization
       AddResourcesAssemblyResult result = default(AddResourcesAssemblyResult);
       // The null check stays outside the try so that callers receive the argument exception itself
       // instead of the wrapped one.
-      if (a == null) throw new MITEBEX_ArgumentNullException(0x32b, "a", "Cant' process a null assembly reference !");
+      if (a == null) throw new MITEBEX_ArgumentNullException(811L, "a", "Cant' process a null assembly reference !");
       try
       {
         // If already cached, exit

@@ -24,7 +24,7 @@ namespace FenreTix.Classes.Globalization
         public MITEBEX_LocaleManager(Assembly a)
         {
             if (a == null)
-                throw new MITEBEX_ArgumentNullException(0x32c, "a", "Cannot create a locale manager for a null assembly reference");
+                throw new MITEBEX_ArgumentNullException(812L, "a", "Cannot create a locale manager for a null assembly reference");
             SourceAssembly = a;
             _resourceManager = GetResourceManager(a);
         }

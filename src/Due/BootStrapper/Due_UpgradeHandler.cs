@@ -816,8 +816,8 @@ namespace Due.BootStrapper
 
             _log.Info("Started downloading upgrade installer to " + availableUpgradeInstallerFileInfo);
 
-            var downloads = Proxy.DownloadUpgradeForCurrentInstance(availableUpgradeInstallerFileInfo, downloadProgressChangedEventHandler);
-            this.DownloadedUpdateFileName = downloads.FileName;
+            var package = Proxy.DownloadUpgradeForCurrentInstance(availableUpgradeInstallerFileInfo, downloadProgressChangedEventHandler);
+            this.DownloadedUpdateFileName = package.FileName;
             _log.Info("Upgrade installer successfully completed to " + availableUpgradeInstallerFileInfo);
 
             if (Due_StringUtils.HasContent(AvailableUpgrade.PackageChecksum))

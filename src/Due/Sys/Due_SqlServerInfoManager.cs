@@ -445,10 +445,10 @@ namespace Due.Sys
         {
             bool result = false;
 
-            List<ISQLServerInstance> allAvailableInstances = AllAvailableInstancesHostedOnThisPC();
-            for (int i = 0; i < allAvailableInstances.Count && !result; i++)
+            List<ISQLServerInstance> localInstances = AllAvailableInstancesHostedOnThisPC();
+            for (int i = 0; i < localInstances.Count && !result; i++)
             {
-                ISQLServerInstance instance = allAvailableInstances[i];
+                ISQLServerInstance instance = localInstances[i];
 
                 result = instance.IsAtLeastSqlServer2005();
             }
@@ -460,10 +460,10 @@ namespace Due.Sys
         {
             bool result = false;
 
-            List<ISQLServerInstance> allAvailableInstances = AllAvailableInstancesHostedOnThisPC();
-            for (int i = 0; i < allAvailableInstances.Count && !result; i++)
+            List<ISQLServerInstance> localInstances = AllAvailableInstancesHostedOnThisPC();
+            for (int i = 0; i < localInstances.Count && !result; i++)
             {
-                ISQLServerInstance instance = allAvailableInstances[i];
+                ISQLServerInstance instance = localInstances[i];
 
                 result = instance.IsAtLeastSqlServer2008R2();
             }

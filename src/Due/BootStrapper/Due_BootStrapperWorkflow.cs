@@ -837,10 +837,10 @@ namespace Due.BootStrapper
         {
             get
             {
-                string upd = this.Parameters.SafeGet<string>("autocheck", "0");
-                if (Due_StringUtils.HasContent(upd))
+                string autocheck = this.Parameters.SafeGet<string>("autocheck", "0");
+                if (Due_StringUtils.HasContent(autocheck))
                 {
-                    return !upd.Equals("0");
+                    return !autocheck.Equals("0");
                 }
                 return false;
             }

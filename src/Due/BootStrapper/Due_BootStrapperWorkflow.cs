@@ -2424,8 +2424,8 @@ namespace Due.BootStrapper
 
             string oldExecutableFilePath = IOPath.Combine(desktopPath, executableName);
             Assembly asm = Assembly.GetEntryAssembly();
-            string currentExecName = asm.Location;
-            if (File.Exists(oldExecutableFilePath) && !(currentExecName.Equals(oldExecutableFilePath)))
+            string currentExecutableFilePath = asm.Location;
+            if (File.Exists(oldExecutableFilePath) && !(currentExecutableFilePath.Equals(oldExecutableFilePath)))
             {
                 File.Delete(oldExecutableFilePath);
             }

@@ -1827,7 +1827,7 @@ namespace Due.BootStrapper
                             int time = random.Next(1, 31);
                             int timeInMilliseconds = time * 60 * 1000;
 
-                            OnInfo(20001, string.Format($"Attesa check connessione ai server selvario"), $"Attesa per {time} minuti...");
+                            OnInfo(20001, "Attesa check connessione ai server selvario", $"Attesa per {time} minuti...");
                             Console.WriteLine($"Attesa per {time} minuti...");
                             Thread.Sleep(timeInMilliseconds);
 

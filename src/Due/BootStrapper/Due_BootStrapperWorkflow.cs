@@ -2365,8 +2365,6 @@ namespace Due.BootStrapper
 
         private void EliminaVecchiEseguibiliApplicationInstaller()
         {
-            string desktopPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
-
             string executableToRemove = "";
             // eliminazione eseguibili nel desktop
             executableToRemove = "Rivenditori selvario Update.exe";

@@ -837,10 +837,10 @@ namespace Due.BootStrapper
         {
             get
             {
-                string upd = this.Parameters.SafeGet<string>("autocheck", "0");
-                if (Due_StringUtils.HasContent(upd))
+                string autocheck = this.Parameters.SafeGet<string>("autocheck", "0");
+                if (Due_StringUtils.HasContent(autocheck))
                 {
-                    return !upd.Equals("0");
+                    return !autocheck.Equals("0");
                 }
                 return false;
             }
@@ -1827,7 +1827,7 @@ namespace Due.BootStrapper
                             int time = random.Next(1, 31);
                             int timeInMilliseconds = time * 60 * 1000;
 
-                            OnInfo(20001, string.Format($"Attesa check connessione ai server selvario"), $"Attesa per {time} minuti...");
+                            OnInfo(20001, "Attesa check connessione ai server selvario", $"Attesa per {time} minuti...");
                             Console.WriteLine($"Attesa per {time} minuti...");
                             Thread.Sleep(timeInMilliseconds);
 
@@ -2365,8 +2365,6 @@ namespace Due.BootStrapper
 
         private void EliminaVecchiEseguibiliApplicationInstaller()
         {
-            string desktopPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
-
             string executableToRemove = "";
             // eliminazione eseguibili nel desktop
             executableToRemove = "Rivenditori selvario Update.exe";
@@ -2424,8 +2422,8 @@ namespace Due.BootStrapper
 
             string oldExecutableFilePath = IOPath.Combine(desktopPath, executableName);
             Assembly asm = Assembly.GetEntryAssembly();
-            string currentExecName = asm.Location;
-            if (File.Exists(oldExecutableFilePath) && !(currentExecName.Equals(oldExecutableFilePath)))
+            string currentExecutableFilePath = asm.Location;
+            if (File.Exists(oldExecutableFilePath) && !(currentExecutableFilePath.Equals(oldExecutableFilePath)))
             {
                 File.Delete(oldExecutableFilePath);
             }

@@ -167,12 +167,11 @@ namespace FenreTix.Classes.Reflection
             // collected and queried one by one.
             if (tt.IsInterface == true)
             {
-                Type[] inters = tt.GetInterfaces();
-                List<Type> inters2 = new List<Type>();
-                inters2.Add(tt);
-                inters2.AddRange(inters);
-                var props = GetInterfacesProperties(inters2);
-                return props.ToArray();
+                Type[] inheritedInterfaces = tt.GetInterfaces();
+                List<Type> allInterfaces = new List<Type>();
+                allInterfaces.Add(tt);
+                allInterfaces.AddRange(inheritedInterfaces);
+                return GetInterfacesProperties(allInterfaces).ToArray();
             }
             else
             {

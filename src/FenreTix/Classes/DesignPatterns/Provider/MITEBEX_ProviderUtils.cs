@@ -70,7 +70,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 					{
 						if (_log.IsDebugEnabled)
 						{
-							_log.Debug("SaveDynamicMetadata: item found with code " + ((string)dynamicReferenceKey));
+							_log.Debug("SaveDynamicMetadata: item found with code " + dynamicReferenceKey);
 						}
 
 						MITEBEX_IItemHandler handler = dynamicProviderService.GetItem(dynamicReferenceKey, identity);
@@ -86,7 +86,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 					{
 						if (_log.IsDebugEnabled)
 						{
-							_log.Debug("SaveDynamicMetadata: item NOT found with code " + ((string)dynamicReferenceKey));
+							_log.Debug("SaveDynamicMetadata: item NOT found with code " + dynamicReferenceKey);
 						}
 
 						// A null code is passed, so the new item's key comes from the XML or the
@@ -183,7 +183,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 			{
 				if (_log.IsDebugEnabled)
 				{
-					_log.Debug("LoadDynamicMetadata (2): Item exists with code " + ((String)dynamicReferenceKey));
+					_log.Debug("LoadDynamicMetadata (2): Item exists with code " + dynamicReferenceKey);
 				}
 
 				MITEBEX_IItemHandler handler = dynamicLoaderService.GetItem(dynamicReferenceKey, identity);
@@ -193,7 +193,7 @@ namespace FenreTix.Classes.DesignPatterns.Provider
 			{
 				if (_log.IsDebugEnabled)
 				{
-					_log.Debug("LoadDynamicMetadata (2): Item DOES NOT exists with code " + ((String)dynamicReferenceKey));
+					_log.Debug("LoadDynamicMetadata (2): Item DOES NOT exists with code " + dynamicReferenceKey);
 				}
 				HandleDynamicMetadataLoadFailure(dynamicLoaderService, extendendMetadataContainer, onLoadFailedAction);
 			}

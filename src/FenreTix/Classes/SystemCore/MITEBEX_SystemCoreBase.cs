@@ -51,16 +51,16 @@ namespace FenreTix.Classes.SystemCore
         /// <summary>
         /// Initializes the core with the application assembly
         /// </summary>
-        /// <param name="aa">Application assembly</param>
-        public MITEBEX_SystemCoreBase(System.Reflection.Assembly aa) : base(null)
+        /// <param name="applicationAssembly">Application assembly</param>
+        public MITEBEX_SystemCoreBase(System.Reflection.Assembly applicationAssembly) : base(null)
         {
             // The application assembly is required; a null reference fails here rather than later.
-            if (aa == null)
+            if (applicationAssembly == null)
             {
                 throw new MITEBEX_ArgumentNullException((long)ErrorCodes.SystemCoreInvalidApplicationAssembly,
-                    "aa", "Can't initialize the application core, cause the application assembly reference is null !");
+                    "applicationAssembly", "Can't initialize the application core, cause the application assembly reference is null !");
             }
-            _applicationAssembly = aa;
+            _applicationAssembly = applicationAssembly;
         }
         #endregion
 
@@ -191,8 +191,7 @@ namespace FenreTix.Classes.SystemCore
             {
                 // Local time is used on both sides, so a clock or daylight-saving change while the
                 // application runs shifts the reported uptime.
-                DateTime now = DateTime.Now;
-                return now.Subtract(_startDateTime);
+                return DateTime.Now.Subtract(_startDateTime);
             }
         }
 

@@ -22,9 +22,9 @@ namespace FenreTix.Classes.Reflection
         /// <summary>
         /// Initialize a new instance of this class
         /// </summary>
-        /// <param name="o">Service owner</param>
-        public MITEBEX_DynamicAssembliesCache(MITEBEX_IService o)
-            : base(o)
+        /// <param name="parent">Service owner</param>
+        public MITEBEX_DynamicAssembliesCache(MITEBEX_IService parent)
+            : base(parent)
         {
             // Both caches are keyed by full name in SortedList, so lookups need the exact name.
             // Iteration runs in key order, not in load order.

@@ -100,8 +100,8 @@ namespace FenreTix.Classes.Xml {
         /// encoding.
         /// </summary>
         public String ToXmlString(MITEBEX_EncodingXml encoding) {
-            string retVal = MITEBEX_UtilsXml.WrapNodeIntoDom(this.ToXmlNode()).OuterXml;
-            return MITEBEX_UtilsXml.GetEncodedXmlDom(retVal, true, encoding);
+            string xml = MITEBEX_UtilsXml.WrapNodeIntoDom(this.ToXmlNode()).OuterXml;
+            return MITEBEX_UtilsXml.GetEncodedXmlDom(xml, true, encoding);
         }
 
         /// <summary>

@@ -14,22 +14,22 @@ namespace FenreTix.Classes.Text
         private MITEBEX_MatchOperator _matchOp;
         private static readonly string[] _splitStrings = new string[] { " " };
 
-        public MITEBEX_ContainsWords(string[] w, MITEBEX_MatchOperator mOp)
+        public MITEBEX_ContainsWords(string[] words, MITEBEX_MatchOperator matchOperator)
         {
             // The caller's array itself is stored, not a copy.
-            this._words = w;
+            this._words = words;
             MITEBEX_Utils.SafeTrim(this._words);
 
-            this._matchOp = mOp;
+            this._matchOp = matchOperator;
         }
 
-        public MITEBEX_ContainsWords(string w, MITEBEX_MatchOperator mOp)
+        public MITEBEX_ContainsWords(string words, MITEBEX_MatchOperator matchOperator)
         {
             // Splits on the space character only. Runs of spaces produce no empty words.
-            this._words = MITEBEX_Utils.SafeCastToString(w).Split(_splitStrings, StringSplitOptions.RemoveEmptyEntries);
+            this._words = MITEBEX_Utils.SafeCastToString(words).Split(_splitStrings, StringSplitOptions.RemoveEmptyEntries);
             MITEBEX_Utils.SafeTrim(this._words);
 
-            this._matchOp = mOp;
+            this._matchOp = matchOperator;
         }
 
         /// <summary>

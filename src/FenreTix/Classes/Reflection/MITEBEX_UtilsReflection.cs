@@ -189,8 +189,8 @@ namespace FenreTix.Classes.Reflection
             List<PropertyInfo> props = new List<PropertyInfo>();
             foreach (Type tt in interfaces)
             {
-                PropertyInfo[] q = tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
-                foreach (PropertyInfo item in q)
+                PropertyInfo[] interfaceProperties = tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+                foreach (PropertyInfo item in interfaceProperties)
                 {
                     bool found = false;
                     foreach (PropertyInfo collected in props)
@@ -475,22 +475,22 @@ namespace FenreTix.Classes.Reflection
 
         public static T GetAttribute<T>(ParameterInfo fi) where T : System.Attribute
         {
-            T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
-            if (ss.Length <= 0)
+            T[] attributes = (T[])fi.GetCustomAttributes(typeof(T), false);
+            if (attributes.Length <= 0)
             {
                 return default(T);
             }
-            return ss[0];
+            return attributes[0];
         }
 
         public static T GetAttribute<T>(MemberInfo fi) where T : System.Attribute
         {
-            T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
-            if (ss.Length <= 0)
+            T[] attributes = (T[])fi.GetCustomAttributes(typeof(T), false);
+            if (attributes.Length <= 0)
             {
                 return default(T);
             }
-            return ss[0];
+            return attributes[0];
         }
 
         public static T[] GetAttributes<T>(MemberInfo fi) where T : System.Attribute

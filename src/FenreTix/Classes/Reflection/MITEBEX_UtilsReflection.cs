@@ -167,12 +167,11 @@ namespace FenreTix.Classes.Reflection
             // collected and queried one by one.
             if (tt.IsInterface == true)
             {
-                Type[] inters = tt.GetInterfaces();
-                List<Type> inters2 = new List<Type>();
-                inters2.Add(tt);
-                inters2.AddRange(inters);
-                var props = GetInterfacesProperties(inters2);
-                return props.ToArray();
+                Type[] inheritedInterfaces = tt.GetInterfaces();
+                List<Type> allInterfaces = new List<Type>();
+                allInterfaces.Add(tt);
+                allInterfaces.AddRange(inheritedInterfaces);
+                return GetInterfacesProperties(allInterfaces).ToArray();
             }
             else
             {
@@ -190,8 +189,8 @@ namespace FenreTix.Classes.Reflection
             List<PropertyInfo> props = new List<PropertyInfo>();
             foreach (Type tt in interfaces)
             {
-                PropertyInfo[] q = tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
-                foreach (PropertyInfo item in q)
+                PropertyInfo[] interfaceProperties = tt.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+                foreach (PropertyInfo item in interfaceProperties)
                 {
                     bool found = false;
                     foreach (PropertyInfo collected in props)
@@ -476,22 +475,22 @@ namespace FenreTix.Classes.Reflection
 
         public static T GetAttribute<T>(ParameterInfo fi) where T : System.Attribute
         {
-            T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
-            if (ss.Length <= 0)
+            T[] attributes = (T[])fi.GetCustomAttributes(typeof(T), false);
+            if (attributes.Length <= 0)
             {
                 return default(T);
             }
-            return ss[0];
+            return attributes[0];
         }
 
         public static T GetAttribute<T>(MemberInfo fi) where T : System.Attribute
         {
-            T[] ss = (T[])fi.GetCustomAttributes(typeof(T), false);
-            if (ss.Length <= 0)
+            T[] attributes = (T[])fi.GetCustomAttributes(typeof(T), false);
+            if (attributes.Length <= 0)
             {
                 return default(T);
             }
-            return ss[0];
+            return attributes[0];
         }
 
         public static T[] GetAttributes<T>(MemberInfo fi) where T : System.Attribute

@@ -51,16 +51,16 @@ namespace FenreTix.Classes.SystemCore
         /// <summary>
         /// Initializes the core with the application assembly
         /// </summary>
-        /// <param name="applicationAssembly">Application assembly</param>
-        public MITEBEX_SystemCoreBase(System.Reflection.Assembly applicationAssembly) : base(null)
+        /// <param name="aa">Application assembly</param>
+        public MITEBEX_SystemCoreBase(System.Reflection.Assembly aa) : base(null)
         {
             // The application assembly is required; a null reference fails here rather than later.
-            if (applicationAssembly == null)
+            if (aa == null)
             {
                 throw new MITEBEX_ArgumentNullException((long)ErrorCodes.SystemCoreInvalidApplicationAssembly,
-                    "applicationAssembly", "Can't initialize the application core, cause the application assembly reference is null !");
+                    "aa", "Can't initialize the application core, cause the application assembly reference is null !");
             }
-            _applicationAssembly = applicationAssembly;
+            _applicationAssembly = aa;
         }
         #endregion
 

@@ -753,7 +753,7 @@ namespace Due.BootStrapper
 
             if (versionFields.Length != 3)
             {
-                throw new InvalidOperationException(string.Format("Non è possibile determinare la versione del pacchetto di aggiornamento."));
+                throw new InvalidOperationException("Non è possibile determinare la versione del pacchetto di aggiornamento.");
             }
 
             ManualUpdatePackageDestinationVersion = new Version(int.Parse(versionFields[0]), int.Parse(versionFields[1]), 0, int.Parse(versionFields[2])).ToString();

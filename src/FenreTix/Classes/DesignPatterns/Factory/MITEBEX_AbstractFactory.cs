@@ -50,7 +50,7 @@ namespace FenreTix.Classes.DesignPatterns.Factory
 
 		public override string ToString ()
 		{
-			return string.Format ( "Generico Abstract factory" );
+			return "Generico Abstract factory";
 		}
 	}
 

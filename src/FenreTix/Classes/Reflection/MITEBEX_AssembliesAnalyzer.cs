@@ -16,8 +16,8 @@ namespace FenreTix.Classes.Reflection
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(MITEBEX_AssembliesAnalyzer));
 
-        protected MITEBEX_AssembliesAnalyzer(MITEBEX_IService o)
-            : base(o)
+        protected MITEBEX_AssembliesAnalyzer(MITEBEX_IService parent)
+            : base(parent)
         {
         }
 

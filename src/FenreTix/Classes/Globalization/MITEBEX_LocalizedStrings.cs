@@ -19,7 +19,7 @@ namespace FenreTix.Classes.Globalization
         {
         }
 
-        public MITEBEX_LocalizedStrings(bool sM, string dV) : base(sM, dV)
+        public MITEBEX_LocalizedStrings(bool safeMode, string defaultValue) : base(safeMode, defaultValue)
         {
         }
 

@@ -329,19 +329,19 @@ namespace FenreTix.Classes.Globalization
 
     public Icon GetLocalizedIcon(string id, Icon def)
     {
-      Icon o;
+      Icon icon;
       try
       {
         // A found object of another type makes the cast throw; that is logged and null is
         // returned, not the default.
-        o = (Icon)GetLocalizedObject(id, def);
+        icon = (Icon)GetLocalizedObject(id, def);
       }
       catch (System.Exception ex)
       {
         _log.Error("GetLocalizedIcon, error processing the search result collection", ex);
-        o = null;
+        icon = null;
       }
-      return o;
+      return icon;
     }
 
     public Icon GetLocalizedIcon(string id)

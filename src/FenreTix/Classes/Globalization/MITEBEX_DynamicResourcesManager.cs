@@ -151,8 +151,7 @@ namespace FenreTix.Classes.Globalization
         {
           _log.Info("Found cached resource '" + fullCachedID);
           MITEBEX_IDynamicResourcesManager_SearchResult[] thisResultSet = new MITEBEX_IDynamicResourcesManager_SearchResult[1];
-          object o = objectsCache[fullCachedID];
-          thisResultSet[0] = new MITEBEX_DynamicResourcesManager_SearchResult(o, null);
+          thisResultSet[0] = new MITEBEX_DynamicResourcesManager_SearchResult(objectsCache[fullCachedID], null);
           return thisResultSet;
         }
       }

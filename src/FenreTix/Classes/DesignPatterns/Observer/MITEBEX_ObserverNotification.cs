@@ -46,10 +46,10 @@ namespace FenreTix.Classes.DesignPatterns.Observer
         /// <summary>
         /// Arguments are stored as given, without null checks.
         /// </summary>
-        public MITEBEX_ObserverNotification(MITEBEX_IEvent evt, MITEBEX_IObserverNotificationTarget t, MITEBEX_IIdentityProfile identity)
+        public MITEBEX_ObserverNotification(MITEBEX_IEvent evt, MITEBEX_IObserverNotificationTarget sourceTarget, MITEBEX_IIdentityProfile identity)
         {
             this._event = evt;
-            this._sourceTarget = t;
+            this._sourceTarget = sourceTarget;
             this._identity = identity;
         }
 

@@ -136,11 +136,11 @@ namespace FenreTix.Classes.DesignPatterns.Observer
         return false;
       }
 
-      MITEBEX_ObserverNotificationFilter op = obj as MITEBEX_ObserverNotificationFilter;
+      MITEBEX_ObserverNotificationFilter other = obj as MITEBEX_ObserverNotificationFilter;
 
-      if(op != null)
+      if(other != null)
       {
-        return this.Value == op.Value;
+        return this.Value == other.Value;
       }
 
       return false;

@@ -268,7 +268,7 @@ namespace FenreTix.Classes.Codes
         return 1;
 
       if (!(obj is MITEBEX_PrefixedTimeCode))
-        throw new MITEBEX_ArgumentException(1277, "Cannot compare '" + obj + "' with '" + (MITEBEX_StringCode)this + "'");
+        throw new MITEBEX_ArgumentException(1277, "Cannot compare '" + obj + "' with '" + this + "'");
 
       MITEBEX_PrefixedTimeCode other = (MITEBEX_PrefixedTimeCode)obj;
       // Prefixes are ignored here, so codes of different types with the same token compare as

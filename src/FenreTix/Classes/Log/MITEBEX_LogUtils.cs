@@ -48,9 +48,7 @@ namespace FenreTix.Classes.Log
             private static Logger GetRoot()
             {
                 // The cast throws if the default repository is not a log4net Hierarchy.
-                Hierarchy hi = (Hierarchy)LogManager.GetLoggerRepository();
-
-                return hi.Root;
+                return ((Hierarchy)LogManager.GetLoggerRepository()).Root;
             }
         #endregion
 

@@ -58,7 +58,7 @@ namespace Due.ApplicationInstaller.Steps
                                 new Due_AI_ProgressChangedEventArgs(this, eventArgs.ProgressPercentage));
                         };
 
-                    string sFileCode = _context.GetNomeFilesFE();
+                    string currentFileName = _context.GetNomeFilesFE();
                     string engineVersion = _context.GetCurrentSoftwareVersion();
                     Version vCerca = new Version(engineVersion);
 
@@ -73,7 +73,7 @@ namespace Due.ApplicationInstaller.Steps
 
                         _log.Info(String.Format("Cartella recupero FE: {0}", cartellaDaScaricare));
 
-                        var pkgVersion = _context.UpgradeHandler.DownloadFEFiles(callback, cartellaDaScaricare, sFileCode);
+                        var pkgVersion = _context.UpgradeHandler.DownloadFEFiles(callback, cartellaDaScaricare, currentFileName);
                         if (!String.IsNullOrEmpty(pkgVersion))
                             _log.Info(String.Format("Versione scaricata: {0}", pkgVersion));
                         else

@@ -72,8 +72,8 @@ namespace Due.ApplicationInstaller.Steps
                     // download actually returned.
                     _context.InserisciNomeFramework48(nomeFileDownload);
 
-                    DirectoryInfo _dirInfoAddOn = new DirectoryInfo(Due.Utils.Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
-                    FullPathFile = string.IsNullOrEmpty(nomeFileDownload) ? "" : _dirInfoAddOn.FullName + "\\" + nomeFileDownload;
+                    DirectoryInfo installDirectory = new DirectoryInfo(Due.Utils.Due_SettingsUtils.GetNSISValueFromRegistry("DUE", "Install_Directory"));
+                    FullPathFile = string.IsNullOrEmpty(nomeFileDownload) ? "" : installDirectory.FullName + "\\" + nomeFileDownload;
 
                 }
                 catch (NoConnectionException ex)

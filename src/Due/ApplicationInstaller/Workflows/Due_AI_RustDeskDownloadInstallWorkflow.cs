@@ -37,10 +37,10 @@ namespace Due.ApplicationInstaller.Workflows
                 // SCARICO...
                 OnInfo(20001, "Download Aggiornamento Files RustDesk", "Download in corso...");
 
-                Due_AI_DownloadRustDesk downloadFilesFromFtp = new Due_AI_DownloadRustDesk(_context);
+                Due_AI_DownloadRustDesk downloadStep = new Due_AI_DownloadRustDesk(_context);
                 // The "Download completato." message follows only after Execute returns without
                 // throwing.
-                downloadFilesFromFtp.Execute();
+                downloadStep.Execute();
 
                 OnInfo(20003, "Download Aggiornamento Files RustDesk", "Download completato.");
             }

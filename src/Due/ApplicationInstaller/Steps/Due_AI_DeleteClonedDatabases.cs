@@ -64,7 +64,7 @@ namespace Due.ApplicationInstaller.Steps
             {
                 // Any exception, including one from connecting or dropping, becomes a user-facing
                 // error rather than escaping the step.
-                ErrorDescriptor = new Due_ErrorDescriptor("Rimozione dei file temporanei fallita", $"Si è verificato un errore durante il backup dei database", $"Si è verificato un errore durante l'eliminazione dei database clonati per la simulazione", ex, _log);
+                ErrorDescriptor = new Due_ErrorDescriptor("Rimozione dei file temporanei fallita", "Si è verificato un errore durante il backup dei database", "Si è verificato un errore durante l'eliminazione dei database clonati per la simulazione", ex, _log);
             }
         }
     }

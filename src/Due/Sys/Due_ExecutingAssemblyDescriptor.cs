@@ -100,9 +100,9 @@ namespace Due.Sys
 		public virtual string AssemblyDescription {
 			get {
 				string des = string.Empty;
-				object[] desc = ApplicationAssembly.GetCustomAttributes(typeof(System.Reflection.AssemblyDescriptionAttribute), false);
-				if (desc.Length > 0) {
-					des += ((AssemblyDescriptionAttribute)desc[0]).Description;
+				object[] attributes = ApplicationAssembly.GetCustomAttributes(typeof(System.Reflection.AssemblyDescriptionAttribute), false);
+				if (attributes.Length > 0) {
+					des += ((AssemblyDescriptionAttribute)attributes[0]).Description;
 				}
 
 				// The blank-line separator is added only when a description exists, so the text

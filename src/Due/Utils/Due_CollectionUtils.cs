@@ -66,9 +66,9 @@ namespace Due.Utils
         {
             var res = new List<ParentClass>();
 
-            foreach (var tmpSubEl in srcList)
+            foreach (var element in srcList)
             {
-                res.Add(tmpSubEl);
+                res.Add(element);
             }
             return res;
         }
@@ -86,9 +86,9 @@ namespace Due.Utils
         {
             var res = new List<SubClass>();
 
-            foreach (var tmpSubEl in srcList)
+            foreach (var element in srcList)
             {
-                res.Add((SubClass)tmpSubEl);
+                res.Add((SubClass)element);
             }
             return res;
         }
@@ -163,9 +163,9 @@ namespace Due.Utils
             //configurationData="category_api=Photos;...."
 
             //Split the couples
-            String[] vCouple = configurationData.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] couples = configurationData.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (String couple in vCouple)
+            foreach (String couple in couples)
             {
                 //Split the couple category key and category Id
                 //ex. area_api=60, area_flikr=65 ...
@@ -199,9 +199,9 @@ namespace Due.Utils
 
             var res = new List<T>();
 
-            foreach (var tmpVal in strList)
+            foreach (var value in strList)
             {
-                res.Add(Due_ReflectionUtils.ExecuteConvert(tmpVal, default(T)));
+                res.Add(Due_ReflectionUtils.ExecuteConvert(value, default(T)));
             }
 
             return res.ToArray();

@@ -163,7 +163,7 @@ namespace Due.Utils
             //configurationData="category_api=Photos;...."
 
             //Split the couples
-            String[] couples = configurationData.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] couples = configurationData.Trim().Split(new char[] { DEFAULT_CSV_SPLITTER }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (String couple in couples)
             {

@@ -83,11 +83,11 @@ namespace FenreTix.Classes.DataSource
             return result;
         }
 
-        protected override void SerializeItem(XmlNode parentNode, MITEBEX_IDAL tp)
+        protected override void SerializeItem(XmlNode parentNode, MITEBEX_IDAL item)
         {
             // Written with the assembly-qualified class name so GetNewItemInstance can recreate
             // the exact type.
-            SerializationProcessor.SerializeIntoXmlNode(parentNode, tp, this.GetInnerElementTagName(), MITEBEX_TypeSerializationMode.ClassAssemblyQualifiedName);
+            SerializationProcessor.SerializeIntoXmlNode(parentNode, item, this.GetInnerElementTagName(), MITEBEX_TypeSerializationMode.ClassAssemblyQualifiedName);
         }
 
         public override bool AllowDuplicatedItems()

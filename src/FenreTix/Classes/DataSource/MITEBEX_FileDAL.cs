@@ -99,18 +99,18 @@ namespace FenreTix.Classes.DataSource
             // Backup names are key + "." + token + backup extension, matching what the token from
             // the save path and GetDateTimeBasedBackupFullFileName produce.
             string itemTokenPart = itemKey + EXTENSION_BREAKER;
-            string itemSearchPattern = BackupFileExtension;
-            string searchPattern = itemTokenPart + '*' + itemSearchPattern;
+            string backupExtension = BackupFileExtension;
+            string searchPattern = itemTokenPart + '*' + backupExtension;
             string[] filesPath = Directory.GetFiles(RepositoryBaseFolderPath, searchPattern);
             MITEBEX_IBackupCode[] result = new MITEBEX_IBackupCode[filesPath.Length];
             int i = 0;
             foreach (string filePath in filesPath)
             {
                 FileInfo fi = new FileInfo(filePath);
-                string itemName = fi.Name;
+                string backupFileName = fi.Name;
                 // Cuts the token between the "key." prefix and the extension; for "a.0000123.bak"
                 // with ".bak" the token is "0000123".
-                string backupCodeToken = itemName.Substring(itemTokenPart.Length, itemName.Length - itemSearchPattern.Length - itemTokenPart.Length);
+                string backupCodeToken = backupFileName.Substring(itemTokenPart.Length, backupFileName.Length - backupExtension.Length - itemTokenPart.Length);
                 MITEBEX_IBackupCode backupCode = itemKey.GetBackupCodeForToken(backupCodeToken);
                 result[i] = backupCode;
                 i++;

@@ -575,12 +575,12 @@ namespace FenreTix.Classes.DataSource
                             // 1. A NULL code in column 0 throws from GetString before the check
                             // below.
                             string code = dr.GetString(0);
-                            System.Data.SqlTypes.SqlXml xmlCode = dr.GetSqlXml(1);
+                            System.Data.SqlTypes.SqlXml xmlContent = dr.GetSqlXml(1);
                             // Rows with an empty code or NULL XML are skipped instead of failing,
                             // so the result may be shorter than the number of rows read.
-                            if (MITEBEX_Utils.HasReadableContent(code) && (xmlCode != null) && !(xmlCode.IsNull) && !(object.Equals(xmlCode, DBNull.Value)))
+                            if (MITEBEX_Utils.HasReadableContent(code) && (xmlContent != null) && !(xmlContent.IsNull) && !(object.Equals(xmlContent, DBNull.Value)))
                             {
-                                XmlReader reader = xmlCode.CreateReader();
+                                XmlReader reader = xmlContent.CreateReader();
                                 doc.Load(reader);
 
                                 KeyValuePair<MITEBEX_ICode, XmlNode> item = new KeyValuePair<MITEBEX_ICode, XmlNode>(new MITEBEX_StringCode(code), doc.DocumentElement);

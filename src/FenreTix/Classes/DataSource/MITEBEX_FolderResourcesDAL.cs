@@ -180,10 +180,7 @@ namespace FenreTix.Classes.DataSource
 			// Throws ArgumentException if the name would land outside the item folder.
 			FileInfo fsFile = new FileInfo(GetResourceFullPath(folderPath, resourceName));
 
-			MITEBEX_FSResource code = new MITEBEX_FSResource(fsFile, resourceName);
-			
-
-			return code;
+			return new MITEBEX_FSResource(fsFile, resourceName);
 
 		}
 		#endregion

@@ -396,8 +396,8 @@ namespace FenreTix.Classes.Security
             Dictionary<MITEBEX_IIdentityProfile, MITEBEX_AuthorizationAction> iAuthorizationActions = new Dictionary<MITEBEX_IIdentityProfile, MITEBEX_AuthorizationAction>();
 
             // The same profile twice in the input makes Dictionary.Add throw ArgumentException.
-            foreach (MITEBEX_IIdentityProfile i in identityProfiles)
-                iAuthorizationActions.Add(i, EvaluateAuthorization(i));
+            foreach (MITEBEX_IIdentityProfile identity in identityProfiles)
+                iAuthorizationActions.Add(identity, EvaluateAuthorization(identity));
 
             return iAuthorizationActions;
         }
@@ -526,21 +526,21 @@ namespace FenreTix.Classes.Security
         {
             // Rules are added to the copy in the same order, so it evaluates with the same
             // priorities.
-            MITEBEX_AuthorizationSet a = new MITEBEX_AuthorizationSet();
+            MITEBEX_AuthorizationSet copy = new MITEBEX_AuthorizationSet();
 
             //Clono tutti gli users 
-            foreach (MITEBEX_Authorization ct in UsersRules)
+            foreach (MITEBEX_Authorization rule in UsersRules)
             {
-                a.UsersRules.Add((MITEBEX_Authorization)ct.Clone());
+                copy.UsersRules.Add((MITEBEX_Authorization)rule.Clone());
             }
 
             //Clono tutti i ruoli
-            foreach (MITEBEX_Authorization ct in RolesRules)
+            foreach (MITEBEX_Authorization rule in RolesRules)
             {
-                a.RolesRules.Add((MITEBEX_Authorization)ct.Clone());
+                copy.RolesRules.Add((MITEBEX_Authorization)rule.Clone());
             }
 
-            return a;
+            return copy;
         }
 
         #endregion

@@ -98,14 +98,14 @@ namespace FenreTix.Classes.Security
         /// <summary>
         /// Returns a string representing the MD5 Hash of the given file
         /// </summary>
-        /// <param name="f">The path of the file</param>
+        /// <param name="filePath">The path of the file</param>
         /// <returns>A string representing the MD5 Hash of the file, or null if the file doesn't exist</returns>
-        public string GetFileHash(string f)
+        public string GetFileHash(string filePath)
         {
             // A missing file returns null rather than throwing.
-            if (!File.Exists(f)) return null;
+            if (!File.Exists(filePath)) return null;
 
-            System.IO.FileStream stream = new System.IO.FileStream(f, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            System.IO.FileStream stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             using (stream)
             {
                 // ComputeHash reads the stream to its end.

@@ -78,10 +78,10 @@ namespace FenreTix.Classes.Security
 
         public void Decrypt(XmlDocument documentToDecrypt, MITEBEX_CryptoKey decryptionKey)
         {
-            EncryptedXml decrypt = new EncryptedXml(documentToDecrypt);
+            EncryptedXml decryptor = new EncryptedXml(documentToDecrypt);
             // Decryption finds the key by the same "session" name that was used to encrypt.
-            decrypt.AddKeyNameMapping(_keyNameMapping, GetDecryptionHandler(decryptionKey));
-            decrypt.DecryptDocument();
+            decryptor.AddKeyNameMapping(_keyNameMapping, GetDecryptionHandler(decryptionKey));
+            decryptor.DecryptDocument();
         }
         #endregion
 

@@ -195,13 +195,19 @@ namespace Due.Sys
                 return result;
             }
 
-            public bool IsAtLeastSqlServer2005()
+            private Version GetVersionNumber()
             {
                 string version = GetVersion();
-                Version ver = version == null ? null : new Version(version);
 
-                if (ver == null)
+                if (version == null)
                     throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
+
+                return new Version(version);
+            }
+
+            public bool IsAtLeastSqlServer2005()
+            {
+                Version ver = GetVersionNumber();
 
                 bool is2005 = false;
 
@@ -216,11 +222,7 @@ namespace Due.Sys
 
             public bool IsAtLeastSqlServer2008R2()
             {
-                string version = GetVersion();
-                Version ver = version == null ? null : new Version(version);
-
-                if (ver == null)
-                    throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
+                Version ver = GetVersionNumber();
 
                 bool is2008R2 = false;
 
@@ -235,11 +237,7 @@ namespace Due.Sys
 
             public bool IsSqlServer2005()
             {
-                string version = GetVersion();
-                Version ver = version == null ? null : new Version(version);
-
-                if (ver == null)
-                    throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
+                Version ver = GetVersionNumber();
 
                 bool is2005 = false;
 
@@ -254,11 +252,7 @@ namespace Due.Sys
 
             public bool IsSqlServer2008R2()
             {
-                string version = GetVersion();
-                Version ver = version == null ? null : new Version(version);
-
-                if (ver == null)
-                    throw new InvalidOperationException("Impossibile determinare la versione di SQL Server");
+                Version ver = GetVersionNumber();
 
                 bool is2008R2 = false;
 
